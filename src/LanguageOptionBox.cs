@@ -1,0 +1,21 @@
+using Skill.Framework;
+using Skill.Framework.UI;
+using UnityEngine;
+
+public class LanguageOptionBox : OptionBox
+{
+    protected override void OnEnable()
+    {
+        // Builds the options from the supported languages when none were set, before the base
+        // class reads them.
+        if (Options == null || Options.Length == 0 && Localization.HasInstance)
+        {
+            var languages = Localization.GetSupportedLanguages();
+            Options = new string[languages.Length];
+            for (int i = 0; i < languages.Length; i++)
+                Options[i] = languages[i].ToString();
+        }
+
+        base.OnEnable();
+    }
+}
