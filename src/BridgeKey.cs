@@ -51,7 +51,7 @@ public class BridgeKey : DynamicBehaviour
 
 	/// <summary>
 	/// The player counts as on the key only if grounded, within Size of the key in x, and less than
-	/// 1 unit from the TopBottom height. A TopBottom component is required.
+	/// 1 unit from the height of TopBottom.Top. A TopBottom component is required.
 	/// </summary>
 	private bool IsPlayerOn()
 	{
@@ -59,7 +59,7 @@ public class BridgeKey : DynamicBehaviour
 		{
 			Vector3 playerPos = Player.Instance.transform.position;
 			Vector3 objPos = transform.position;
-			objPos.y = _TopBottom.transform.position.y;
+			objPos.y = _TopBottom.Top.position.y;
 
 			if (playerPos.x >= objPos.x - Size && playerPos.x <= objPos.x + Size)
 			{

@@ -162,8 +162,8 @@ public class BrosBehavior : BehaviorTree
             else
                 _FoceJumpTW.Begin(1.0f, false);
         }
-
-        _FoceJumpTW.End();
+        else
+            _FoceJumpTW.End();
 
         return false;
     }
@@ -304,7 +304,7 @@ public class BrosBehavior : BehaviorTree
     /// </summary>
     private BehaviorResult WaitForGround_Action(object sender, BehaviorParameterCollection parameters)
     {
-        if (!_StartJump.IsBegined)
+        if (!_WaitForGround.IsBegined)
             _GroundTW.Begin(3, false);
 
         // When the ground timer runs out, grounding is forced, so the sequence still reaches

@@ -1,7 +1,6 @@
 using Skill.Framework;
 using Skill.Framework.GUI;
 using Skill.Framework.UI;
-using Skill.Framework.Utility;
 using System;
 using UnityEngine;
 using UnityEngine.UI;

@@ -90,7 +90,7 @@ public class CharacterSelectPage : PopupPage
     public void Continue()
     {
         // GamePad players starting at world1-1 see SelectInput instead of loading the level.
-        if (GlobalSettings.MyInstance.Controller == ControllerType.GamePad && SaveGame.MyInstance.Profile.World == World.World1 && SaveGame.ContinueLevel == "world1-1")
+        if (GlobalSettings.MyInstance.Controller == ControllerType.GamePad && SaveGame.MyInstance.Profile.World == WorldVersion.SuperMario1 && SaveGame.ContinueLevel == "world1-1")
         {
             SelectInput.SetActive(true);
             return;

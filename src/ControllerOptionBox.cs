@@ -12,7 +12,18 @@ public class ControllerOptionBox : OptionBox
         {
             Options = Enum.GetNames(typeof(ControllerType));
         }
+        Select(GlobalSettings.MyInstance.Controller.ToString());
 
         base.OnEnable();
+    }
+
+    /// <summary>
+    /// The chosen controller is set (the pad follows) and the settings saved.
+    /// </summary>
+    protected override void OnSelectedIndexChanged()
+    {
+        GlobalSettings.MyInstance.Controller = (ControllerType)Enum.Parse(typeof(ControllerType), SelectedOption);
+        GlobalSettings.MyInstance.SaveSettings();
+        base.OnSelectedIndexChanged();
     }
 }

@@ -41,12 +41,12 @@ public class DailyGift : MonoBehaviour
             // Without UniversalTime, the button state and timer are left untouched.
             if (UniversalTime.Instance != null)
             {
-                // When this check passes, LastGiftTime is set to the local time now, so the first
+                // When this check passes, LastGiftTime is set to the UTC time now, so the first
                 // gift waits a full day. A reminder is scheduled 10 seconds after it falls due.
                 if (SaveGame.MyInstance.Profile.LastGiftTime.Year < System.DateTime.MinValue.Year)
                 {
                     var dateTime = new Skill.Framework.IO.DateTime();
-                    dateTime.FromSystem(System.DateTime.Now, false, false);
+                    dateTime.FromSystem(UniversalTime.Instance.Now, false, false);
                     SaveGame.MyInstance.Profile.LastGiftTime = dateTime;
 
                     NotificationManager.SendWithAppIcon(TimeSpan.FromSeconds(_Interval + 10), Localization.GetText("DailyGiftNoteTitle"), Localization.GetText("DailyGiftNote"), new Color(1, 1, 1), NotificationIcon.Message);

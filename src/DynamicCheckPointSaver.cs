@@ -5,6 +5,7 @@ using Skill.Framework.IO;
 using UnityEngine.SceneManagement;
 using Skill.Framework.Audio;
 using UnityEngine.UI;
+using Skill.Piwik;
 
 /// <summary>
 /// Checkpoint button that charges while the player stands still for SafeTime seconds, at least 10

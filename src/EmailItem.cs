@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Skill.ServerControl;
+using Skill.Framework;
 
 /// <summary>
 /// Shows one in-game message, with an optional image and link.

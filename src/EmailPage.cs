@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Skill.ServerControl;
 using Skill.Framework;
-using Skill.ServerControl.NotificationData;
+using static Skill.ServerControl.NotificationData;
 
 /// <summary>
 /// Email Page

@@ -6,6 +6,7 @@ using UnityEngine.SceneManagement;
 using Skill.Framework;
 using Skill.Framework.UI;
 using Skill.Framework.Audio;
+using Skill.ServerControl;
 
 /// <summary>
 /// End-of-level tally screen. It shows coins earned, up to ten enemy counts in two rows of five,

@@ -33,7 +33,7 @@ public class ExtendedButton : MonoBehaviour
 
     public void SetInteractable(bool enable)
     {
-        _Button.interactable = true;
+        _Button.interactable = enable;
         if (enable == true)
         {
             for (int i = 0; i < _Images.Length; i++)

@@ -71,7 +71,7 @@ public class FireBullet : DynamicBehaviour
         if (IsExploded)
             return;
 
-        if (ExplodeOnCollision && collision.collider.tag == "Ground" || collision.collider.tag == "Wall" || collision.collider.tag == "QBox")
+        if (ExplodeOnCollision && (collision.collider.tag == "Ground" || collision.collider.tag == "Wall" || collision.collider.tag == "QBox"))
         {
             Explode();
         }

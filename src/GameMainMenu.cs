@@ -5,6 +5,7 @@ using Skill.Framework.UI;
 using Skill.Framework.IO;
 using Skill.ServerControl;
 using Skill.Social;
+using Skill.Plugins;
 using Skill.Framework.GUI;
 using UnityEngine.UI;
 

@@ -10,7 +10,7 @@ using Skill.Plugins;
 /// <summary>
 /// Game setting plugin.
 /// </summary>
-public class GameSettings : Settings
+public class GameSettings : Skill.Plugins.Settings
 {
 
     /// <summary>

@@ -4,6 +4,7 @@ using UnityEngine.UI;
 using Assets.SimpleAndroidNotifications;
 using Skill.Framework;
 using Skill.Framework.IO;
+using Skill.ServerControl;
 
 public class GetGiftDialog : PopupDialog
 {

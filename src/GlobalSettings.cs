@@ -1,6 +1,6 @@
 using UnityEngine;
 using Skill.Framework;
-using Skill.Framework.Localization;
+using static Skill.Framework.Localization;
 using Skill.Framework.Managers;
 
 /// <summary>

@@ -119,7 +119,7 @@ public class HoleFadeScreen : DynamicBehaviour
         _Max = Mathf.Max(_Max, point.x);
         _Max = Mathf.Max(_Max, Screen.width - point.x);
         _Max = Mathf.Max(_Max, point.y);
-        _Max = Mathf.Max(_Max, Screen.height - point.x);
+        _Max = Mathf.Max(_Max, Screen.height - point.y);
 
         return point;
     }

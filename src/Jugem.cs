@@ -139,7 +139,7 @@ public class Jugem : Enemy
 
         // The ball is held disabled at the hand, and collisions with the thrower are ignored so it
         // can't hit Jugem.
-        var go = Managers.CacheManager.Spawn(TogezoPrefab, Hand.position, Quaternion.identity);
+        var go = Skill.Framework.Managers.CacheManager.Spawn(TogezoPrefab, Hand.position, Quaternion.identity);
         _Ball = go.GetComponent<TogezoBall>();
         _Ball.enabled = false;
         _Ball.transform.parent = Hand;

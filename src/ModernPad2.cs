@@ -3,7 +3,7 @@ using Skill.Framework;
 using Skill.Framework.IO;
 
 /// <summary>
-/// Touch layout built from separate buttons. Type reports Modern1, the same as ModernPad1.
+/// Touch layout built from separate buttons: the Classic controller.
 /// </summary>
 public class ModernPad2 : GamePadInterface
 {
@@ -21,7 +21,7 @@ public class ModernPad2 : GamePadInterface
 
     public override ControllerType Type
     {
-        get { return ControllerType.Modern1; }
+        get { return ControllerType.Classic; }
     }
 
     public override float Horizontal

@@ -31,7 +31,7 @@ public class MovingCloud : LiftStep
         {
             Vector3 playerPos = Player.Instance.transform.position;
             Vector3 pos = transform.position;
-            pos.y = _TopBottom.transform.position.y;
+            pos.y = _TopBottom.Top.position.y;
 
             // Standing counts within Size along x and under 1 unit vertically.
             if (playerPos.x >= pos.x - Size && playerPos.x <= pos.x + Size)

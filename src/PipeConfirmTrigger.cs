@@ -1,6 +1,7 @@
 using Skill.Framework;
 using Skill.Framework.GUI;
 using Skill.Framework.Triggers;
+using Skill.Framework.UI;
 
 /// <summary>
 /// Pauses the game and offers the pipe, then waits one second before offering it again.
@@ -45,7 +46,7 @@ public class PipeConfirmTrigger : Trigger
         }
     }
 
-    void GoTo()
+    public void GoTo()
     {
         Player.Instance.CheckPipe(Pipe, InDirection);
     }

@@ -42,15 +42,15 @@ public class PipeFlower : Enemy
 	/// <summary>
 	/// 出入的计时器
 	/// </summary>
-	private readonly TimeWatch _ActTW = new TimeWatch();
+	private TimeWatch _ActTW = new TimeWatch();
 	/// <summary>
 	/// 结束碰撞的计时器
 	/// </summary>
-	private readonly TimeWatch _ColliderTW = new TimeWatch();
+	private TimeWatch _ColliderTW = new TimeWatch();
 	/// <summary>
 	/// 碰撞盒伸缩时间
 	/// </summary>
-	private readonly TimeWatch _ColliderSizeTW = new TimeWatch();
+	private TimeWatch _ColliderSizeTW = new TimeWatch();
 	/// <summary>
 	/// 是否出来
 	/// </summary>
@@ -66,7 +66,7 @@ public class PipeFlower : Enemy
 	/// <summary>
 	/// 自转计时器
 	/// </summary>
-	private readonly TimeWatch _RotateTW = new TimeWatch();
+	private TimeWatch _RotateTW = new TimeWatch();
 	/// <summary>
 	/// 对方翻转的索引
 	/// </summary>

@@ -52,16 +52,16 @@ public abstract class QBox : DynamicBehaviour
 			if (Physics.Raycast (ray, out hit, currentDist, Layers.Enemy)) {
 				currentEnemy = hit.collider.GetComponent<Enemy>();
 			}
-			// Check left
+			// Check right
 			if (currentEnemy == null) {
-				ray.origin = transform.position + new Vector3(collider.size.x * transform.localScale.y * 0.4f,0,0);
+				ray.origin = transform.position + new Vector3(collider.size.x * transform.localScale.x * 0.4f,0,0);
 				if (Physics.Raycast (ray, out hit, currentDist, Layers.Enemy)) {
 					currentEnemy = hit.collider.GetComponent<Enemy>();
 				}
 			}
-			// Check right
+			// Check left
 			if (currentEnemy == null) {
-				ray.origin = transform.position - new Vector3(collider.size.x * transform.localScale.y * 0.4f,0,0);
+				ray.origin = transform.position - new Vector3(collider.size.x * transform.localScale.x * 0.4f,0,0);
 				if (Physics.Raycast (ray, out hit, currentDist, Layers.Enemy)) {
 					currentEnemy = hit.collider.GetComponent<Enemy>();
 				}
@@ -91,15 +91,15 @@ public abstract class QBox : DynamicBehaviour
 			// Check middle
 			RaycastHit[] hits = Physics.RaycastAll (ray, currentDist, Layers.Score);
 			CheckHits(hits, ref scoreObj, ref coin);
-			// Check left
+			// Check right
 			if (scoreObj == null) {
-				ray.origin = transform.position + new Vector3(collider.size.x * transform.localScale.y * 0.4f,0,0);
+				ray.origin = transform.position + new Vector3(collider.size.x * transform.localScale.x * 0.4f,0,0);
 				hits = Physics.RaycastAll (ray, currentDist, Layers.Score);
 				CheckHits(hits, ref scoreObj, ref coin);
 			}
-			// Check right
+			// Check left
 			if (scoreObj == null) {
-				ray.origin = transform.position - new Vector3(collider.size.x * transform.localScale.y * 0.4f,0,0);
+				ray.origin = transform.position - new Vector3(collider.size.x * transform.localScale.x * 0.4f,0,0);
 				hits = Physics.RaycastAll (ray, currentDist, Layers.Score);
 				CheckHits(hits, ref scoreObj, ref coin);
 			}

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Skill.Framework;
 using Skill.Framework.Managers;
 
 /// <summary>

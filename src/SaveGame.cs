@@ -23,7 +23,7 @@ public class SaveGame : Skill.Framework.IO.SaveGame
         get
         {
             int w, p;
-            GetLevelInfo(MyInstance.Profile.CurrentLevel2, out w, out p);
+            GetLevelInfo(MyInstance.Profile.World == WorldVersion.SuperMario1 ? MyInstance.Profile.CurrentLevel1 : MyInstance.Profile.CurrentLevel2, out w, out p);
             if (w < 3) return 3;
             else if (w < 6) return 2;
             else return 1;
@@ -337,7 +337,7 @@ public class SaveGame : Skill.Framework.IO.SaveGame
     {
         if (cp.KilledEnemies != null && cp.KilledEnemies.Length == _Enemies.Length)
         {
-            _Enemies = cp.KilledEnemies;
+            _Enemies = (int[])cp.KilledEnemies.Clone();
         }
         _LevelCoins = cp.LevelCoins;
         _LevelScore = cp.LevelScore;
@@ -404,7 +404,7 @@ public class SaveGame : Skill.Framework.IO.SaveGame
         }
         float sec = ((w - 1) * 10 + p + 1) * 60;
         this.Profile.NextFreeLifeTime = new Skill.Framework.IO.DateTime(System.DateTime.Now.AddSeconds(sec), false, false);
-        NotificationManager.SendWithAppIcon(System.TimeSpan.FromSeconds(sec), Skill.Framework.Localization.GetText("FreeLifeNoteTitle"), Skill.Framework.Localization.GetText("FreeLifeNote"), new Color(1, 1, 1), NotificationIcon.Message);
+        Assets.SimpleAndroidNotifications.NotificationManager.SendWithAppIcon(System.TimeSpan.FromSeconds(sec), Skill.Framework.Localization.GetText("FreeLifeNoteTitle"), Skill.Framework.Localization.GetText("FreeLifeNote"), new Color(1, 1, 1), NotificationIcon.Message);
         Save();
     }
     static internal void ResetCheckPoint()
@@ -581,7 +581,7 @@ public class SaveGame : Skill.Framework.IO.SaveGame
             }
         }
         cp.ObjectStates = state.ToArray();
-        cp.KilledEnemies = _Enemies;
+        cp.KilledEnemies = (int[])_Enemies.Clone();
         cp.LevelScore = _LevelScore;
         cp.LevelCoins = _LevelCoins;
         cp.Version = Profile.World;

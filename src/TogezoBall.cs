@@ -34,11 +34,11 @@ public class TogezoBall : Enemy
 	/// <summary>
 	/// 开始Z动画
 	/// </summary>
-	private readonly TimeWatch _ZPosTW = new TimeWatch();
+	private TimeWatch _ZPosTW = new TimeWatch();
 	/// <summary>
 	/// 刺猬生成延迟时间
 	/// </summary>
-	private readonly TimeWatch _SpawnDelayTW = new TimeWatch();
+	private TimeWatch _SpawnDelayTW = new TimeWatch();
 	/// <summary>
 	/// 旋转器
 	/// </summary>

@@ -9,7 +9,7 @@ public class WaterRenderer : Water2DRenderer2
 		base.Awake ();
 		if(Water == null)
 		{
-			Water = Water.Instance;
+			Water = global::Water.Instance;
 		}
 	}
 

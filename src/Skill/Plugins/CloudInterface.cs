@@ -69,11 +69,11 @@ namespace Skill.Plugins
             form.AddField("market", AppSetting.Instance.Market.ToString());
 
             //Hash
-            string text = string.Format("{0}{1}{2}", SystemInfo.deviceUniqueIdentifier, SystemInfo.deviceModel, GameSecrets.Instance.MD5);
+            string text = string.Format("{0}{1}{2}", SystemInfo.deviceUniqueIdentifier, SystemInfo.deviceModel, GameSettings.Instance.MD5);
             string hash = Utility.GenerateMD5(text).ToLower();
             form.AddField("hash", hash);
 
-            using (WWW www = new WWW(GameSecrets.Instance.RequestUserIdUrl, form))
+            using (WWW www = new WWW(GameSettings.Instance.RequestUserIdUrl, form))
             {
                 yield return www;
                 if (!string.IsNullOrEmpty(www.error))
@@ -149,11 +149,11 @@ namespace Skill.Plugins
             form.AddField("userid", userid);			
 
             //Hash
-            string text = string.Format("{0}{1}", userid, GameSecrets.Instance.MD5);
+            string text = string.Format("{0}{1}", userid, GameSettings.Instance.MD5);
             string hash = Utility.GenerateMD5(text).ToLower();
             form.AddField("hash", hash);
             string loadedContent = null;
-            using (WWW www = new WWW(GameSecrets.Instance.LoadGameUrl, form))
+            using (WWW www = new WWW(GameSettings.Instance.LoadUrl, form))
             {
                 yield return www;
                 if (!string.IsNullOrEmpty(www.error))
@@ -212,7 +212,7 @@ namespace Skill.Plugins
                 return true;
             }
             string decryptedContent;
-            if (SecurePlayerPrefs.TryDecrypt(content, GameSecrets.Instance.SaveSecretKey, out decryptedContent))
+            if (SecurePlayerPrefs.TryDecrypt(content, GameSettings.Instance.SaveSecretKey, out decryptedContent))
             {
                 if (decryptedContent != "empty")
                 {
@@ -272,7 +272,7 @@ namespace Skill.Plugins
                 if (!string.IsNullOrEmpty(profile.UserId))
                 {
                     string text = SaveUtil.SaveToXmlContent(profile);
-                    string encryptContent = SecurePlayerPrefs.Encrypt(text, GameSecrets.Instance.SaveSecretKey);
+                    string encryptContent = SecurePlayerPrefs.Encrypt(text, GameSettings.Instance.SaveSecretKey);
                     StartCoroutine(SaveCloudCoroutine(profile.UserId, encryptContent));
                 }
                 else if (SaveCloudByIdResult != null)
@@ -298,11 +298,11 @@ namespace Skill.Plugins
             form.AddField("content", content);
 
             //Hash
-            string text = string.Format("{0}{1}", userId, GameSecrets.Instance.MD5);
+            string text = string.Format("{0}{1}", userId, GameSettings.Instance.MD5);
             string hash = Utility.GenerateMD5(text).ToLower();
             form.AddField("hash", hash);
 
-            using (WWW www = new WWW(GameSecrets.Instance.SaveGameUrl, form))
+            using (WWW www = new WWW(GameSettings.Instance.SaveUrl, form))
             {
                 yield return www;
                 if (!string.IsNullOrEmpty(www.error))
@@ -370,11 +370,11 @@ namespace Skill.Plugins
             form.AddField("lang", Localization.SelectedLanguage.ToString().ToLower());
           
             //Hash
-            string text = string.Format("{0}{1}", email, GameSecrets.Instance.MD5);
+            string text = string.Format("{0}{1}", email, GameSettings.Instance.MD5);
             string hash = Utility.GenerateMD5(text).ToLower();
             form.AddField("hash", hash);
 
-            using (WWW www = new WWW(GameSecrets.Instance.RequestEmailUrl, form))
+            using (WWW www = new WWW(GameSettings.Instance.RegisterEmailUrl, form))
             {
                 yield return www;
                 if (!string.IsNullOrEmpty(www.error))
@@ -453,11 +453,11 @@ namespace Skill.Plugins
             form.AddField("devid", SystemInfo.deviceUniqueIdentifier);
             
             //Hash
-            string text = string.Format("{0}{1}{2}{3}", email,code, SaveGame.Instance.ActiveProfile.UserId, GameSecrets.Instance.MD5);
+            string text = string.Format("{0}{1}{2}{3}", email,code, SaveGame.Instance.ActiveProfile.UserId, GameSettings.Instance.MD5);
             string hash = Utility.GenerateMD5(text).ToLower();
             form.AddField("hash", hash);
             string preUserId = SaveGame.Instance.ActiveProfile.UserId;
-            using (WWW www = new WWW(GameSecrets.Instance.VerifyEmailUrl, form))
+            using (WWW www = new WWW(GameSettings.Instance.VerifyUrl, form))
             {
                 yield return www;
                 if (!string.IsNullOrEmpty(www.error))
@@ -518,7 +518,7 @@ namespace Skill.Plugins
                     }
                     else
                     {
-                        _FreeUserId = "-1";
+                        _FreeUserId = string.Empty;
                     }
                 }
                 return _FreeUserId;
@@ -534,7 +534,7 @@ namespace Skill.Plugins
                     }
                     else
                     {
-                        _FreeUserId = "-1";
+                        _FreeUserId = string.Empty;
                     }
                 }
                 if (value == null)
@@ -579,11 +579,11 @@ namespace Skill.Plugins
             form.AddField("userid", userId);
             form.AddField("devid", SystemInfo.deviceUniqueIdentifier);
             //Hash
-            string text = string.Format("{0}{1}", userId, GameSecrets.Instance.MD5);
+            string text = string.Format("{0}{1}", userId, GameSettings.Instance.MD5);
             string hash = Utility.GenerateMD5(text).ToLower();
             form.AddField("hash", hash);
 
-            using (WWW www = new WWW(GameSecrets.Instance.FreeUserIdUrl, form))
+            using (WWW www = new WWW(GameSettings.Instance.FreeUserIdUrl, form))
             {
                 yield return www;
                 if (!string.IsNullOrEmpty(www.error))

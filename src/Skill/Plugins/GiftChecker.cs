@@ -14,6 +14,11 @@ namespace Skill.Plugins
 
         public int GiftId { get; private set; }
 
+        /// <summary>
+        /// Coins of the gift (its first value), 0 when there is none or the profile already got this gift id.
+        /// </summary>
+        public int GiftCoins { get { return Gifts != null && Gifts.Length > 0 && GiftId != SaveGame.MyInstance.Profile.LastServerGiftId ? Gifts[0] : 0; } }
+
         protected virtual void Awake()
         {
             if (Instance != null)
@@ -40,7 +45,7 @@ namespace Skill.Plugins
         private void Start()
         {
             string userId = SaveGame.Instance.ActiveProfile.UserId;
-            if (!string.IsNullOrEmpty(userId) && !string.IsNullOrEmpty(GameSecrets.Instance.GiftCheckUrl))
+            if (!string.IsNullOrEmpty(userId) && !string.IsNullOrEmpty(GameSettings.Instance.GiftCheckUrl))
             {
                 StartCoroutine(CheckGiftCoroutine(userId));
             }
@@ -51,11 +56,11 @@ namespace Skill.Plugins
             WWWForm form = new WWWForm();
             form.AddField("userid", SaveGame.Instance.ActiveProfile.UserId);
 
-            string newUserId = string.Format("{0}{1}", userId, GameSecrets.Instance.MD5);
+            string newUserId = string.Format("{0}{1}", userId, GameSettings.Instance.MD5);
             string hash = Utility.GenerateMD5(newUserId).ToLower();                        
             form.AddField("hash", hash);
 
-            using (WWW www = new WWW(GameSecrets.Instance.GiftCheckUrl, form))
+            using (WWW www = new WWW(GameSettings.Instance.GiftCheckUrl, form))
             {
                 yield return www;
                 if (!string.IsNullOrEmpty(www.error))

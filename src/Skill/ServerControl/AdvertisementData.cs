@@ -1,7 +1,7 @@
 using System;
 using Skill.Framework;
 using Skill.Framework.IO;
-using Skill.Framework.Localization;
+using static Skill.Framework.Localization;
 
 namespace Skill.ServerControl
 {

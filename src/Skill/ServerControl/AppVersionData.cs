@@ -1,6 +1,6 @@
 using Skill.Framework;
 using Skill.Framework.IO;
-using Skill.Framework.Localization;
+using static Skill.Framework.Localization;
 using System;
 namespace Skill.ServerControl
 {

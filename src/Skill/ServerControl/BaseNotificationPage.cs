@@ -9,5 +9,14 @@ namespace Skill.ServerControl
     public abstract class BaseNotificationPage : MenuPage
     {
         public abstract void Select(int notificationId);
+
+        /// <summary>
+        /// Selects the notification of a list item (NotificationItem.Select) by its id.
+        /// </summary>
+        public void Select(NotificationItem item)
+        {
+            if (item != null && item.Notification != null)
+                Select(item.Notification.Id);
+        }
     }
 }

@@ -4,7 +4,7 @@ using System;
 using Skill.Framework;
 using Skill.ServerControl;
 using Skill.Framework.IO;
-using Skill.Framework.Localization;
+using static Skill.Framework.Localization;
 namespace Skill.ServerControl
 {
 	[Serializable]

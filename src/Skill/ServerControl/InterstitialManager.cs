@@ -10,6 +10,7 @@ using UnityEngine;
 using Skill.ServerControl;
 using Skill.Framework;
 using Skill.Framework.IO;
+using DateTime = System.DateTime;
 
 namespace Skill.ServerControl
 {

@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using Skill.Framework.IO;
-using Skill.Framework.Localization;
+using static Skill.Framework.Localization;
 using DateTime = Skill.Framework.IO.DateTime;
 
 namespace Skill.ServerControl

@@ -2,6 +2,7 @@ using System.IO;
 using Skill.ServerControl;
 using UnityEngine;
 using UnityEngine.UI;
+using Skill.Framework;
 
 namespace Skill.ServerControl
 {
@@ -69,7 +70,7 @@ namespace Skill.ServerControl
             }
         }
 
-        public NotificationPage ListView { get; set; }
+        public BaseNotificationPage ListView { get; set; }
         public void Select()
         {
             if (ListView != null)

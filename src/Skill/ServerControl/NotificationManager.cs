@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using Skill.Framework;
 using Skill.Framework.IO;
-using Skill.Framework.Localization;
+using static Skill.Framework.Localization;
 using Skill.ServerControl;
 using UnityEngine;
 using Skill.Framework.Messaging;

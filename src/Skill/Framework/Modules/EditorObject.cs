@@ -4,14 +4,15 @@ using Skill.Framework.Modules;
 namespace Skill.Framework.Modules
 {
     /// <summary>
-    /// Deactivates its own GameObject as soon as Awake runs, so it is hidden once play starts.
+    /// With DisableOnAwake, deactivates its own GameObject as soon as Awake runs, so it is hidden
+    /// once play starts.
     /// </summary>
     public class EditorObject : MonoBehaviour
     {
         public bool DisableOnAwake;
         private void Awake()
         {
-            gameObject.SetActive(false);
+            if (DisableOnAwake) gameObject.SetActive(false);
         }
     }
 }

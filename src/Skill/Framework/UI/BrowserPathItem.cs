@@ -5,7 +5,7 @@ namespace Skill.Framework.UI
 {
 	public class BrowserPathItem : MonoBehaviour 
 	{
-		public Text Text;
+		public UnityEngine.UI.Text Text;
 		public Image Background;
 
 		public string Path

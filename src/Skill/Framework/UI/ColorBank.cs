@@ -68,7 +68,7 @@ namespace Skill.Framework.UI
 				{
 					if(ck.Component == ColorKey.ComponentSelection.Text || ck.Component == ColorKey.ComponentSelection.Auto)
 					{
-						var text = ck.GetComponent<Text>();
+						var text = ck.GetComponent<UnityEngine.UI.Text>();
 						if(text != null)
 						{
 							text.color = color.Color.normalColor;

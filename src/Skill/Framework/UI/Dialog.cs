@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using UnityEngine.UI;
 using Skill.Framework.GUI;
-using Boo.Lang;
+using System.Collections.Generic;
 
 namespace Skill.Framework.UI
 {
@@ -10,8 +10,8 @@ namespace Skill.Framework.UI
 	{
 		public DialogResult BackResult;
 
-		public Text Title;
-		public Text Message;
+		public UnityEngine.UI.Text Title;
+		public UnityEngine.UI.Text Message;
 		public Image Icon;
 
 		public ButtonLink [] Buttons;
@@ -41,7 +41,7 @@ namespace Skill.Framework.UI
 		/// With no Menu the request is dropped. While this dialog is visible or stacked, requests
 		/// queue and are shown in order after it closes.
 		/// </summary>
-		public void ShowDialog(string title, string message, Sprite icon, Action<DialogResult> response, params TextLink[] links)
+		public void ShowDialog(string title, string message, Sprite icon, Action<DialogResult> response = null, params TextLink[] links)
 		{
 			if(Menu != null)
 			{
@@ -180,7 +180,7 @@ namespace Skill.Framework.UI
 		public class ButtonLink
 		{
 			public DialogResult Link;
-			public Text Text;
+			public UnityEngine.UI.Text Text;
 		}
 		
 		public class TextLink

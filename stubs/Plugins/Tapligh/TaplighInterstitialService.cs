@@ -1,0 +1,25 @@
+// Stand-in for the Tapligh video-ad SDK's interstitial service: it has no ad unless a run or test
+// calls TaplighInterstitialService.OfferAd (see AdNetworks/AdNetworkStandIn.cs).
+namespace Skill.ServerControl
+{
+    public class TaplighInterstitialService : AdNetworkStandIn
+    {
+        public const string ServiceName = "tapligh";
+
+        private static bool? _Offer;
+
+        public TaplighInterstitialService(int priority) : base(priority)
+        {
+        }
+
+        public override string Name { get { return ServiceName; } }
+
+        protected override bool? Offer { get { return _Offer; } set { _Offer = value; } }
+
+        /// <summary> The network gets one ad for the next load, watched to the end or skipped when shown </summary>
+        public static void OfferAd(bool watchedToEnd) { _Offer = watchedToEnd; }
+
+        /// <summary> The network has no ad again </summary>
+        public static void ClearAds() { _Offer = null; }
+    }
+}
