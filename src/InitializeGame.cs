@@ -1,19 +1,22 @@
 using System.Collections;
-using UnityEngine;
+using Skill.Plugins;
 
 /// <summary>
-/// Initializer of the first scene: once the save and the game database are loaded, the game
-/// counts as loaded (cloud save and save-on-quit may run) and Continue shows its button.
+/// Initializer of the first scene and the game's cloud account. Once the save and the game
+/// database are loaded it gets a user id (if it has none) and the cloud profile; the game counts
+/// as loaded (cloud save and save-on-quit may run) only when the cloud profile was fetched and
+/// compared with the local one. Continue shows its button after the attempt in every case.
 /// </summary>
-public class InitializeGame : MonoBehaviour
+public class InitializeGame : CloudInterface
 {
-    /// <summary> True once the save and the game database are loaded </summary>
-    public static bool GameLoaded { get; private set; }
+    /// <summary> True once the cloud profile was fetched and applied </summary>
+    public static new bool GameLoaded { get; private set; }
 
     public InitGameContinue Continue;
 
-    void Start()
+    protected override void Start()
     {
+        base.Start();
         StartCoroutine(WaitForGame());
     }
 
@@ -23,7 +26,19 @@ public class InitializeGame : MonoBehaviour
         {
             yield return null;
         }
-        GameLoaded = true;
+        if (string.IsNullOrEmpty(SaveGame.MyInstance.Profile.UserId))
+        {
+            RequestId();
+            while (IsLoading) yield return null;
+        }
+        if (!string.IsNullOrEmpty(SaveGame.MyInstance.Profile.UserId))
+        {
+            string content = null;
+            LoadFromCloudByIdResult += c => content = c;
+            LoadFromCloudById();
+            while (IsLoading) yield return null;
+            GameLoaded = LoadGame(content);
+        }
         if (Continue != null)
         {
             Continue.Allow();

@@ -39,10 +39,11 @@ public class MetShell : Enemy
         get { return !_IsMoving; }
     }
 
-    protected override void Awake()
+    protected override void OnEnable()
     {
-        base.Awake();
+        base.OnEnable();
 
+        _IsMoving = false;
         _RevivalTW.Begin(Revival);
         if (_Rotator != null)
         {

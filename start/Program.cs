@@ -16,6 +16,8 @@ public static class Program
     private const float FrameSeconds = 1f / 30f;
     /// <summary> Id of the game in the scene's components (log, market) </summary>
     private const string AppId = "platformer";
+    /// <summary> Address that stands for the game's servers in this build </summary>
+    private const string LocalServer = "http://127.0.0.1/";
 
     public static int Main(string[] args)
     {
@@ -92,14 +94,17 @@ public static class Program
         JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>("MarketData").text, db.Market);
         database.SetActive(true);
 
-        // In-app purchases with their verification; no market server is called by this build.
+        // In-app purchases with their verification. The market servers are replaced by this
+        // machine (127.0.0.1): the fixed hosts of the component's defaults are never called.
         GameObject iap = new GameObject("IAP");
         iap.SetActive(false);
         iap.AddComponent<IAP>();
         DefaultServerSideVerification verification = iap.AddComponent<DefaultServerSideVerification>();
-        verification.BazaarAddress1 = verification.BazaarAddress2 = string.Empty;
-        verification.MyketAddress = string.Empty;
-        verification.IranAppsAddress1 = verification.IranAppsAddress2 = string.Empty;
+        verification.BazaarAddress1 = LocalServer + "bazaar/token/";
+        verification.BazaarAddress2 = LocalServer + "bazaar/validate/{0}/inapp/{1}/purchases/{2}/?access_token={3}";
+        verification.MyketAddress = LocalServer + "myket/{0}/purchases/products/{1}/tokens/{2}";
+        verification.IranAppsAddress1 = LocalServer + "iranapps/token";
+        verification.IranAppsAddress2 = LocalServer + "iranapps/{0}/purchases/products/{1}/tokens/{2}?access_token={3}";
         iap.SetActive(true);
 
         // Server prices: an empty Url downloads nothing (runs point it at the server stand-in).
@@ -131,7 +136,7 @@ public static class Program
         services.AddComponent<UISounds>();
         services.AddComponent<Skill.ServerControl.BannerAdManager>().Banner = Skill.ServerControl.BannerAdManager.BannerType.Adad;
         // The hole is closed when the game opens; the menu opens it.
-        Child("HoleFadeScreen", services).AddComponent<HoleFadeScreen>().Fading.Alpha = 1;
+        Child("HoleFadeScreen", services).AddComponent<HoleFadeScreen>().GetComponent<Fading>().Alpha = 1;
         services.SetActive(true);
 
         GameObject sharedObject = Inactive("SharedMenu", null);
@@ -158,8 +163,12 @@ public static class Program
         InitGameContinue resume = menu.StartPage.gameObject.AddComponent<InitGameContinue>();
         resume.Loading = Inactive("ContinueLoading", menu.StartPage.gameObject);
         resume.Button = Inactive("ContinueButton", menu.StartPage.gameObject);
-        menuObject.AddComponent<InitializeGame>().Continue = resume;
         menuObject.SetActive(true);
+
+        // The cloud account (kept across scenes): lets the start page continue once tried.
+        GameObject init = Inactive("InitializeGame", null);
+        init.AddComponent<InitializeGame>().Continue = resume;
+        init.SetActive(true);
     }
 
     /// <summary> An inactive object, child of parent when given </summary>
@@ -217,5 +226,19 @@ public static class Program
             Console.WriteLine("  universal time: {0:u} (synced: {1})", UniversalTime.Instance.Now, UniversalTime.Instance.IsSynced);
         Console.WriteLine("  game version: {0}, genuine: {1}", GlobalSettings.MyInstance.GameVersion, GlobalSettings.Gen);
         Console.WriteLine("  data path: {0}", Application.persistentDataPath);
+
+        GameMainMenu menu = GameMainMenu.Instance;
+        if (menu != null && menu.TopPage != null)
+        {
+            Console.WriteLine("  main menu: page {0} shown ({1} in stack), game loaded: {2}", menu.TopPage.name, menu.PageStackCount, InitializeGame.GameLoaded);
+            foreach (UnityEngine.UI.Text text in menu.GetComponentsInChildren<UnityEngine.UI.Text>())
+                Console.WriteLine("  top bar {0}: {1}", text.name, text.text);
+            foreach (Transform music in UnityEngine.Object.FindObjectsOfType<Transform>())
+                if (music.name.StartsWith("MenuMusic"))
+                    Console.WriteLine("  music: {0}", music.name);
+            Console.WriteLine("  banner: {0}", AdadPlugin.Instance != null && AdadPlugin.Instance.IsBannerEnabled ? "enabled" : "disabled");
+        }
+        else
+            Console.WriteLine("  no main menu shown");
     }
 }
