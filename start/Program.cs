@@ -48,7 +48,7 @@ public static class Program
     /// scene gives them. Each object is built inactive, filled, then activated, as a scene loads:
     /// Awake and OnEnable run with the values already set. Add the components of your area here.
     /// </summary>
-    private static void BuildFirstScene()
+    public static void BuildFirstScene()
     {
         // Global services: settings, log, clock and languages.
         GameObject global = new GameObject("Global");
@@ -122,7 +122,7 @@ public static class Program
     /// input, menu sounds, banner, the shared pages and dialogs, then the menu with its start page,
     /// top bar counters and the initializer.
     /// </summary>
-    private static void BuildMainMenu()
+    public static void BuildMainMenu()
     {
         if (Skill.Framework.IO.SaveGame.Instance == null)
             new GameObject("SaveGame").AddComponent<SaveGame>();

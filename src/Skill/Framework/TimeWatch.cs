@@ -38,7 +38,7 @@ namespace Skill.Framework
         }
 
         /// <summary>
-        /// Disable the watch; IsOver keeps answering from the last span.
+        /// Disable the watch: it counts as over from now on (a caller waiting on IsOver stops waiting).
         /// </summary>
         public void End()
         {
@@ -47,8 +47,8 @@ namespace Skill.Framework
 
         /// <summary> Begun and not ended </summary>
         public bool IsEnabled { get { return _IsEnabled; } }
-        /// <summary> The span has passed (also true for a watch never begun) </summary>
-        public bool IsOver { get { return Now >= _EndTime; } }
+        /// <summary> The span has passed, or the watch was ended or never begun </summary>
+        public bool IsOver { get { return !_IsEnabled || Now >= _EndTime; } }
         /// <summary> Enabled and over </summary>
         public bool IsEnabledAndOver { get { return _IsEnabled && IsOver; } }
         /// <summary> Enabled and not over yet </summary>

@@ -46,12 +46,12 @@ namespace Skill.Framework.IO
         }
 
         /// <summary>
-        /// Decrypt what Encrypt made with the same key. False (and null text) when the input is not
+        /// Decrypt what Encrypt made with the same key. False (and empty text) when the input is not
         /// such a text or the key is not the one it was encrypted with.
         /// </summary>
         public static bool TryDecrypt(string cipher, string key, out string text)
         {
-            text = null;
+            text = string.Empty;
             if (string.IsNullOrEmpty(cipher)) return false;
 
             byte[] data = new byte[cipher.Length];
