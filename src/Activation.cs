@@ -22,6 +22,19 @@ public class Activation : MonoBehaviour
         get { return _Instance != null ? _Instance._SaveObjects : new SaveObject[0]; }
     }
 
+    /// <summary>
+    /// The profile holds a dynamic checkpoint saved in this scene and world (restored at the start).
+    /// </summary>
+    public static bool HasCheckPoint
+    {
+        get
+        {
+            Profile profile = SaveGame.MyInstance.Profile;
+            Profile.DynamicCheckPoint cp = profile.CheckPoint;
+            return cp.IsValid && cp.LevelIndex == SceneManager.GetActiveScene().buildIndex && cp.Version == profile.World;
+        }
+    }
+
     void Awake()
     {
         _Instance = this;
@@ -57,10 +70,9 @@ public class Activation : MonoBehaviour
 
     private void LoadCheckPoint()
     {
-        Profile profile = SaveGame.MyInstance.Profile;
-        Profile.DynamicCheckPoint cp = profile.CheckPoint;
-        if (!cp.IsValid || cp.LevelIndex != SceneManager.GetActiveScene().buildIndex || cp.Version != profile.World)
+        if (!HasCheckPoint)
             return;
+        Profile.DynamicCheckPoint cp = SaveGame.MyInstance.Profile.CheckPoint;
 
         SaveGame.LoadCheckPoint(cp);
         if (GameTimer.Instance != null)

@@ -2,8 +2,8 @@ using Skill.Framework;
 using UnityEngine;
 
 /// <summary>
-/// When the Bros stays at exactly the same position for 9 consecutive running frames, its floor is
-/// re-detected.
+/// When the grounded Bros stays at exactly the same position for 9 consecutive running frames, its
+/// floor is re-detected (not while it jumps: it stands still before rising, on the floor it left).
 /// </summary>
 [RequireComponent(typeof(Bros))]
 public class BrosStockHelper : DynamicBehaviour
@@ -43,7 +43,7 @@ public class BrosStockHelper : DynamicBehaviour
         {
             // Only frames with timeScale near 1 are counted, so pause or slow motion neither
             // advances nor resets the counter.
-            if (transform.position == _PrePosition)
+            if (_Bros.IsGrounded && transform.position == _PrePosition)
             {
                 _FixedPositionCounter--;
 

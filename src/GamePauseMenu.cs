@@ -41,6 +41,8 @@ public class GamePauseMenu : PauseMenu
     public override void PauseGame()
     {
         base.PauseGame();
+        // Reset is offered while the level holds a checkpoint to clear.
+        ResetLevelButton.SetActive(Activation.HasCheckPoint);
         PlayerSounds.PlayPause();
         if (Hud.Instance != null)
             Hud.Instance.SetInteractive(false);

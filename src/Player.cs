@@ -68,6 +68,8 @@ public class Player : DynamicBehaviour
     private List<Collider> _Grounds = new List<Collider>();
     private List<Collider> _LeftWalls = new List<Collider>();
     private List<Collider> _RightWalls = new List<Collider>();
+    private Transform _Lift;
+    private Vector3 _LiftPosition;
     private TimeWatch _BlinkTW;
     private TimeWatch _StarTW;
     private TimeWatch _FireTW;
@@ -232,7 +234,7 @@ public class Player : DynamicBehaviour
         // move
         Vector3 delta = _Velocity * dt;
         DeltaMove = delta.x;
-        transform.position += delta + PullDown;
+        transform.position += delta + PullDown + Carry();
         PullDown = Vector3.zero;
         if (Shift != null)
         {
@@ -416,6 +418,22 @@ public class Player : DynamicBehaviour
         ScoreHud.ShowScore(transform.position + new Vector3(0, Height, 0), score, 0.5f);
         PlayerSounds.PlayPowerUp();
         ChangeSize(size, true);
+    }
+
+    /// <summary>
+    /// Move since the last frame of the lift step (LiftStep) the player stands on: lifts, sliding
+    /// steps and clouds carry it (a swimming player is carried by LiftStepDown's PullDown)
+    /// </summary>
+    private Vector3 Carry()
+    {
+        LiftStep step = null;
+        for (int i = 0; i < _Grounds.Count && step == null && !Swim; i++)
+            step = _Grounds[i].GetComponentInParent<LiftStep>();
+        Transform lift = step != null ? step.transform : null;
+        Vector3 carry = lift != null && lift == _Lift ? lift.position - _LiftPosition : Vector3.zero;
+        _Lift = lift;
+        if (lift != null) _LiftPosition = lift.position;
+        return carry;
     }
 
     private static bool IsGone(Collider c)

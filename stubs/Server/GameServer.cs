@@ -24,6 +24,7 @@ namespace Server
         private Thread _Thread;
         private readonly object _Lock = new object();
         private readonly List<ReceivedRequest> _Requests = new List<ReceivedRequest>();
+        private int _Port;
 
         /// <summary> Data folder of the sample data that comes with the server (ServerData beside this assembly) </summary>
         public static string DefaultDataFolder { get { return Path.Combine(AppContext.BaseDirectory, "ServerData"); } }
@@ -59,14 +60,17 @@ namespace Server
             return BaseUrl + route;
         }
 
-        /// <summary> Binds to 127.0.0.1 on a free port and answers requests on a background thread </summary>
+        /// <summary>
+        /// Binds to 127.0.0.1 on a free port (after a Stop, the port it had, so the game finds it at the same
+        /// address again) and answers requests on a background thread
+        /// </summary>
         public void Start()
         {
             if (IsRunning)
                 return;
             for (int attempt = 0; ; attempt++)
             {
-                int port = FreePort();
+                int port = attempt == 0 && _Port != 0 ? _Port : FreePort();
                 HttpListener listener = new HttpListener();
                 listener.Prefixes.Add(string.Format("http://127.0.0.1:{0}/", port));
                 try
@@ -81,6 +85,7 @@ namespace Server
                     throw;
                 }
                 _Listener = listener;
+                _Port = port;
                 BaseUrl = string.Format("http://127.0.0.1:{0}/", port);
                 break;
             }

@@ -85,6 +85,8 @@ namespace Game.Tests
             Skill.Framework.UI.AdOffset.IsEnable = false;
             SaveGame.ResetLevelCoins();
             Assets.SimpleAndroidNotifications.NotificationManager.Scheduled.Clear();
+            Skill.ServerControl.TapsellInterstitialService.ClearAds();
+            Skill.ServerControl.TaplighInterstitialService.ClearAds();
 
             // Private statics: flags with private setters, caches read once from PlayerPrefs or
             // made for the old data folder, and settings plugins (plain classes) that hold their

@@ -1,6 +1,7 @@
 // Stand-in for the video-ad network SDKs (Tapsell, Tapligh) behind their InterstitialService wrappers:
 // no ad is ever available unless a run or test offers one with OfferAd(watchedToEnd) on the network's class.
-// Like the SDKs, the stand-in answers a load or a show on a later frame, never inside the call.
+// Like the SDKs, the stand-in answers a load or a show on a later frame, never inside the call (an offered ad
+// may take longer to load, as on a slow network).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -21,6 +22,8 @@ namespace Skill.ServerControl
 
         /// <summary> The ad the network holds for the next load: null = none, true = watched to the end, false = skipped </summary>
         protected abstract bool? Offer { get; set; }
+        /// <summary> Seconds the offered ad takes to load </summary>
+        protected abstract float LoadSeconds { get; }
 
         /// <summary> Network ads count toward the zone's daily limit </summary>
         public override bool DailyLimited { get { return true; } }
@@ -29,7 +32,7 @@ namespace Skill.ServerControl
 
         public override void Load(bool isCached)
         {
-            AdNetworkDispatcher.Later(delegate
+            AdNetworkDispatcher.Later(Offer.HasValue && !_Loaded ? LoadSeconds : 0, delegate
             {
                 if (_Loaded)
                 {
@@ -58,7 +61,7 @@ namespace Skill.ServerControl
             }
             _Loaded = false;
             bool watchedToEnd = _WatchedToEnd;
-            AdNetworkDispatcher.Later(delegate
+            AdNetworkDispatcher.Later(0, delegate
             {
                 if (watchedToEnd)
                     OnShowCompleted();
@@ -69,14 +72,14 @@ namespace Skill.ServerControl
     }
 
     /// <summary>
-    /// Runs the networks' answers at the next frame, as an SDK's callbacks arrive.
+    /// Runs the networks' answers at a later frame (after seconds of unscaled time), as an SDK's callbacks arrive.
     /// </summary>
     public class AdNetworkDispatcher : MonoBehaviour
     {
         private static AdNetworkDispatcher _Instance;
-        private readonly List<Action> _Pending = new List<Action>();
+        private readonly List<KeyValuePair<float, Action>> _Pending = new List<KeyValuePair<float, Action>>();
 
-        public static void Later(Action action)
+        public static void Later(float seconds, Action action)
         {
             if (_Instance == null)
             {
@@ -84,15 +87,15 @@ namespace Skill.ServerControl
                 DontDestroyOnLoad(go);
                 _Instance = go.AddComponent<AdNetworkDispatcher>();
             }
-            _Instance._Pending.Add(action);
+            _Instance._Pending.Add(new KeyValuePair<float, Action>(Time.unscaledTime + seconds, action));
         }
 
         void Update()
         {
-            Action[] actions = _Pending.ToArray();
-            _Pending.Clear();
-            foreach (Action action in actions)
-                action();
+            List<KeyValuePair<float, Action>> due = _Pending.FindAll(p => p.Key <= Time.unscaledTime);
+            _Pending.RemoveAll(p => p.Key <= Time.unscaledTime);
+            foreach (KeyValuePair<float, Action> action in due)
+                action.Value();
         }
     }
 }

@@ -2,6 +2,7 @@
 // app runs here, so every purchase answers unpaid. Only a test's own call (PayNextPurchase) makes
 // the next purchase answer paid, with the purchase token the test gives.
 using System;
+using System.Collections.Generic;
 
 namespace MarketPlugin
 {
@@ -18,6 +19,12 @@ namespace MarketPlugin
     public static class InAppBilling
     {
         private static string _PaidToken;
+
+        /// <summary>
+        /// Purchases answered paid, as the market's server keeps them (token, product, developer
+        /// payload) for its validation API: a test tells the server stand-in of them.
+        /// </summary>
+        public static readonly List<MarketPurchase> Paid = new List<MarketPurchase>();
 
         /// <summary>
         /// Test's own call: the next purchase answers paid with this token (null: unpaid again).
@@ -39,6 +46,7 @@ namespace MarketPlugin
             }
             var purchase = new MarketPurchase { ProductId = productId, PurchaseToken = _PaidToken, DeveloperPayload = developerPayload };
             _PaidToken = null;
+            Paid.Add(purchase);
             succeeded(purchase);
         }
     }

@@ -7,6 +7,7 @@ namespace Skill.ServerControl
         public const string ServiceName = "tapligh";
 
         private static bool? _Offer;
+        private static float _LoadSeconds;
 
         public TaplighInterstitialService(int priority) : base(priority)
         {
@@ -16,10 +17,15 @@ namespace Skill.ServerControl
 
         protected override bool? Offer { get { return _Offer; } set { _Offer = value; } }
 
-        /// <summary> The network gets one ad for the next load, watched to the end or skipped when shown </summary>
-        public static void OfferAd(bool watchedToEnd) { _Offer = watchedToEnd; }
+        protected override float LoadSeconds { get { return _LoadSeconds; } }
+
+        /// <summary>
+        /// The network gets one ad for the next load, watched to the end or skipped when shown; it takes
+        /// loadSeconds to load
+        /// </summary>
+        public static void OfferAd(bool watchedToEnd, float loadSeconds = 0) { _Offer = watchedToEnd; _LoadSeconds = loadSeconds; }
 
         /// <summary> The network has no ad again </summary>
-        public static void ClearAds() { _Offer = null; }
+        public static void ClearAds() { _Offer = null; _LoadSeconds = 0; }
     }
 }

@@ -9,6 +9,7 @@ namespace Skill.ServerControl
         public const string ServiceName = "tapsell";
 
         private static bool? _Offer;
+        private static float _LoadSeconds;
 
         /// <summary> Orientation the ads are shown in </summary>
         public DeviceOrientation Orientation { get; private set; }
@@ -22,10 +23,15 @@ namespace Skill.ServerControl
 
         protected override bool? Offer { get { return _Offer; } set { _Offer = value; } }
 
-        /// <summary> The network gets one ad for the next load, watched to the end or skipped when shown </summary>
-        public static void OfferAd(bool watchedToEnd) { _Offer = watchedToEnd; }
+        protected override float LoadSeconds { get { return _LoadSeconds; } }
+
+        /// <summary>
+        /// The network gets one ad for the next load, watched to the end or skipped when shown; it takes
+        /// loadSeconds to load
+        /// </summary>
+        public static void OfferAd(bool watchedToEnd, float loadSeconds = 0) { _Offer = watchedToEnd; _LoadSeconds = loadSeconds; }
 
         /// <summary> The network has no ad again </summary>
-        public static void ClearAds() { _Offer = null; }
+        public static void ClearAds() { _Offer = null; _LoadSeconds = 0; }
     }
 }
