@@ -116,6 +116,7 @@ public class Transition : MonoBehaviour
             start.y -= Player.Instance.Height;
         else if (BeanUp)
             start.y -= BeanClimb;
+        player.position = start;
         SetDestination(dest.x);
 
         if (fade != null)

@@ -288,12 +288,13 @@ namespace Game.Tests
             level.Player.Die();
             Run(level.Player.DeadTime + 0.1f);
             Assert.True(level.Hud.SaveMe.activeSelf);
+            int saves = Saver.SaveCount;
 
             TapsellInterstitialService.OfferAd(true);
             button.onClick.Invoke();
             Run(0.2f);
 
-            Assert.Equal(1, Saver.SaveCount);
+            Assert.Equal(saves + 1, Saver.SaveCount);
             Assert.True(level.Hud.SaveMeInfo.activeSelf);
             Assert.False(level.Hud.SaveMe.activeSelf);
         }

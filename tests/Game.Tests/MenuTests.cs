@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using Skill.Framework;
 using Skill.Framework.UI;
 using Skill.Framework.GUI;
-using Server;
 using Xunit;
 
 namespace Game.Tests
@@ -126,7 +125,7 @@ namespace Game.Tests
         public void LoadingALevelFourWaitsForTheBowserPreviewBeforeActivatingTheLevel()
         {
             GameObject bowser = null;
-            List<string> scenes = BuildLoadingSceneOnLoad(b => bowser = b);
+            BuildLoadingSceneOnLoad(b => bowser = b);
             BuildFirstScene();
             Run(1.5f);
             SaveGame.ContinueLevel = "world1-4";
@@ -149,28 +148,6 @@ namespace Game.Tests
             SaveGame.AddCoin(25);
 
             Assert.Equal("۲۵", TopBarText("Coins"));
-        }
-
-        [Fact]
-        public void BackTwiceWithTheCloudGameLoadedSavesToTheCloudThenQuits()
-        {
-            using (GameServer server = new GameServer(null, TempFolder()))
-            {
-                server.Start();
-                Program.BuildFirstScene(server);
-                Run(0.5f);
-                Assert.True(InitializeGame.GameLoaded);
-
-                PressBack();
-                PressBack();
-                Assert.True(Menu.QuitOverlay.activeSelf);
-                Run(0.3f);
-                Account account = server.State.FindAccount(SaveGame.MyInstance.Profile.UserId);
-                Assert.False(string.IsNullOrEmpty(account.Save));
-                Run(3f);
-
-                Assert.True(EngineLoop.QuitCalled);
-            }
         }
 
         #region Rules the menu rests on
@@ -336,7 +313,7 @@ namespace Game.Tests
         #region Helpers
 
         /// <summary> The menu key pressed and released (two frames) </summary>
-        private static void PressBack()
+        internal static void PressBack()
         {
             EngineLoop.Press(KeyCode.Escape);
             EngineLoop.Frame();
@@ -357,11 +334,6 @@ namespace Game.Tests
             go.SetActive(false);
             go.transform.SetParent(Menu.transform);
             return go.GetComponent<MenuPage>();
-        }
-
-        private static string TempFolder()
-        {
-            return System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-server-" + System.Guid.NewGuid().ToString("N"));
         }
 
         private string TopBarText(string name)
@@ -394,5 +366,42 @@ namespace Game.Tests
         }
 
         #endregion
+    }
+
+    /// <summary>
+    /// Issue 4: quitting from the main menu once the cloud game was loaded from the server stand-in.
+    /// </summary>
+    public class MenuCloudQuitTests : ServerTest
+    {
+        [Fact]
+        public void BackTwiceWithTheCloudGameLoadedSavesToTheCloudThenQuits()
+        {
+            BuildScene();
+            Run(0.5f);
+            Assert.True(InitializeGame.GameLoaded);
+
+            MenuTests.PressBack();
+            MenuTests.PressBack();
+            Assert.True(GameMainMenu.Instance.QuitOverlay.activeSelf);
+            Run(0.3f);
+            Assert.False(string.IsNullOrEmpty(Server.State.FindAccount(Profile.UserId).Save));
+            Run(3f);
+
+            Assert.True(EngineLoop.QuitCalled);
+        }
+
+        [Fact]
+        public void QuitIsNotHeldWhenTheCloudSaveFails()
+        {
+            BuildScene();
+            Run(0.5f);
+            StopServer();
+
+            MenuTests.PressBack();
+            MenuTests.PressBack();
+            Run(3f);
+
+            Assert.True(EngineLoop.QuitCalled);
+        }
     }
 }

@@ -106,8 +106,8 @@ namespace Game.Tests
 
             GameMainMenu.Instance.Back();
             RestartScene();
-            StopServer();
             Run(1.5f);
+            Assert.Equal(2, Requests(Routes.Lists + "NotificationList.xml"));
             NotificationData.Notification[] kept = NotificationManager.Instance.GetNotifications();
             Assert.Equal(2, kept.Length);
             Assert.All(kept, n => Assert.True(n.Read));
