@@ -17,7 +17,7 @@ namespace Skill.Framework.Triggers
         /// When true the trigger fires on every entry; when false only the first handled entry
         /// counts.
         /// </summary>
-        public bool Unlimite { get; set; }
+        public bool Unlimite;
 
         /// <summary>
         /// The player entered the trigger.
