@@ -72,9 +72,9 @@ public class DefaultServerSideVerification : ServerSideVerification
 
             WWWForm result = new WWWForm();
             result.AddField("grant_type", "refresh_token");
-            result.AddField("client_id", GameSecrets.Instance.BZClientId);
-            result.AddField("client_secret", GameSecrets.Instance.BZClientSecret);
-            result.AddField("refresh_token", GameSecrets.Instance.BZRefreshToken);
+            result.AddField("client_id", GameSettings.Instance.BZClientId);
+            result.AddField("client_secret", GameSettings.Instance.BZClientSecret);
+            result.AddField("refresh_token", GameSettings.Instance.BZRefreshToken);
 
             return result;
         }
