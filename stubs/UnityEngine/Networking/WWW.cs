@@ -17,8 +17,9 @@ namespace UnityEngine
     public partial class WWW : CustomYieldInstruction, IDisposable
     {
         private static readonly HttpClient _Client = new HttpClient { Timeout = TimeSpan.FromSeconds(20) };
-        private static readonly List<Task> _Pending = new List<Task>();
-        private volatile bool _Done;
+        private static readonly List<WWW> _Pending = new List<WWW>();
+        private Task _Task;
+        private bool _Done;
         private byte[] _Bytes = new byte[0];
         private string _Error;
 
@@ -35,9 +36,9 @@ namespace UnityEngine
             this.url = url;
             Dictionary<string, string> requestHeaders = headers == null ? null : new Dictionary<string, string>(headers);
             byte[] body = postData == null ? null : (byte[])postData.Clone();
-            Task task = Task.Run(() => Fetch(url, body, requestHeaders));
+            _Task = Task.Run(() => Fetch(url, body, requestHeaders));
             lock (_Pending)
-                _Pending.Add(task);
+                _Pending.Add(this);
         }
 
         public string url { get; private set; }
@@ -113,22 +114,25 @@ namespace UnityEngine
                 _Bytes = new byte[0];
                 _Error = e is TaskCanceledException ? "Request timeout" : e.Message;
             }
-            finally
-            {
-                _Done = true;
-            }
         }
 
-        /// <summary>Waits for the requests made so far (each ends within the client's timeout).</summary>
+        /// <summary>
+        /// Waits for the requests made so far (each ends within the client's timeout) and only then
+        /// shows them done, so a request is never seen done in the frame that made it.
+        /// </summary>
         internal static void CompletePending()
         {
-            Task[] tasks;
+            WWW[] requests;
             lock (_Pending)
             {
-                tasks = _Pending.ToArray();
+                requests = _Pending.ToArray();
                 _Pending.Clear();
             }
-            Task.WaitAll(tasks);
+            foreach (WWW request in requests)
+            {
+                request._Task.Wait();
+                request._Done = true;
+            }
         }
 
         internal static void Clear()
