@@ -13,6 +13,7 @@ namespace Game.Tests
         /// <summary> The level, the player standing on its ground </summary>
         protected static LevelScene Level()
         {
+            Random.InitState(1); // the same draws whatever ran before
             LevelScene level = BuildLevel();
             Run(0.1f);
             level.StandOnGround();
