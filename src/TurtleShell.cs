@@ -3,8 +3,8 @@ using Skill.Framework.Managers;
 using UnityEngine;
 
 /// <summary>
-/// The shell a stomped Turtle leaves. Idle, it turns back into a Turtle after Revival seconds.
-/// Kicked, it slides, damages the player and kills enemies in a chain. (MetShell is its sibling.)
+/// Idle, it turns back into a Turtle after Revival seconds. Kicked, it slides, damages the player and
+/// kills enemies in a chain.
 /// </summary>
 public class TurtleShell : Enemy
 {
@@ -43,7 +43,6 @@ public class TurtleShell : Enemy
     {
         base.OnEnable();
 
-        // Each spawn (a pooled shell too) starts still, with a fresh revival countdown.
         _IsMoving = false;
         _RevivalTW.Begin(Revival);
         if (_Rotator != null)
@@ -51,7 +50,7 @@ public class TurtleShell : Enemy
             _Rotator.enabled = false;
         }
 
-        // The chain score starts at 500 and is scaled after each kill.
+        // The chain score starts at 500 and is scaled after each kill. It is reset only here.
         _Score = 500;
     }
 
@@ -60,7 +59,7 @@ public class TurtleShell : Enemy
         base.GetReferences();
 
         _Rotator = GetComponent<Rotator>();
-        _Renderer = GetComponentInChildren<Renderer>();
+        _Renderer = GetComponent<Renderer>();
         _EnemyStayRedirect = GetComponent<EnemyStayRedirect>();
     }
 
@@ -80,8 +79,9 @@ public class TurtleShell : Enemy
         }
         else
         {
-            // Kicked away from the player; at the same x it goes left.
             Vector3 playerPosition = Player.Instance.transform.position;
+            // Kicked away from the player. If the player stands at the same X, the shell goes
+            // left.
             if (playerPosition.x < transform.position.x)
             {
                 SetFaceDirection(1, true);
@@ -103,7 +103,7 @@ public class TurtleShell : Enemy
         }
     }
 
-    public override void OnDie(int scoreFactor = 1)
+    public override void OnDie(int scoreFactor)
     {
         if (IsDead)
         {
@@ -130,20 +130,15 @@ public class TurtleShell : Enemy
         }
 
         // The redirect is active only while sliding.
-        if (_EnemyStayRedirect != null)
-        {
-            _EnemyStayRedirect.enabled = _IsMoving;
-        }
+        _EnemyStayRedirect.enabled = _IsMoving;
 
         if (!IsDead)
         {
             if (_IsMoving)
             {
-                // A sliding shell that leaves the screen is gone.
-                if (_Renderer != null && !_Renderer.isVisible)
+                if (!_Renderer.isVisible)
                 {
                     DestroySelf();
-                    return;
                 }
 
                 float speed = Speed;
@@ -158,12 +153,9 @@ public class TurtleShell : Enemy
             else if (_RevivalTW.IsOver)
             {
                 _RevivalTW.End();
-                if (TurtlePrefab != null)
-                {
-                    var go = CacheManager.Spawn(TurtlePrefab, transform.position, transform.rotation);
-                    Turtle turtle = go.GetComponent<Turtle>();
-                    turtle.SetFaceDirection(_FaceDirectionX, true);
-                }
+                var go = CacheManager.Spawn(TurtlePrefab, transform.position, transform.rotation);
+                Turtle turtle = go.GetComponent<Turtle>();
+                turtle.SetFaceDirection(_FaceDirectionX, true);
                 DestroySelf();
             }
         }
@@ -182,7 +174,7 @@ public class TurtleShell : Enemy
 
             if (enemy != null && !enemy.IsDead)
             {
-                // Blocking enemies and other shells are killed without their own score; the
+                // Blocking enemies and other shells are killed. The victim gets factor 0 and the
                 // shell's chain score is added instead.
                 if (enemy.BlockEnemies || enemy is TurtleShell || enemy is MetShell)
                 {
@@ -196,10 +188,13 @@ public class TurtleShell : Enemy
 
                         _Score = ScoreValues.ScaleScore(_Score);
                     }
-                    else if (_Renderer != null && !_Renderer.isVisible)
+                    else
                     {
                         // A disabled enemy hit while off-screen removes the shell.
-                        DestroySelf();
+                        if (!_Renderer.isVisible)
+                        {
+                            DestroySelf();
+                        }
                     }
                 }
             }
@@ -214,8 +209,8 @@ public class TurtleShell : Enemy
         }
         else
         {
-            // Enemy-wall layers are ignored from then on; side hits on walls reverse the shell
-            // with a bump sound.
+            // Still shells also reach here for Enemy and Player tags. Enemy-wall layers are
+            // ignored from then on, and side hits on walls reverse the shell with a bump sound.
             if (Layers.IsEnemyWall(collision.collider.gameObject.layer))
             {
                 this.IgnoreCollision(collision.collider);

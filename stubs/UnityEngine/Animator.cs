@@ -91,11 +91,5 @@ namespace UnityEngine
         }
 
         public int shortNameHash { get { return _Hash; } }
-
-        public bool IsName(string name)
-        {
-            int hash = Animator.StringToHash(name);
-            return hash == _Hash || (_Name != null && Animator.StringToHash("Base Layer." + _Name) == hash);
-        }
     }
 }

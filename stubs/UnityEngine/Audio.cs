@@ -30,17 +30,12 @@ namespace UnityEngine
         [NonSerialized] private bool _Playing;
         [NonSerialized] private bool _Paused;
         [NonSerialized] private double _Started;
-        [NonSerialized] private double _PausedAt;
 
         public AudioClip clip { get; set; }
 
         public float volume { get; set; } = 1f;
 
-        public float pitch { get; set; } = 1f;
-
         public bool loop { get; set; }
-
-        public bool mute { get; set; }
 
         public bool playOnAwake { get; set; } = true;
 
@@ -73,20 +68,8 @@ namespace UnityEngine
 
         public void Pause()
         {
-            if (_Playing && !_Paused)
-            {
+            if (_Playing)
                 _Paused = true;
-                _PausedAt = Time._Realtime;
-            }
-        }
-
-        public void UnPause()
-        {
-            if (_Paused)
-            {
-                _Paused = false;
-                _Started += Time._Realtime - _PausedAt;
-            }
         }
 
         /// <summary>Plays the clip over whatever plays; does not change isPlaying.</summary>

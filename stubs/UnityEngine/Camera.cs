@@ -15,8 +15,6 @@ namespace UnityEngine
 
         public float nearClipPlane { get; set; } = 0.3f;
 
-        public float farClipPlane { get; set; } = 1000f;
-
         public float aspect { get { return pixelHeight > 0 ? pixelWidth / (float)pixelHeight : 1f; } }
 
         public int pixelWidth { get { return Screen.width; } }

@@ -81,17 +81,6 @@ namespace UnityEngine
             }
         }
 
-        internal bool _InScene
-        {
-            get
-            {
-                Transform t = _Transform;
-                while (t._Parent != null)
-                    t = t._Parent;
-                return !t._GameObject._IsAsset && !_Destroyed;
-            }
-        }
-
         /// <summary>Activates or deactivates the object; OnEnable/OnDisable run for the components whose state changes.</summary>
         public void SetActive(bool value)
         {

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Input (keys, axes, buttons, mouse, touches), fed by EngineLoop. Plain behaviour, no rendering and no physics.
+// Stand-in for the Unity engine: Input (keys, axes, mouse, touches), fed by EngineLoop. Plain behaviour, no rendering and no physics.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -7,12 +7,7 @@ namespace UnityEngine
     {
         private static readonly HashSet<KeyCode> _Held = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> _Down = new HashSet<KeyCode>();
-        private static readonly HashSet<KeyCode> _Up = new HashSet<KeyCode>();
         private static readonly List<KeyValuePair<KeyCode, bool>> _KeyQueue = new List<KeyValuePair<KeyCode, bool>>();
-        private static readonly HashSet<string> _HeldButtons = new HashSet<string>();
-        private static readonly HashSet<string> _ButtonsDown = new HashSet<string>();
-        private static readonly HashSet<string> _ButtonsUp = new HashSet<string>();
-        private static readonly List<KeyValuePair<string, bool>> _ButtonQueue = new List<KeyValuePair<string, bool>>();
         internal static readonly Dictionary<string, float> _Axes = new Dictionary<string, float>();
         private static Touch[] _Touches = new Touch[0];
         private static Touch[] _QueuedTouches;
@@ -20,29 +15,20 @@ namespace UnityEngine
 
         internal static void Queue(KeyCode key, bool down) { _KeyQueue.Add(new KeyValuePair<KeyCode, bool>(key, down)); }
 
-        internal static void QueueButton(string name, bool down) { _ButtonQueue.Add(new KeyValuePair<string, bool>(name, down)); }
-
         internal static void QueueTouches(Touch[] touches) { _QueuedTouches = (Touch[])touches.Clone(); }
 
         /// <summary>Takes in what the host delivered since the last frame; down/up last one frame.</summary>
         internal static void BeginFrame()
         {
             _Down.Clear();
-            _Up.Clear();
             foreach (KeyValuePair<KeyCode, bool> change in _KeyQueue)
             {
-                if (change.Value ? _Held.Add(change.Key) : _Held.Remove(change.Key))
-                    (change.Value ? _Down : _Up).Add(change.Key);
+                if (!change.Value)
+                    _Held.Remove(change.Key);
+                else if (_Held.Add(change.Key))
+                    _Down.Add(change.Key);
             }
             _KeyQueue.Clear();
-            _ButtonsDown.Clear();
-            _ButtonsUp.Clear();
-            foreach (KeyValuePair<string, bool> change in _ButtonQueue)
-            {
-                if (change.Value ? _HeldButtons.Add(change.Key) : _HeldButtons.Remove(change.Key))
-                    (change.Value ? _ButtonsDown : _ButtonsUp).Add(change.Key);
-            }
-            _ButtonQueue.Clear();
             if (_QueuedTouches != null)
             {
                 _Touches = _QueuedTouches;
@@ -68,12 +54,7 @@ namespace UnityEngine
         {
             _Held.Clear();
             _Down.Clear();
-            _Up.Clear();
             _KeyQueue.Clear();
-            _HeldButtons.Clear();
-            _ButtonsDown.Clear();
-            _ButtonsUp.Clear();
-            _ButtonQueue.Clear();
             _Axes.Clear();
             _Touches = new Touch[0];
             _QueuedTouches = null;
@@ -84,33 +65,17 @@ namespace UnityEngine
 
         public static bool GetKeyDown(KeyCode key) { return _Down.Contains(key); }
 
-        public static bool GetKeyUp(KeyCode key) { return _Up.Contains(key); }
-
         public static float GetAxis(string axisName)
         {
             float value;
             return _Axes.TryGetValue(axisName, out value) ? value : 0f;
         }
 
-        public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
-
-        public static bool GetButton(string buttonName) { return _HeldButtons.Contains(buttonName); }
-
-        public static bool GetButtonDown(string buttonName) { return _ButtonsDown.Contains(buttonName); }
-
-        public static bool GetButtonUp(string buttonName) { return _ButtonsUp.Contains(buttonName); }
-
-        public static bool GetMouseButton(int button) { return _Held.Contains(KeyCode.Mouse0 + button); }
-
         public static bool GetMouseButtonDown(int button) { return _Down.Contains(KeyCode.Mouse0 + button); }
-
-        public static bool GetMouseButtonUp(int button) { return _Up.Contains(KeyCode.Mouse0 + button); }
 
         public static Vector3 mousePosition { get { return _MousePosition; } }
 
-        public static bool anyKey { get { return _Held.Count > 0 || _HeldButtons.Count > 0; } }
-
-        public static bool anyKeyDown { get { return _Down.Count > 0 || _ButtonsDown.Count > 0; } }
+        public static bool anyKeyDown { get { return _Down.Count > 0; } }
 
         public static int touchCount { get { return _Touches.Length; } }
 
@@ -128,8 +93,6 @@ namespace UnityEngine
         public Vector2 deltaPosition { get; set; }
 
         public TouchPhase phase { get; set; }
-
-        public int tapCount { get; set; }
     }
 
     public enum TouchPhase

@@ -43,11 +43,6 @@ namespace UnityEngine
             Engine.StopCoroutines(this, c => c._MethodName == methodName);
         }
 
-        public void StopAllCoroutines()
-        {
-            Engine.StopCoroutines(this, c => true);
-        }
-
         public static void print(object message)
         {
             Debug.Log(message);

@@ -8,7 +8,6 @@ namespace UnityEngine
     public static partial class Physics
     {
         public const int DefaultRaycastLayers = -5;
-        public const int AllLayers = -1;
         private static readonly HashSet<(Collider, Collider)> _Ignored = new HashSet<(Collider, Collider)>();
 
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
@@ -83,8 +82,6 @@ namespace UnityEngine
     {
         public Vector3 velocity { get; set; }
 
-        public Vector3 angularVelocity { get; set; }
-
         public float mass { get; set; } = 1f;
 
         public bool isKinematic { get; set; }
@@ -108,8 +105,6 @@ namespace UnityEngine
         }
 
         public void MovePosition(Vector3 position) { transform.position = position; }
-
-        public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
 
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {
@@ -236,8 +231,6 @@ namespace UnityEngine
         public Rigidbody rigidbody { get { return _Collider != null ? _Collider.attachedRigidbody : null; } }
 
         public ContactPoint[] contacts { get { return _Contacts; } }
-
-        public Vector3 relativeVelocity { get; set; }
     }
 
     public partial struct ContactPoint
@@ -279,29 +272,10 @@ namespace UnityEngine
 
     public partial struct LayerMask
     {
-        private static readonly string[] _BuiltinLayers = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI" };
-
         public int value { get; set; }
 
         public static implicit operator int(LayerMask mask) { return mask.value; }
 
         public static implicit operator LayerMask(int intVal) { return new LayerMask { value = intVal }; }
-
-        /// <summary>The index of one of Unity's built-in layers; -1 for any other name (no project layers exist here).</summary>
-        public static int NameToLayer(string layerName) { return Array.IndexOf(_BuiltinLayers, layerName); }
-
-        public static string LayerToName(int layer) { return layer >= 0 && layer < _BuiltinLayers.Length ? _BuiltinLayers[layer] ?? "" : ""; }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (string n in layerNames)
-            {
-                int layer = NameToLayer(n);
-                if (layer >= 0)
-                    mask |= 1 << layer;
-            }
-            return mask;
-        }
     }
 }

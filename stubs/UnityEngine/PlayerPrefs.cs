@@ -104,17 +104,5 @@ namespace UnityEngine
         {
             return Data.Ints.ContainsKey(key) || Data.Floats.ContainsKey(key) || Data.Strings.ContainsKey(key);
         }
-
-        public static void DeleteKey(string key)
-        {
-            Remove(key);
-            Save();
-        }
-
-        public static void DeleteAll()
-        {
-            _Store = new Store();
-            Save();
-        }
     }
 }

@@ -46,8 +46,6 @@ namespace UnityEngine.SceneManagement
 
         public int buildIndex { get { return _Valid ? _BuildIndex : -1; } }
 
-        public bool isLoaded { get { return _Valid; } }
-
         public bool IsValid() { return _Valid; }
     }
 

@@ -178,8 +178,6 @@ namespace UnityEngine
             return Divide(Quaternion.Inverse(_LocalRotation) * (inParent - _LocalPosition), _LocalScale);
         }
 
-        public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
-
         public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
         {
             Quaternion q = Quaternion.Euler(eulers);
@@ -217,8 +215,6 @@ namespace UnityEngine
         public Vector2 anchorMax { get { return _AnchorMax; } set { _AnchorMax = value; } }
 
         public Vector2 pivot { get { return _Pivot; } set { _Pivot = value; } }
-
-        public Vector2 anchoredPosition { get { return _AnchoredPosition; } set { _AnchoredPosition = value; } }
 
         public Vector2 sizeDelta { get { return _SizeDelta; } set { _SizeDelta = value; } }
 

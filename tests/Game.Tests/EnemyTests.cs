@@ -193,7 +193,7 @@ namespace Game.Tests
         public void TurtleLeavesAShellThatIsKickedKillsInAChainTurnsAtWallsStopsAndRevives()
         {
             LevelScene level = Level();
-            TurtleShell shellPrefab = Prefab<TurtleShell>("TurtleShell", typeof(EnemyStayRedirect));
+            TurtleShell shellPrefab = Prefab<TurtleShell>("TurtleShell", typeof(EnemyStayRedirect), typeof(SkinnedMeshRenderer));
             Turtle turtlePrefab = Prefab<Turtle>("Turtle", typeof(TurtleAnimator), typeof(EnemyStayRedirect));
             shellPrefab.TurtlePrefab = turtlePrefab.gameObject;
             shellPrefab.Speed = 10;
@@ -267,7 +267,7 @@ namespace Game.Tests
             jumper.SpeedSmoothing = new Skill.Framework.SmoothingParameters();
             jumper.Speed = 5;
             FlyTurtle flyer = Make<FlyTurtle>("FlyTurtle", 16, 0, typeof(TurtleAnimator), typeof(EnemyStayRedirect), typeof(GravityMover));
-            flyer.ShellPrefab = Prefab<TurtleShell>("TurtleShell", typeof(EnemyStayRedirect)).gameObject;
+            flyer.ShellPrefab = Prefab<TurtleShell>("TurtleShell", typeof(EnemyStayRedirect), typeof(SkinnedMeshRenderer)).gameObject;
             flyer.GetComponent<GravityMover>().Speed = 5;
             up.TurtlePrefab = across.TurtlePrefab = jumper.TurtlePrefab = walker;
 

@@ -15,8 +15,7 @@ namespace Skill.ServerControl
         /// </summary>
         public void Select(NotificationItem item)
         {
-            if (item != null && item.Notification != null)
-                Select(item.Notification.Id);
+            Select(item.Notification.Id);
         }
     }
 }

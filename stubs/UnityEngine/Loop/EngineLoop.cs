@@ -83,8 +83,6 @@ namespace UnityEngine
 
         public static void SetAxis(string axisName, float value) { Input._Axes[axisName] = value; }
 
-        public static void SetButton(string buttonName, bool down) { Input.QueueButton(buttonName, down); }
-
         /// <summary>The touches of the next frame; Began becomes Stationary after one frame, Ended and Canceled touches go.</summary>
         public static void SetTouches(params Touch[] touches) { Input.QueueTouches(touches); }
 

@@ -29,8 +29,6 @@ namespace UnityEngine
 
         public static float fixedDeltaTime { get; set; } = 0.02f;
 
-        public static int frameCount { get { return _FrameCount; } }
-
         public static float timeScale
         {
             get { return _TimeScale; }

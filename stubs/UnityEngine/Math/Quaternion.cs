@@ -117,23 +117,6 @@ namespace UnityEngine
                 a.z + (sign * b.z - a.z) * t, a.w + (sign * b.w - a.w) * t));
         }
 
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            float dot = Dot(a, b);
-            if (dot < 0f)
-            {
-                b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-                dot = -dot;
-            }
-            if (dot > 0.9995f)
-                return Lerp(a, b, t);
-            double theta = Math.Acos(dot);
-            float wa = (float)(Math.Sin((1 - t) * theta) / Math.Sin(theta));
-            float wb = (float)(Math.Sin(t * theta) / Math.Sin(theta));
-            return new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb);
-        }
-
         /// <summary>Euler angles in degrees (0..360), in Unity's order: z, then x, then y.</summary>
         public Vector3 eulerAngles
         {

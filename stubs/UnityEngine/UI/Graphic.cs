@@ -21,8 +21,6 @@ namespace UnityEngine.UI
         public bool raycastTarget { get; set; } = true;
 
         public virtual Material material { get; set; }
-
-        public RectTransform rectTransform { get { return transform as RectTransform; } }
     }
 
     public partial class MaskableGraphic : Graphic

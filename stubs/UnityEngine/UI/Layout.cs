@@ -22,10 +22,6 @@ namespace UnityEngine.UI
     public abstract partial class HorizontalOrVerticalLayoutGroup : LayoutGroup
     {
         public float spacing { get; set; }
-
-        public bool childForceExpandWidth { get; set; } = true;
-
-        public bool childForceExpandHeight { get; set; } = true;
     }
 
     public partial class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
@@ -49,8 +45,6 @@ namespace UnityEngine.UI
 
         /// <summary>0 at the bottom, 1 at the top.</summary>
         public float verticalNormalizedPosition { get; set; } = 1f;
-
-        public float horizontalNormalizedPosition { get; set; }
     }
 
     public abstract partial class BaseMeshEffect : UIBehaviour
@@ -60,10 +54,6 @@ namespace UnityEngine.UI
     public partial class Shadow : BaseMeshEffect
     {
         public Color effectColor { get; set; } = new Color(0f, 0f, 0f, 0.5f);
-
-        public Vector2 effectDistance { get; set; } = new Vector2(1f, -1f);
-
-        public bool useGraphicAlpha { get; set; } = true;
     }
 
     public partial class Outline : Shadow

@@ -15,11 +15,5 @@ namespace Skill.Framework.Weapons
 
         /// <summary> Raised when the weapon starts firing </summary>
         public event Action FireStarted;
-
-        protected void OnFireStarted()
-        {
-            if (FireStarted != null)
-                FireStarted();
-        }
     }
 }
