@@ -58,8 +58,6 @@ namespace Skill.ServerControl
             }
         }
 
-        public static ViewedApps CreateViewedApps() { return new ViewedApps(); }
-
         public void Save(XmlElement e, XmlSaveStream stream)
         {
             e.AppendChild(stream.Create<App>("Apps", Apps));
