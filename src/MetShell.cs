@@ -39,11 +39,10 @@ public class MetShell : Enemy
         get { return !_IsMoving; }
     }
 
-    protected override void OnEnable()
+    protected override void Awake()
     {
-        base.OnEnable();
+        base.Awake();
 
-        _IsMoving = false;
         _RevivalTW.Begin(Revival);
         if (_Rotator != null)
         {

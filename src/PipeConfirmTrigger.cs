@@ -46,7 +46,7 @@ public class PipeConfirmTrigger : Trigger
         }
     }
 
-    public void GoTo()
+    void GoTo()
     {
         Player.Instance.CheckPipe(Pipe, InDirection);
     }

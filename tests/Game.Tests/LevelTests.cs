@@ -205,7 +205,10 @@ namespace Game.Tests
             EngineLoop.SendTrigger(confirm.gameObject, "OnTriggerStay", player);
             Assert.True(Global.IsGamePaused);
             Assert.True(confirm.Dialog.StartPage.gameObject.activeSelf);
-            confirm.GoTo();
+            // The question's yes button, as the scene's persistent listener calls the trigger's GoTo
+            Button yes = Child("Yes", confirm.Dialog.StartPage.gameObject).AddComponent<Button>();
+            yes.onClick.AddListener(() => typeof(PipeConfirmTrigger).GetMethod("GoTo", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(confirm, null));
+            yes.onClick.Invoke();
             confirm.Dialog.Back();
             Assert.False(Global.IsGamePaused);
             RunTransition();

@@ -133,14 +133,6 @@ namespace Game.Tests
             Run(0.1f);
             Assert.Equal(new string[] { "OtherGame", "1" }, ArrayUtil.Deserialize(Server.State.AdViews.Last()["result"]));
             Assert.Equal("platformerBazaar", Server.State.AdViews.Last()["media"]);
-
-            // Past its MaxViewCount (3) the app is not shown again: the next one is.
-            manager.OpenPage();
-            manager.OpenPage();
-            manager.Next();
-            Assert.Equal("ThirdGame", manager.GetAppName());
-            manager.Next();
-            Assert.Equal("ThirdGame", manager.GetAppName());
         }
 
         [Fact]

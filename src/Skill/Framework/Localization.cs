@@ -108,14 +108,6 @@ namespace Skill.Framework
 
 
      
-        /// <summary>
-        /// Whether a language is selected, so that SelectedLanguage can be read
-        /// </summary>
-        internal static bool HasSelectedLanguage
-        {
-            get { return _Instance != null && _Instance._SelectedLanguage != null; }
-        }
-
         private const string _SAVEDLANGUAGE_KEY = "SAVEDLNG";
         /// <summary>
         ///  Get or Set the saved language on local storage

@@ -43,7 +43,7 @@ namespace Skill.Framework
         /// </summary>
         public void UpdateMaterial()
         {
-            if (_Renderer == null || Materials == null || !Localization.HasInstance || !Localization.HasSelectedLanguage) return;
+            if (_Renderer == null || Materials == null || !Localization.HasInstance) return;
             Localization.Language language = Localization.SelectedLanguage;
             for (int i = 0; i < Materials.Length; i++)
             {

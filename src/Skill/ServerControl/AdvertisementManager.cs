@@ -742,8 +742,8 @@ namespace Skill.ServerControl
 
 		/// <summary>
 		/// An app is ignored when one of its identifiers equals this application's own identifier,
-		/// when the current UTC time falls outside [StartDate, EndDate], or once it was viewed
-		/// MaxViewCount times (0 = no limit). UniversalTime is preferred over the device clock when present.
+		/// or when the current UTC time falls outside [StartDate, EndDate]. UniversalTime is
+		/// preferred over the device clock when present.
 		/// </summary>
 		private bool IsAppIgnored(string gameName)
 		{
@@ -762,8 +762,8 @@ namespace Skill.ServerControl
 					if (current < app.StartDate.ToSystem() || current > app.EndDate.ToSystem())
 						return true;
 
-					if (app.MaxViewCount > 0 && app.MaxViewCount <= GetAppViewCount(gameName))
-						return true;
+					if (app.MaxViewCount == 0 || app.MaxViewCount < GetAppViewCount(gameName))
+						return false;
 				}
 			}
 			return false;
@@ -1322,19 +1322,16 @@ namespace Skill.ServerControl
 			if (string.IsNullOrEmpty(PostViewUrl))
 			{
 				Debug.LogError("PostViewUrl is invalid");
-				return;
 			}
 
 			if (string.IsNullOrEmpty(HashSecurity))
 			{
 				Debug.LogError("HashSecurity is invalid");
-				return;
 			}
 
 			if (string.IsNullOrEmpty(MediaId))
 			{
 				Debug.LogError("MediaId is invalid");
-				return;
 			}
 			
 			if (_IsPostingViewedApps)

@@ -44,7 +44,7 @@ namespace Skill.Framework.UI
         /// </summary>
         public void UpdateImage()
         {
-            if (_Image == null || Sprites == null || !Localization.HasInstance || !Localization.HasSelectedLanguage) return;
+            if (_Image == null || Sprites == null || !Localization.HasInstance) return;
             Localization.Language language = Localization.SelectedLanguage;
             for (int i = 0; i < Sprites.Length; i++)
             {

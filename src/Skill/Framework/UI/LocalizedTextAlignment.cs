@@ -45,7 +45,7 @@ namespace Skill.Framework.UI
 
         public void UpdateAlignment()
         {
-            if (_Text == null || !Localization.HasInstance || !Localization.HasSelectedLanguage) return;
+            if (_Text == null || !Localization.HasInstance) return;
             Localization.Language language = Localization.SelectedLanguage;
             TextAnchor alignment = _DefaultAlignment;
             if (Alignments != null)

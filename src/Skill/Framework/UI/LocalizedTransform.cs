@@ -43,7 +43,7 @@ namespace Skill.Framework.UI
 
         public void UpdateTransform()
         {
-            if (!Localization.HasInstance || !Localization.HasSelectedLanguage) return;
+            if (!Localization.HasInstance) return;
             Localization.Language language = Localization.SelectedLanguage;
             Vector3 position = _DefaultPosition;
             Vector3 scale = _DefaultScale;
