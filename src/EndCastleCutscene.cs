@@ -1,10 +1,12 @@
 using System.Collections;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 /// <summary>
-/// The end of the last castle, played when the player reaches the bridge key: the player stops,
-/// the bridge falls piece by piece, the boss drops into the lava, the rescued character is shown,
-/// the game is marked finished and saved, and the player walks on to the ending.
+/// The end of a castle, played when the player reaches the bridge key: the player stops, the
+/// bridge falls piece by piece, the boss drops into the lava, the rescued character is shown, and
+/// the player walks on to the result panel, as at a flag. Only the last castle (world 8-4, or 12-4
+/// in SuperMario2) marks the game finished and saves it.
 /// </summary>
 public class EndCastleCutscene : MonoBehaviour
 {
@@ -16,6 +18,10 @@ public class EndCastleCutscene : MonoBehaviour
     /// Seconds given to the boss to fall into the lava before the ending is shown.
     /// </summary>
     public float FallTime = 2f;
+    /// <summary>
+    /// Seconds the player walks on before the result panel shows.
+    /// </summary>
+    public float WalkTime = 2f;
 
     private bool _Played;
 
@@ -77,13 +83,17 @@ public class EndCastleCutscene : MonoBehaviour
         if (Ending != null)
             Ending.SetActive(true);
 
-        SaveGame.SetGameFinished();
-        SaveGame.MyInstance.Save();
+        // The last castle is the one whose next level is world1-1 again.
+        if (SaveGame.GetNextLevel(SceneManager.GetActiveScene().name) == SaveGame.GetLevelName(1, 1))
+        {
+            SaveGame.SetGameFinished();
+            SaveGame.MyInstance.Save();
+        }
 
         // The player walks on to the rescued character (a StopPlayerTrigger stops the walk).
         GameInput.DisableMove = false;
         GameInput.DisableJump = false;
-        GameInput.ForceRight = true;
+        yield return Flagpole.WalkToResult(WalkTime);
     }
 
     private static bool IsFalling(BowserBridge bridge)

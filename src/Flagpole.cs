@@ -63,9 +63,17 @@ public class Flagpole : MonoBehaviour
             yield return null;
         }
         player.FlagDown();
+        yield return WalkToResult(WalkTime);
+    }
 
+    /// <summary>
+    /// The end of a level, by the flag or a castle: the player walks right for walkTime, the
+    /// seconds left turn into score (with fireworks) and the result panel shows.
+    /// </summary>
+    public static IEnumerator WalkToResult(float walkTime)
+    {
         GameInput.ForceRight = true;
-        yield return new WaitForSeconds(WalkTime);
+        yield return new WaitForSeconds(walkTime);
         GameInput.ForceRight = false;
         GameInput.DisableMove = true;
         GameInput.DisableJump = true;

@@ -618,6 +618,8 @@ public class Player : DynamicBehaviour
         if (!fell) _Velocity.y = JumpSpeed;
         if (Anim != null) Anim.IsDead.Set();
         SaveGame.GetLife();
+        SaveGame.SmallSize();
+        SaveGame.MyInstance.Save();
         if (MusicPlayer.Instance != null) MusicPlayer.Instance.Stop();
         PlayerSounds.PlayDead();
         if (GamePad.Instance != null) GamePad.Instance.gameObject.SetActive(false);

@@ -18,10 +18,12 @@ namespace Game.Tests
         private LevelScene _Level;
 
         /// <summary> The level with the player standing at x 0 </summary>
-        private LevelScene Level()
+        private LevelScene Level(string levelName = null)
         {
             Random.InitState(1); // the same draws whatever ran before
-            _Level = BuildLevel();
+            BuildFirstScene();
+            if (levelName != null) SaveGame.ContinueLevel = levelName;
+            _Level = LevelScene.Build();
             Run(0.1f);
             _Level.StandOnGround();
             return _Level;
@@ -965,9 +967,9 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TouchingTheKeyDropsTheBridgePieceByPieceAndBowserIntoTheLavaAndEndsTheGame()
+        public void TouchingTheKeyDropsTheBridgePieceByPieceAndBowserIntoTheLavaAndTheLastCastleEndsTheGame()
         {
-            LevelScene level = Level();
+            LevelScene level = Level("world12-4");
             SaveGame.MyInstance.Profile.World = WorldVersion.SuperMario2;
             BowserBridge bridge = Castle(out Bowser bowser, out EndCastleCutscene cutscene);
             FallDown[] pieces = bridge.GetComponentsInChildren<FallDown>();
@@ -1002,6 +1004,22 @@ namespace Game.Tests
             BuildFirstScene();
             Run(0.1f);
             Assert.True(SaveGame.IsGameFinished);
+        }
+
+        [Fact]
+        public void AFirstCastleEndsAsAFlagDoesAndLeadsOnToTheNextWorld()
+        {
+            LevelScene level = Level("world1-4");
+            EndSceneScores tally = PlayerLevelEndTests.Tally(level);
+            Castle(out Bowser bowser, out EndCastleCutscene cutscene);
+            level.Player.transform.position = new Vector3(17, 0, 0);
+            Play(8);
+            Assert.True(level.Hud.ResultPanel.activeSelf);
+            Assert.Equal(0, SaveGame.MyInstance.Profile.CompleteCount);
+
+            tally.Continue();
+            Run(2);
+            Assert.Equal("world2-1", Skill.Framework.SceneLoadManager.NextScene);
         }
 
         [Fact]

@@ -134,6 +134,28 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ADeathIsSavedAndTheLevelComesBackSmallAtTheCheckPoint()
+        {
+            LevelScene level = StartLevel();
+            Button button = BuildCheckPointButton(level).GetComponent<Button>();
+            level.Player.Size = PlayerSize.Big;
+            Run(1.5f);
+            button.onClick.Invoke();
+            Run(0.1f);
+            int lifes = SaveGame.Lifes;
+            level.Player.Die();
+            Run(level.Player.DeadTime + 2);
+            Assert.Equal("Loading", SceneManager.GetActiveScene().name);
+
+            Restart();
+            level = BuildLevel();
+            BuildCheckPointButton(level);
+            Run(0.05f);
+            Assert.Equal(lifes - 1, SaveGame.Lifes);
+            Assert.Equal(PlayerSize.Small, level.Player.Size);
+        }
+
+        [Fact]
         public void AfterADeathTheSaveMeVideoLetsThePlayerTapWhereToComeBackSmallWith30SecondsAndBlinking()
         {
             LevelScene level = StartLevel();

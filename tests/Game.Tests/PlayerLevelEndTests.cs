@@ -228,7 +228,7 @@ namespace Game.Tests
         }
 
         /// <summary> The tally on the Hud's result panel, as the level scene holds it </summary>
-        private static EndSceneScores Tally(LevelScene level)
+        internal static EndSceneScores Tally(LevelScene level)
         {
             GameObject panel = level.Hud.ResultPanel;
             EndSceneScores tally = panel.AddComponent<EndSceneScores>();
