@@ -33,7 +33,7 @@ namespace Game.Tests
 
             Assert.True(saved);
             Assert.True(note.gameObject.activeSelf);
-            Assert.Equal("CSSucceed", note.Text.text);
+            Assert.Equal(Skill.Framework.Localization.GetText("CSSucceed"), note.Text.text);
             Assert.Equal(42, CloudProfile(Profile.UserId).Coins);
         }
 
@@ -50,7 +50,7 @@ namespace Game.Tests
             SaveGame.MyInstance.Save();
             Run(0.1f);
             Assert.False(saved);
-            Assert.Equal("CSFailed", note.Text.text);
+            Assert.Equal(Skill.Framework.Localization.GetText("CSFailed"), note.Text.text);
             Assert.Null(Server.State.Accounts[0].Save);
 
             GameSettings.Instance.MD5 = Server.Secrets.Md5;
@@ -62,7 +62,7 @@ namespace Game.Tests
             Run(0.1f);
             Assert.False(saved);
             Assert.True(note.gameObject.activeSelf);
-            Assert.Equal("CSFailed", note.Text.text);
+            Assert.Equal(Skill.Framework.Localization.GetText("CSFailed"), note.Text.text);
         }
 
         [Fact]

@@ -526,6 +526,25 @@ namespace Game.Tests
             Assert.Empty(NotificationManager.Scheduled);
         }
 
+        [Theory]
+        [InlineData(Localization.Language.English)]
+        [InlineData(Localization.Language.Persian)]
+        public void FreeLifeLabelShowsItsTimeInTheChosenLanguage(Localization.Language language)
+        {
+            PlayerPrefs.SetString(Global.DefaultSettingsKey, "Language=" + (int)language + "\n");
+            BuildFirstScene();
+            P.GameReset = false;
+            P.Lifes = 0;
+            P.NextFreeLifeTime = new IODateTime(System.DateTime.Now.AddMinutes(10));
+
+            Text label = FreeLifeLabel();
+            Run(1.5f);
+
+            Assert.Equal(language, Localization.SelectedLanguage);
+            Assert.Contains(Format.Time(9 * 60).Substring(0, 6), label.text);
+            Assert.DoesNotContain("FreeLifeDesc", label.text);
+        }
+
         [Fact]
         public void FreeLifeLabelStartsTheTimerOnlyWithNoLivesAndTooFewCoins()
         {
