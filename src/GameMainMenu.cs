@@ -67,9 +67,9 @@ public class GameMainMenu : MainMenu
         if (GiftChecker.Instance != null && GiftChecker.Instance.GiftCoins > 0)
         {
             SaveGame.AddCoin(GiftChecker.Instance.GiftCoins);
+            SharedMenu.Instance.TransactionDialog.ShowDialog(Localization.GetText("TransactionSuccess"), Format.Convert(GiftChecker.Instance.GiftCoins), SharedMenu.Instance.CoinIcon);
             SaveGame.MyInstance.Profile.LastServerGiftId = GiftChecker.Instance.GiftId;
             SaveGame.MyInstance.Save();
-            SharedMenu.Instance.TransactionDialog.ShowDialog(Localization.GetText("TransactionSuccess"), Format.Convert(GiftChecker.Instance.GiftCoins), SharedMenu.Instance.CoinIcon);
         }
     }
 

@@ -15,8 +15,8 @@ public class IAP : Skill.Plugins.BaseIAP
     }
 
     /// <summary>
-    /// The server's package (PriceManager) gives the coins when there is one, as the coin store
-    /// shows; else the database package does.
+    /// The coins that the coin store's row shows: the database package's during a sale of it, else
+    /// the server's package (PriceManager) where there is one.
     /// </summary>
     protected override void OnPurchased(string itemId, string productId)
     {
@@ -27,7 +27,7 @@ public class IAP : Skill.Plugins.BaseIAP
 
             int coins = package.Coins + package.Plus;
             var info = PriceManager.GetPackage(itemId);
-            if (info != null)
+            if (info != null && !PriceManager.HasOff(itemId))
                 coins = info.Credits + info.Extra;
 
             SaveGame.AddCoin(coins);

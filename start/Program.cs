@@ -167,8 +167,8 @@ public static class Program
     }
 
     /// <summary>
-    /// The main menu and its persistent services: scene loader with its fade screen, hole fade,
-    /// input, menu sounds, banner, the shared pages and dialogs, then the menu with its start page,
+    /// The main menu and its persistent services: scene loader with its fade screen, input, menu
+    /// sounds, banner, the shared pages and dialogs, then the menu with its hole fade, start page,
     /// top bar counters and the initializer.
     /// </summary>
     public static void BuildMainMenu()
@@ -184,15 +184,17 @@ public static class Program
         services.AddComponent<Skill.Framework.IO.InputManager>();
         services.AddComponent<UISounds>();
         services.AddComponent<Skill.ServerControl.BannerAdManager>().Banner = Skill.ServerControl.BannerAdManager.BannerType.Adad;
-        // The hole is closed when the game opens; the menu opens it.
-        Child("HoleFadeScreen", services).AddComponent<HoleFadeScreen>().GetComponent<Fading>().Alpha = 1;
         services.SetActive(true);
 
         GameObject sharedObject = Inactive("SharedMenu", null);
         SharedMenu shared = sharedObject.AddComponent<SharedMenu>();
         shared.AskDialog = Popup<PopupDialog>("AskDialog", sharedObject);
         shared.CostDialog = Popup<PopupDialog>("CostDialog", sharedObject);
+        shared.CostDialog.Title = Label("Title", shared.CostDialog.gameObject);
+        shared.CostDialog.Message = Label("Message", shared.CostDialog.gameObject);
         shared.TransactionDialog = Popup<PopupDialog>("TransactionDialog", sharedObject);
+        shared.TransactionDialog.Title = Label("Title", shared.TransactionDialog.gameObject);
+        shared.TransactionDialog.Message = Label("Message", shared.TransactionDialog.gameObject);
         shared.Store = Popup<StorePage>("Store", sharedObject);
         shared.Store.LifeHighLight = Inactive("LifeHighLight", shared.Store.gameObject).AddComponent<HighLight>();
         shared.Store.MushroomHighLight = Inactive("MushroomHighLight", shared.Store.gameObject).AddComponent<HighLight>();
@@ -203,6 +205,8 @@ public static class Program
 
         GameObject menuObject = Inactive("MainMenu", null);
         GameMainMenu menu = menuObject.AddComponent<GameMainMenu>();
+        // The hole is closed when the menu's scene opens; the menu opens it.
+        Child("HoleFadeScreen", menuObject).AddComponent<HoleFadeScreen>().GetComponent<Fading>().Alpha = 1;
         menu.StartPage = Inactive("StartPage", menuObject).AddComponent<Skill.Framework.UI.MenuPage>();
         menu.QuitOverlay = Inactive("QuitOverlay", menuObject);
         GameObject topBar = Child("TopBar", menuObject);
@@ -307,6 +311,7 @@ public static class Program
         }
 
         GetGiftDialog gift = Popup<GetGiftDialog>("GetGiftDialog", menuObject);
+        gift.BackResult = Skill.Framework.GUI.DialogResult.Ok;
         gift.Coins = Child("Coins", gift.gameObject);
         gift.CoinsCount = Label("CoinsCount", gift.Coins);
         gift.Lifes = Child("Lifes", gift.gameObject);

@@ -50,7 +50,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PaidPurchaseAddsTheServerPackagesCoinsOnceTheMarketsServerVerifiesIt()
+        public void PaidPurchaseAddsTheCoinsItsRowShowsOnceTheMarketsServerVerifiesIt()
         {
             GameServer server = StartServer();
             Start(0);
@@ -60,12 +60,13 @@ namespace Game.Tests
             Run(1f);
 
             Assert.Equal(paid.PurchaseToken, server.State.PurchaseChecks.Single().Token);
-            // Coins2 of the server: 300 coins and 20 more.
-            Assert.Equal(320, SaveGame.Coins);
+            // Coins2 is on sale in the server's price list: its row shows the database package,
+            // 500 coins and 50 more, not the server's 300 and 20.
+            Assert.Equal(550, SaveGame.Coins);
             Assert.Same(SharedMenu.Instance.TransactionDialog, Menu.TopDialog);
             Restart();
             Start(0);
-            Assert.Equal(320, SaveGame.Coins);
+            Assert.Equal(550, SaveGame.Coins);
         }
 
         [Fact]
@@ -171,10 +172,10 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PriceListOfTheMarketsEntryIsKeptForTheNextStartWithoutADownload()
+        public void PriceListOfTheAppsEntryIsKeptForTheNextStartWithoutADownload()
         {
             Start(0);
-            PriceList(DateTime.UtcNow.AddHours(1), "platformerBazaar", "platformer");
+            PriceList(DateTime.UtcNow.AddHours(1), "platformer", "platformerBazaar");
             Run(3.5f);
             Assert.Equal(5000, PriceManager.GetNewPrice("Coins3"));
             Assert.Equal(900, PriceManager.GetPackage("Coins1").Price);
@@ -209,23 +210,23 @@ namespace Game.Tests
 
         /// <summary>
         /// PriceManager's Url set to a price list file (before its first download) with the entry
-        /// of the app id given: a sale of Coins3 (30% off, 5000) from an hour ago to end, and a
+        /// of the app name given: a sale of Coins3 (30% off, 5000) from an hour ago to end, and a
         /// server package for Coins1 (120 coins for 900). A decoy entry before it has other values.
         /// </summary>
-        private static void PriceList(DateTime end, string id, string decoy = null)
+        private static void PriceList(DateTime end, string name, string decoy = null)
         {
             PriceCollection prices = new PriceCollection();
-            prices.Games = new[] { Entry(decoy, DateTime.UtcNow.AddYears(1), 1, 1), Entry(id, end, 900, 5000) }.Where(g => g.Id != null).ToArray();
+            prices.Games = new[] { Entry(decoy, DateTime.UtcNow.AddYears(1), 1, 1), Entry(name, end, 900, 5000) }.Where(g => g.Name != null).ToArray();
             string file = Path.Combine(Application.persistentDataPath, "prices.xml");
             File.WriteAllText(file, SaveUtil.SaveToXmlContent(prices));
             UnityEngine.Object.FindObjectOfType<PriceManager>().Url = new Uri(file).AbsoluteUri;
         }
 
-        private static PriceCollection.Game Entry(string id, DateTime end, int price, int salePrice)
+        private static PriceCollection.Game Entry(string name, DateTime end, int price, int salePrice)
         {
             return new PriceCollection.Game()
             {
-                Id = id,
+                Name = name,
                 Packages = new[] { new PriceCollection.BuyPackage() { Id = "Coins1", Credits = 120, Price = price, Extra = 0 } },
                 Offs = new[] { new PriceCollection.OffPrice()
                 {

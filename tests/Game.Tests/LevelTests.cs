@@ -64,6 +64,11 @@ namespace Game.Tests
             Assert.Equal("mainmenu", SceneManager.GetActiveScene().name);
             Assert.False(Global.IsGamePaused);
             Assert.Equal(1, Time.timeScale);
+
+            // The engine builds the menu's scene again: its hole opens.
+            Program.BuildMainMenu();
+            Run(2);
+            Assert.Equal(0f, HoleFadeScreen.Instance.Fading.Alpha);
         }
 
         [Fact]

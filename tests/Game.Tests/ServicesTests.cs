@@ -30,6 +30,8 @@ namespace Game.Tests
             Assert.Equal(coins + 50, Profile.Coins);
             Assert.Equal(1, Profile.LastServerGiftId);
             Assert.Same(SharedMenu.Instance.TransactionDialog, GameMainMenu.Instance.TopDialog);
+            Assert.Equal(Localization.GetText("TransactionSuccess"), SharedMenu.Instance.TransactionDialog.Title.text);
+            Assert.Equal(Format.Convert(50), SharedMenu.Instance.TransactionDialog.Message.text);
 
             RestartScene();
             Run(1.5f);

@@ -95,7 +95,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void GetTextAnswersTheKeyWhenNoDictionaryIsLoaded()
+        public void GetTextAnswersAKeyWithNoEntryAsItIs()
         {
             BuildFirstScene();
             Run(0.1f);

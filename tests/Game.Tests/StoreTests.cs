@@ -28,6 +28,7 @@ namespace Game.Tests
             Assert.Equal(Format.Convert(200), pack.Price.text);
 
             pack.Buy();
+            Assert.Equal("200", SharedMenu.Instance.CostDialog.Message.text);
             Confirm(DialogResult.Yes);
 
             Assert.Equal(50, SaveGame.Coins);

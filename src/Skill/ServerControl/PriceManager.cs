@@ -1,16 +1,17 @@
 using System;
+using System.Collections.Generic;
 using System.Collections;
 using Skill.Framework;
 using Skill.Framework.IO;
 using UnityEngine;
+using UnityEngine.UI;
 using DateTime = System.DateTime;
 
 namespace Skill.ServerControl
 {
 	/// <summary>
-	/// Singleton that keeps the server prices (PriceCollection) cached, downloads them from Url on a
-	/// timer, and exposes the active sale and the server's coin packages of this app through static
-	/// members.
+	/// Singleton that keeps the discount campaigns and coin packages cached, downloads them from Url
+	/// on a timer, and exposes the active campaign and this app's packages through static members.
 	/// </summary>
 	public class PriceManager : MonoBehaviour
 	{
@@ -20,7 +21,6 @@ namespace Skill.ServerControl
 		/// </summary>
 		public float Interval = 600f;
 		public string Url;
-
 		public static DateTime StartCurrentOff
 		{
 			get
@@ -29,7 +29,8 @@ namespace Skill.ServerControl
 				{
 					return _Instance._ActiveOff.Start.ToSystem();
 				}
-				// With no active sale, both the start and end accessors return DateTime.MinValue.
+				// With no active campaign, both the start and end accessors return
+				// DateTime.MinValue.
 				return DateTime.MinValue;
 			}
 		}
@@ -53,8 +54,8 @@ namespace Skill.ServerControl
 				if (_Instance != null && _Instance._ActiveOff != null)
 				{
 					DateTime now = _Instance.GetNow();
-					// An expired sale is dropped here as a side effect of reading, so later queries
-					// report no sale until FindActiveOff runs again.
+					// An expired campaign is dropped here as a side effect of reading, so later
+					// queries report no discount until FindActiveOff runs again.
 					if (now > _Instance._ActiveOff.End.ToSystem())
 					{
 						_Instance._ActiveOff = null;
@@ -86,7 +87,7 @@ namespace Skill.ServerControl
 		PriceCollection _Collection;
 		PriceCollection.Game _Game;
 		PriceCollection.OffPrice _ActiveOff;
-		const string PRICESKEY = "PRICEPACKS";
+		const string OFFSKEY = "OFFSPACKS";
 
 		#region mono
 
@@ -97,12 +98,12 @@ namespace Skill.ServerControl
 			{
 				_Instance = this;
 				DontDestroyOnLoad(gameObject);
-
+				
 				// The empty collection is validated first, so FindActiveOff can iterate it even
 				// when nothing has been cached yet.
 				_Collection = new PriceCollection();
 				Validate(_Collection);
-				LoadPrices();
+				LoadOffs();
 				FindActiveOff();
 			}
 			else
@@ -111,51 +112,35 @@ namespace Skill.ServerControl
 			}
 		}
 
-		void OnDestroy()
-		{
-			if (_Instance == this)
-				_Instance = null;
-		}
-
 		/// <summary>
-		/// The game entry of this app: one whose Id is the market id wins over one whose Id is the
-		/// app id (as the other server lists match).
-		/// </summary>
-		PriceCollection.Game FindGame()
-		{
-			foreach (var game in _Collection.Games)
-			{
-				if (game.Id == AppSetting.Instance.MarketAppId)
-					return game;
-			}
-			foreach (var game in _Collection.Games)
-			{
-				if (game.Id == AppSetting.Instance.AppId)
-					return game;
-			}
-			return null;
-		}
-
-		/// <summary>
-		/// Picks the first sale of this app whose window includes now, with both ends inclusive.
-		/// Overlapping sales resolve in array order.
+		/// Picks the first campaign for this AppId whose window includes now, with both ends
+		/// inclusive. Overlapping campaigns resolve in array order.
 		/// </summary>
 		void FindActiveOff()
 		{
 			DateTime now = GetNow();
 			_ActiveOff = null;
-			_Game = FindGame();
-			if (_Game == null)
-				return;
-			foreach (var op in _Game.Offs)
+			_Game = null;
+			foreach (var game in _Collection.Games)
 			{
-				if (now >= op.Start.ToSystem() && now <= op.End.ToSystem())
+				if (AppSetting.Instance.AppId == game.Name)
 				{
-					_ActiveOff = op;
-					return;
+					_Game = game;
+					foreach (var op in game.Offs)
+					{
+						if (now >= op.Start.ToSystem())
+						{
+							if (now <= op.End.ToSystem())
+							{
+								_ActiveOff = op;
+								return;
+							}
+						}
+					}
 				}
 			}
 		}
+
 
 		/// <summary>
 		/// Replaces nulls with empty arrays and empty names, so the loops in FindActiveOff and the
@@ -169,24 +154,17 @@ namespace Skill.ServerControl
 			}
 			foreach (var game in collection.Games)
 			{
-				if (game.Id == null)
+				if (game.Name == null)
 				{
-					game.Id = string.Empty;
-				}
-				if (game.Packages == null)
-				{
-					game.Packages = new PriceCollection.BuyPackage[0];
-				}
-				foreach (var pack in game.Packages)
-				{
-					if (pack.Id == null)
-					{
-						pack.Id = string.Empty;
-					}
+					game.Name = string.Empty;
 				}
 				if (game.Offs == null)
 				{
 					game.Offs = new PriceCollection.OffPrice[0];
+				}
+				if (game.Packages == null)
+				{
+					game.Packages = new PriceCollection.BuyPackage[0];
 				}
 				foreach (var off in game.Offs)
 				{
@@ -210,24 +188,25 @@ namespace Skill.ServerControl
 						}
 					}
 				}
+				
 			}
 		}
 
-		void SavePrices()
+		void SaveOffs()
 		{
 			if (_Collection != null)
 			{
-				SaveUtil.SaveXmlToPlayerPrefs(_Collection, PRICESKEY);
+				SaveUtil.SaveXmlToPlayerPrefs(_Collection, OFFSKEY);
 			}
 		}
 
-		void LoadPrices()
+		void LoadOffs()
 		{
-			if (PlayerPrefs.HasKey(PRICESKEY))
+			if (PlayerPrefs.HasKey(OFFSKEY))
 			{
 				_Collection = new PriceCollection();
 				// A cached collection replaces the empty one only when the key exists.
-				SaveUtil.LoadXmlFromPlayerPrefs(_Collection, PRICESKEY);
+				SaveUtil.LoadXmlFromPlayerPrefs(_Collection, OFFSKEY);
 				Validate(_Collection);
 			}
 		}
@@ -277,7 +256,7 @@ namespace Skill.ServerControl
 			if (_Instance != null && _Instance._ActiveOff != null)
 			{
 				// Unlike HasOff, these price lookups do not check expiry. They return 0 when there
-				// is no sale or no matching package.
+				// is no campaign or no matching package.
 				foreach (var pack in _Instance._ActiveOff.Packages)
 				{
 					if (pack.Name == packageName)
@@ -354,7 +333,7 @@ namespace Skill.ServerControl
 				{
 					// With an empty Url the timer has already been ended, so no further attempts
 					// are scheduled.
-					Debug.LogWarning("Invalid price list address");
+					Debug.LogWarning("Invalid offchecker address");
 				}
 			}
 		}
@@ -377,7 +356,14 @@ namespace Skill.ServerControl
 					}
 					else if (www.bytesDownloaded > 0 && www.bytes != null)
 					{
-						Load(www.text);
+						try
+						{
+							Load(www.text);
+						}
+						catch (Exception ex)
+						{
+							Debug.LogException(ex);
+						}
 					}
 					else
 					{
@@ -400,7 +386,7 @@ namespace Skill.ServerControl
 
 		/// <summary>
 		/// The parsed data is validated in a temporary object and swapped in only if no exception
-		/// occurs, so bad content leaves the cache and the active sale untouched.
+		/// occurs, so bad content leaves the cache and the active campaign untouched.
 		/// </summary>
 		void Load(string content)
 		{
@@ -412,7 +398,7 @@ namespace Skill.ServerControl
 				SaveUtil.LoadFromXmlContent(tmp, content);
 				Validate(tmp);
 				_Collection = tmp;
-				SavePrices();
+				SaveOffs();
 				FindActiveOff();
 			}
 			catch (Exception ex)
