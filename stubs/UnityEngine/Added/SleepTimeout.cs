@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: members the player's code needs beyond unity-api.md (screen sleep). No rendering and no physics.
+// Stand-in for the Unity engine: Screen.sleepTimeout and SleepTimeout (screen sleep), only stored. No rendering and no physics.
 namespace UnityEngine
 {
     public static partial class Screen
