@@ -16,9 +16,9 @@ namespace Server
 {
     /// <summary>
     /// The game's server, bound to 127.0.0.1. Start it, point the game's URL settings at Url(Routes.X), give the
-    /// game's settings the secrets of Secrets, and Stop (or Dispose) it at the end.
+    /// game's settings the secrets of Secrets, and Stop it at the end.
     /// </summary>
-    public sealed partial class GameServer : IDisposable
+    public sealed partial class GameServer
     {
         private HttpListener _Listener;
         private Thread _Thread;
@@ -103,11 +103,6 @@ namespace Server
                 _Thread.Join(2000);
             _Thread = null;
             BaseUrl = null;
-        }
-
-        public void Dispose()
-        {
-            Stop();
         }
 
         /// <summary> Every request handled so far, oldest first </summary>
