@@ -4,55 +4,36 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    /// <summary>Parameters by name or hash (triggers are bools that stay set until reset); Play/CrossFade record the state.</summary>
+    /// <summary>Bool parameters by name or hash (triggers are bools that stay set); float and int parameters are not kept; Play/CrossFade record the state.</summary>
     public partial class Animator : Behaviour
     {
         [NonSerialized] private Dictionary<int, bool> _Bools = new Dictionary<int, bool>();
-        [NonSerialized] private Dictionary<int, float> _Floats = new Dictionary<int, float>();
-        [NonSerialized] private Dictionary<int, int> _Ints = new Dictionary<int, int>();
         [NonSerialized] private AnimatorStateInfo _State;
 
         public float speed { get; set; } = 1f;
 
         public void SetBool(string name, bool value) { _Bools[StringToHash(name)] = value; }
         public void SetBool(int id, bool value) { _Bools[id] = value; }
-        public bool GetBool(string name) { return GetBool(StringToHash(name)); }
 
-        public bool GetBool(int id)
+        public bool GetBool(string name)
         {
             bool b;
-            return _Bools.TryGetValue(id, out b) && b;
+            return _Bools.TryGetValue(StringToHash(name), out b) && b;
         }
 
         public void SetTrigger(string name) { SetBool(name, true); }
         public void SetTrigger(int id) { SetBool(id, true); }
-        public void ResetTrigger(string name) { SetBool(name, false); }
-        public void ResetTrigger(int id) { SetBool(id, false); }
 
-        public void SetFloat(string name, float value) { _Floats[StringToHash(name)] = value; }
-        public void SetFloat(int id, float value) { _Floats[id] = value; }
-        public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
-
-        public float GetFloat(int id)
+        public void SetFloat(int id, float value)
         {
-            float f;
-            return _Floats.TryGetValue(id, out f) ? f : 0f;
         }
 
-        public void SetInteger(string name, int value) { _Ints[StringToHash(name)] = value; }
-        public void SetInteger(int id, int value) { _Ints[id] = value; }
-        public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
-
-        public int GetInteger(int id)
+        public void SetInteger(int id, int value)
         {
-            int i;
-            return _Ints.TryGetValue(id, out i) ? i : 0;
         }
 
         public void Play(string stateName) { _State = new AnimatorStateInfo(stateName, StringToHash(stateName)); }
-        public void Play(int stateNameHash) { _State = new AnimatorStateInfo(null, stateNameHash); }
         public void CrossFade(string stateName, float transitionDuration) { Play(stateName); }
-        public void CrossFade(int stateNameHash, float transitionDuration) { Play(stateNameHash); }
 
         /// <summary>The state last asked for by Play or CrossFade.</summary>
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return _State; }

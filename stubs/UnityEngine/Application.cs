@@ -26,8 +26,6 @@ namespace UnityEngine
 
         public static string identifier { get { return "com.Company.ProductName"; } }
 
-        public static string version { get { return "1.0"; } }
-
         /// <summary>EngineLoop.DataPath (created when asked for).</summary>
         public static string persistentDataPath
         {
@@ -70,22 +68,14 @@ namespace UnityEngine
 
         public static void Log(object message) { Application.Log(Text(message), string.Empty, LogType.Log); }
 
-        public static void Log(object message, Object context) { Log(message); }
-
         public static void LogWarning(object message) { Application.Log(Text(message), string.Empty, LogType.Warning); }
 
-        public static void LogWarning(object message, Object context) { LogWarning(message); }
-
         public static void LogError(object message) { Application.Log(Text(message), string.Empty, LogType.Error); }
-
-        public static void LogError(object message, Object context) { LogError(message); }
 
         public static void LogException(Exception exception)
         {
             Application.Log(exception.GetType().Name + ": " + exception.Message, exception.StackTrace, LogType.Exception);
         }
-
-        public static void LogException(Exception exception, Object context) { LogException(exception); }
 
         private static string Text(object message) { return message == null ? "Null" : message.ToString(); }
     }

@@ -28,7 +28,6 @@ namespace UnityEngine
     public partial class AudioSource : Behaviour
     {
         [NonSerialized] private bool _Playing;
-        [NonSerialized] private bool _Paused;
         [NonSerialized] private double _Started;
 
         public AudioClip clip { get; set; }
@@ -47,7 +46,7 @@ namespace UnityEngine
         {
             get
             {
-                if (!_Playing || _Paused)
+                if (!_Playing)
                     return false;
                 return loop || Time._Realtime - _Started < (clip != null ? clip.length : 0f);
             }
@@ -56,20 +55,12 @@ namespace UnityEngine
         public void Play()
         {
             _Playing = true;
-            _Paused = false;
             _Started = Time._Realtime;
         }
 
         public void Stop()
         {
             _Playing = false;
-            _Paused = false;
-        }
-
-        public void Pause()
-        {
-            if (_Playing)
-                _Paused = true;
         }
 
         /// <summary>Plays the clip over whatever plays; does not change isPlaying.</summary>

@@ -31,10 +31,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return _GameObject.GetComponent<T>(); }
 
-        public Component GetComponent(Type type) { return _GameObject.GetComponent(type); }
-
-        public T[] GetComponents<T>() { return _GameObject.GetComponents<T>(); }
-
         public T GetComponentInChildren<T>(bool includeInactive = false) { return _GameObject.GetComponentInChildren<T>(includeInactive); }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return _GameObject.GetComponentsInChildren<T>(includeInactive); }

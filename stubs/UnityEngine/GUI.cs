@@ -12,10 +12,6 @@ namespace UnityEngine
         {
         }
 
-        public static void Label(Rect position, string text)
-        {
-        }
-
         public static void Label(Rect position, string text, GUIStyle style)
         {
         }
@@ -23,15 +19,6 @@ namespace UnityEngine
 
     public partial class GUIStyle
     {
-        public GUIStyle()
-        {
-        }
-
-        public GUIStyle(GUIStyle other)
-        {
-            fontSize = other.fontSize;
-        }
-
         public int fontSize { get; set; }
     }
 
@@ -57,10 +44,6 @@ namespace UnityEngine
         }
 
         public static void DrawIcon(Vector3 center, string name)
-        {
-        }
-
-        public static void DrawIcon(Vector3 center, string name, bool allowScaling)
         {
         }
     }

@@ -14,10 +14,6 @@ namespace UnityEngine
         internal bool _KeepOnLoad;
         private string _Tag = "Untagged";
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -33,8 +29,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return _Transform; } }
-
-        public GameObject gameObject { get { return this; } }
 
         public int layer { get; set; }
 

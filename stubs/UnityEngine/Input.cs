@@ -80,8 +80,6 @@ namespace UnityEngine
         public static int touchCount { get { return _Touches.Length; } }
 
         public static Touch GetTouch(int index) { return _Touches[index]; }
-
-        public static Touch[] touches { get { return (Touch[])_Touches.Clone(); } }
     }
 
     public partial struct Touch

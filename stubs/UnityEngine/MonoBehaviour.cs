@@ -12,7 +12,7 @@ namespace UnityEngine
         /// <summary>Runs the routine at once up to its first yield, then from the frame loop (after Update).</summary>
         public Coroutine StartCoroutine(IEnumerator routine)
         {
-            return Engine.StartCoroutine(this, routine, null);
+            return Engine.StartCoroutine(this, routine);
         }
 
         /// <summary>Starts the IEnumerator method of that name (private ones and those of base classes too).</summary>
@@ -25,22 +25,7 @@ namespace UnityEngine
                 return null;
             }
             IEnumerator routine = (IEnumerator)Engine.Call(method, this, null);
-            return routine == null ? null : Engine.StartCoroutine(this, routine, methodName);
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            Engine.StopCoroutines(this, c => c == routine);
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            Engine.StopCoroutines(this, c => c._Routine == routine);
-        }
-
-        public void StopCoroutine(string methodName)
-        {
-            Engine.StopCoroutines(this, c => c._MethodName == methodName);
+            return routine == null ? null : Engine.StartCoroutine(this, routine);
         }
 
         public static void print(object message)

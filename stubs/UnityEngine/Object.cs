@@ -96,16 +96,6 @@ namespace UnityEngine
             return (T)Engine.Clone(original, position, rotation);
         }
 
-        public static Object Instantiate(Object original)
-        {
-            return Engine.Clone(original, null, null);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return Engine.Clone(original, position, rotation);
-        }
-
         /// <summary>The first object of type T on an active GameObject of the scene, in creation order.</summary>
         public static T FindObjectOfType<T>() where T : Object
         {

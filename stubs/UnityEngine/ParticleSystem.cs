@@ -1,6 +1,4 @@
-// Stand-in for the Unity engine: ParticleSystem and its modules as plain data (Play/Stop/Emit recorded). No rendering and no physics.
-using System;
-
+// Stand-in for the Unity engine: ParticleSystem and its modules as plain data. No rendering and no physics.
 namespace UnityEngine
 {
     public enum ParticleSystemSimulationSpace
@@ -25,21 +23,6 @@ namespace UnityEngine
         public MainModule main { get { return new MainModule(this); } }
 
         public VelocityOverLifetimeModule velocityOverLifetime { get { return new VelocityOverLifetimeModule(this); } }
-
-        [field: NonSerialized]
-        public bool isPlaying { get; private set; }
-
-        /// <summary>Particles emitted through Emit since the last Clear.</summary>
-        [field: NonSerialized]
-        public int particleCount { get; private set; }
-
-        public void Play() { isPlaying = true; }
-
-        public void Stop() { isPlaying = false; }
-
-        public void Emit(int count) { particleCount += count; }
-
-        public void Clear() { particleCount = 0; }
 
         public partial struct MinMaxCurve
         {

@@ -92,18 +92,6 @@ namespace UnityEngine
 
         public RigidbodyConstraints constraints { get; set; }
 
-        public Vector3 position
-        {
-            get { return transform.position; }
-            set { transform.position = value; }
-        }
-
-        public Quaternion rotation
-        {
-            get { return transform.rotation; }
-            set { transform.rotation = value; }
-        }
-
         public void MovePosition(Vector3 position) { transform.position = position; }
 
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
@@ -125,8 +113,6 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
 
         public bool isTrigger { get; set; }
-
-        public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
 
         /// <summary>World-space box around the collider (from its center and size and the transform).</summary>
         public Bounds bounds { get { return ComputeBounds(); } }
@@ -226,10 +212,6 @@ namespace UnityEngine
 
         public GameObject gameObject { get { return _Collider != null ? _Collider.gameObject : null; } }
 
-        public Transform transform { get { return _Collider != null ? _Collider.transform : null; } }
-
-        public Rigidbody rigidbody { get { return _Collider != null ? _Collider.attachedRigidbody : null; } }
-
         public ContactPoint[] contacts { get { return _Contacts; } }
     }
 
@@ -237,22 +219,18 @@ namespace UnityEngine
     {
         private readonly Vector3 _Point;
         private readonly Vector3 _Normal;
-        private readonly Collider _ThisCollider;
         private readonly Collider _OtherCollider;
 
-        public ContactPoint(Vector3 point, Vector3 normal, Collider thisCollider, Collider otherCollider)
+        public ContactPoint(Vector3 point, Vector3 normal, Collider otherCollider)
         {
             _Point = point;
             _Normal = normal;
-            _ThisCollider = thisCollider;
             _OtherCollider = otherCollider;
         }
 
         public Vector3 point { get { return _Point; } }
 
         public Vector3 normal { get { return _Normal; } }
-
-        public Collider thisCollider { get { return _ThisCollider; } }
 
         public Collider otherCollider { get { return _OtherCollider; } }
     }
@@ -266,16 +244,5 @@ namespace UnityEngine
         public Vector3 normal { get; set; }
 
         public float distance { get; set; }
-
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
-    }
-
-    public partial struct LayerMask
-    {
-        public int value { get; set; }
-
-        public static implicit operator int(LayerMask mask) { return mask.value; }
-
-        public static implicit operator LayerMask(int intVal) { return new LayerMask { value = intVal }; }
     }
 }

@@ -11,7 +11,6 @@ namespace UnityEngine
         private sealed partial class Store
         {
             public Dictionary<string, int> Ints { get; set; } = new Dictionary<string, int>();
-            public Dictionary<string, float> Floats { get; set; } = new Dictionary<string, float>();
             public Dictionary<string, string> Strings { get; set; } = new Dictionary<string, string>();
         }
 
@@ -57,7 +56,6 @@ namespace UnityEngine
         private static void Remove(string key)
         {
             Data.Ints.Remove(key);
-            Data.Floats.Remove(key);
             Data.Strings.Remove(key);
         }
 
@@ -65,13 +63,6 @@ namespace UnityEngine
         {
             Remove(key);
             Data.Ints[key] = value;
-            Save();
-        }
-
-        public static void SetFloat(string key, float value)
-        {
-            Remove(key);
-            Data.Floats[key] = value;
             Save();
         }
 
@@ -88,12 +79,6 @@ namespace UnityEngine
             return Data.Ints.TryGetValue(key, out value) ? value : defaultValue;
         }
 
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            float value;
-            return Data.Floats.TryGetValue(key, out value) ? value : defaultValue;
-        }
-
         public static string GetString(string key, string defaultValue = "")
         {
             string value;
@@ -102,7 +87,7 @@ namespace UnityEngine
 
         public static bool HasKey(string key)
         {
-            return Data.Ints.ContainsKey(key) || Data.Floats.ContainsKey(key) || Data.Strings.ContainsKey(key);
+            return Data.Ints.ContainsKey(key) || Data.Strings.ContainsKey(key);
         }
     }
 }

@@ -13,8 +13,6 @@ namespace UnityEngine
         /// <summary>Nothing is drawn here: a renderer counts as visible while it is enabled on an active object.</summary>
         public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
 
-        public int sortingOrder { get; set; }
-
         public Material sharedMaterial
         {
             get { return _SharedMaterials.Length > 0 ? _SharedMaterials[0] : null; }
@@ -63,22 +61,9 @@ namespace UnityEngine
     public partial class Shader : Object
     {
         private static readonly Dictionary<string, int> _PropertyIds = new Dictionary<string, int>();
-        private static readonly Dictionary<string, Shader> _Shaders = new Dictionary<string, Shader>();
 
         private Shader()
         {
-        }
-
-        /// <summary>A shader object of that name (the same one each time).</summary>
-        public static Shader Find(string name)
-        {
-            Shader shader;
-            if (!_Shaders.TryGetValue(name, out shader))
-            {
-                shader = new Shader { name = name };
-                _Shaders[name] = shader;
-            }
-            return shader;
         }
 
         /// <summary>A stable id for a property name, for this run of the program.</summary>
@@ -97,11 +82,9 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Material properties by id (colors, floats, textures); nothing is drawn.</summary>
+    /// <summary>Material textures by property id; colors and floats are not kept (nothing is drawn).</summary>
     public partial class Material : Object
     {
-        private Dictionary<int, Color> _Colors = new Dictionary<int, Color>();
-        private Dictionary<int, float> _Floats = new Dictionary<int, float>();
         private Dictionary<int, Texture> _Textures = new Dictionary<int, Texture>();
 
         public Material(Shader shader)
@@ -115,8 +98,6 @@ namespace UnityEngine
             shader = source.shader;
             name = source.name;
             renderQueue = source.renderQueue;
-            _Colors = new Dictionary<int, Color>(source._Colors);
-            _Floats = new Dictionary<int, float>(source._Floats);
             _Textures = new Dictionary<int, Texture>(source._Textures);
         }
 
@@ -124,36 +105,18 @@ namespace UnityEngine
 
         public int renderQueue { get; set; } = 2000;
 
-        public Color color
-        {
-            get { return GetColor("_Color"); }
-            set { SetColor("_Color", value); }
-        }
-
         public Texture mainTexture
         {
             get { return GetTexture("_MainTex"); }
             set { SetTexture("_MainTex", value); }
         }
 
-        public void SetColor(string name, Color value) { SetColor(Shader.PropertyToID(name), value); }
-        public void SetColor(int nameID, Color value) { _Colors[nameID] = value; }
-        public Color GetColor(string name) { return GetColor(Shader.PropertyToID(name)); }
-
-        public Color GetColor(int nameID)
+        public void SetColor(int nameID, Color value)
         {
-            Color c;
-            return _Colors.TryGetValue(nameID, out c) ? c : nameID == Shader.PropertyToID("_Color") ? Color.white : Color.clear;
         }
 
-        public void SetFloat(string name, float value) { SetFloat(Shader.PropertyToID(name), value); }
-        public void SetFloat(int nameID, float value) { _Floats[nameID] = value; }
-        public float GetFloat(string name) { return GetFloat(Shader.PropertyToID(name)); }
-
-        public float GetFloat(int nameID)
+        public void SetFloat(int nameID, float value)
         {
-            float f;
-            return _Floats.TryGetValue(nameID, out f) ? f : 0f;
         }
 
         public void SetTexture(string name, Texture value) { _Textures[Shader.PropertyToID(name)] = value; }
@@ -258,10 +221,6 @@ namespace UnityEngine
 
     public partial class Font : Object
     {
-        public Font()
-        {
-        }
-
         public Font(string name)
         {
             this.name = name;
@@ -271,12 +230,6 @@ namespace UnityEngine
     public partial class TextMesh : Component
     {
         public string text { get; set; } = string.Empty;
-
-        public Color color { get; set; } = Color.white;
-
-        public int fontSize { get; set; }
-
-        public Font font { get; set; }
     }
 
     public partial class GUIElement : Behaviour
@@ -289,9 +242,5 @@ namespace UnityEngine
         public string text { get; set; } = string.Empty;
 
         public int fontSize { get; set; }
-
-        public Color color { get; set; } = Color.white;
-
-        public Font font { get; set; }
     }
 }

@@ -191,20 +191,10 @@ namespace UnityEngine
     {
         private readonly byte[] _Bytes;
 
-        public TextAsset() : this(string.Empty)
-        {
-        }
-
-        public TextAsset(string text) : this(Encoding.UTF8.GetBytes(text ?? string.Empty))
-        {
-        }
-
         internal TextAsset(byte[] bytes)
         {
             _Bytes = bytes;
         }
-
-        public byte[] bytes { get { return (byte[])_Bytes.Clone(); } }
 
         /// <summary>The bytes as UTF-8 text (a byte order mark is dropped).</summary>
         public string text

@@ -16,8 +16,6 @@ namespace UnityEngine
         public bool isDone { get { return _IsDone; } }
 
         public bool allowSceneActivation { get; set; } = true;
-
-        public int priority { get; set; }
     }
 }
 
@@ -45,8 +43,6 @@ namespace UnityEngine.SceneManagement
         public string name { get { return _Name ?? string.Empty; } }
 
         public int buildIndex { get { return _Valid ? _BuildIndex : -1; } }
-
-        public bool IsValid() { return _Valid; }
     }
 
     /// <summary>
@@ -78,27 +74,10 @@ namespace UnityEngine.SceneManagement
 
         public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) { Queue(ByName(sceneName), mode, null); }
 
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single)
-        {
-            Scene? scene = ByIndex(sceneBuildIndex);
-            if (scene.HasValue)
-                Queue(scene.Value, mode, null);
-        }
-
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
         {
             AsyncOperation operation = new AsyncOperation();
             Queue(ByName(sceneName), mode, operation);
-            return operation;
-        }
-
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single)
-        {
-            Scene? scene = ByIndex(sceneBuildIndex);
-            if (!scene.HasValue)
-                return null;
-            AsyncOperation operation = new AsyncOperation();
-            Queue(scene.Value, mode, operation);
             return operation;
         }
 
@@ -111,14 +90,6 @@ namespace UnityEngine.SceneManagement
                 index = EngineLoop.BuildScenes.Count - 1;
             }
             return new Scene(sceneName, index);
-        }
-
-        private static Scene? ByIndex(int index)
-        {
-            if (index >= 0 && index < EngineLoop.BuildScenes.Count)
-                return new Scene(EngineLoop.BuildScenes[index], index);
-            Debug.LogError("Cannot load scene: Invalid scene index (" + index + ").");
-            return null;
         }
 
         private static void Queue(Scene scene, LoadSceneMode mode, AsyncOperation operation)

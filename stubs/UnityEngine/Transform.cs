@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine: Transform and RectTransform (hierarchy, local and world placement). Plain behaviour, no rendering and no physics.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -11,7 +10,7 @@ namespace UnityEngine
     }
 
     /// <summary>Position, rotation and scale of an object, local to its parent; world values are computed through the parent chain.</summary>
-    public partial class Transform : Component, IEnumerable
+    public partial class Transform : Component
     {
         internal Transform _Parent;
         internal readonly List<Transform> _Children = new List<Transform>();
@@ -27,44 +26,9 @@ namespace UnityEngine
             set { SetParent(value, true); }
         }
 
-        public Transform root
-        {
-            get
-            {
-                Transform t = this;
-                while (t._Parent != null)
-                    t = t._Parent;
-                return t;
-            }
-        }
-
         public int childCount { get { return _Children.Count; } }
 
         public Transform GetChild(int index) { return _Children[index]; }
-
-        public IEnumerator GetEnumerator() { return _Children.ToArray().GetEnumerator(); }
-
-        /// <summary>The child of that name; a path "a/b" walks down the hierarchy.</summary>
-        public Transform Find(string n)
-        {
-            Transform current = this;
-            foreach (string part in n.Split('/'))
-            {
-                Transform next = null;
-                foreach (Transform child in current._Children)
-                {
-                    if (child.name == part)
-                    {
-                        next = child;
-                        break;
-                    }
-                }
-                if (next == null)
-                    return null;
-                current = next;
-            }
-            return current;
-        }
 
         public void SetAsLastSibling()
         {
@@ -143,20 +107,10 @@ namespace UnityEngine
             set { rotation = Quaternion.Euler(value); }
         }
 
-        public Vector3 localEulerAngles
-        {
-            get { return _LocalRotation.eulerAngles; }
-            set { localRotation = Quaternion.Euler(value); }
-        }
-
         public Vector3 lossyScale
         {
             get { return _Parent == null ? _LocalScale : Vector3.Scale(_Parent.lossyScale, _LocalScale); }
         }
-
-        public Vector3 right { get { return rotation * Vector3.right; } }
-
-        public Vector3 up { get { return rotation * Vector3.up; } }
 
         public Vector3 forward
         {

@@ -15,7 +15,7 @@ namespace Game.Tests
         public void CoinBoxGivesACoinPerBumpUntilItsCoinsAreGone()
         {
             LevelScene level = Level();
-            Material spent = new Material(Shader.Find("Spent"));
+            Material spent = new Material((Shader)null) { name = "Spent" };
             CoinBox box = Box<CoinBox>(new Vector3(0, 3, 0));
             box.CointCount = 3;
             box.DeactiveMat = spent;
@@ -179,7 +179,7 @@ namespace Game.Tests
         public void QuestionBoxGivesOnlyOnceAfterItsDelayHeldByAPauseAndShowsItIsSpent()
         {
             Level();
-            Material spent = new Material(Shader.Find("Spent"));
+            Material spent = new Material((Shader)null) { name = "Spent" };
             QBoxStar box = Box<QBoxStar>(new Vector3(0, 3, 0));
             box.StarPrefab = Prefab("Star", typeof(Rigidbody), typeof(BoxCollider), typeof(Star));
             Child("Mesh", box.StarPrefab).AddComponent<Renderer>();
@@ -207,7 +207,7 @@ namespace Game.Tests
         public void CoinBoxPaysNothingWithinTwoTenthsAndItsLastCoinOnceItsWindowIsOver()
         {
             Level();
-            Material spent = new Material(Shader.Find("Spent"));
+            Material spent = new Material((Shader)null) { name = "Spent" };
             CoinBox box = Box<CoinBox>(new Vector3(0, 3, 0));
             box.DeactiveMat = spent;
             box.gameObject.SetActive(true);
@@ -344,7 +344,7 @@ namespace Game.Tests
             mover.Speed = 2;
             mover.Up = mover.Down = 0.3f;
             mover.enabled = false;
-            Child("Mesh", go).AddComponent<Renderer>().sharedMaterial = new Material(Shader.Find("QBox"));
+            Child("Mesh", go).AddComponent<Renderer>().sharedMaterial = new Material((Shader)null) { name = "QBox" };
             Transform spawn = Child("Spawn", go).transform;
             spawn.localPosition = Vector3.up;
             T box = go.AddComponent<T>();

@@ -664,7 +664,7 @@ namespace Game.Tests
             Play(EngineLoop.FrameTime);
             Animator animator = bros.GetComponent<Animator>();
             if (!animator.GetBool("Throw")) return null;
-            animator.ResetTrigger("Throw");
+            animator.SetBool("Throw", false);
             AnimationEvent(bros, "Hammer");
             return All<Hammer>()[All<Hammer>().Length - 1];
         }
@@ -701,7 +701,7 @@ namespace Game.Tests
                 {
                     minX = Mathf.Min(minX, bros.transform.position.x);
                     maxX = Mathf.Max(maxX, bros.transform.position.x);
-                    string floor = Mathf.RoundToInt(bros.transform.position.y).ToString();
+                    string floor = ((int)Math.Round(bros.transform.position.y)).ToString();
                     if (!floors.EndsWith(floor)) floors += floor;
                 }
             }

@@ -49,6 +49,24 @@ namespace Game.Tests
             ClearStatics();
         }
 
+        /// <summary> The descendant at that path of child names ("a/b"), or null </summary>
+        protected static Transform FindChild(Transform parent, string path)
+        {
+            foreach (string name in path.Split('/'))
+            {
+                Transform next = null;
+                for (int i = 0; i < parent.childCount && next == null; i++)
+                {
+                    if (parent.GetChild(i).name == name)
+                        next = parent.GetChild(i);
+                }
+                if (next == null)
+                    return null;
+                parent = next;
+            }
+            return parent;
+        }
+
         /// <summary> Run frames (EngineLoop.FrameTime each) for that many unscaled seconds </summary>
         protected static void Run(float seconds)
         {

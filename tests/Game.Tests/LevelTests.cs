@@ -90,7 +90,7 @@ namespace Game.Tests
             Assert.True(animator.GetBool("Swing"));
             Assert.Same(flag.PassTexture, flag.FlagRenderer.material.mainTexture);
             Assert.False(box.enabled);
-            animator.ResetTrigger("Swing");
+            animator.SetBool("Swing", false);
             level.EnterTrigger(box);
             Assert.False(animator.GetBool("Swing"));
         }

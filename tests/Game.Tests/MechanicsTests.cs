@@ -115,8 +115,8 @@ namespace Game.Tests
             float low = SpringApex(level, spring, false);
 
             Player player = level.Player;
-            Assert.Equal(Mathf.Pow(spring.HighPower * player.JumpSpeed, 2) / (-2 * player.HoldJumpGravity), high, 0);
-            Assert.Equal(Mathf.Pow(spring.LowPower * player.JumpSpeed, 2) / (-2 * player.Gravity), low, 0);
+            Assert.Equal((float)System.Math.Pow(spring.HighPower * player.JumpSpeed, 2) / (-2 * player.HoldJumpGravity), high, 0);
+            Assert.Equal((float)System.Math.Pow(spring.LowPower * player.JumpSpeed, 2) / (-2 * player.Gravity), low, 0);
         }
 
         [Fact]
@@ -198,14 +198,14 @@ namespace Game.Tests
             RollingFire bar = BuildFireBar(out Transform flame);
             Run(1 / 60f);
             float angle = bar.transform.eulerAngles.z;
-            float flameAngle = flame.localEulerAngles.z;
+            float flameAngle = flame.localRotation.eulerAngles.z;
             float time = Time.time;
 
             Run(0.5f);
 
             time = Time.time - time;
             Assert.Equal(Mathf.DeltaAngle(0, bar.Speed * time), Mathf.DeltaAngle(angle, bar.transform.eulerAngles.z), 1);
-            Assert.Equal(Mathf.DeltaAngle(0, bar.Speed * bar.PartSpeedFactor * time), Mathf.DeltaAngle(flameAngle, flame.localEulerAngles.z), 1);
+            Assert.Equal(Mathf.DeltaAngle(0, bar.Speed * bar.PartSpeedFactor * time), Mathf.DeltaAngle(flameAngle, flame.localRotation.eulerAngles.z), 1);
         }
 
         [Fact]

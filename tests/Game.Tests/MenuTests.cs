@@ -338,7 +338,7 @@ namespace Game.Tests
 
         private string TopBarText(string name)
         {
-            return Menu.transform.Find("TopBar/" + name).GetComponent<Text>().text;
+            return FindChild(Menu.transform, "TopBar/" + name).GetComponent<Text>().text;
         }
 
         /// <summary>

@@ -212,7 +212,7 @@ namespace Game.Tests
         /// <summary> A gamepad key row under the page's GPadConfig, with its pulse, button and label </summary>
         private static GamePadKeyConfig KeyRow(GPadConfig.KeyCode key)
         {
-            Transform keys = SettingsPage.transform.Find("GamepadKeys");
+            Transform keys = FindChild(SettingsPage.transform, "GamepadKeys");
             if (keys == null)
                 keys = OnSettingsPage("GamepadKeys").AddComponent<GPadConfig>().transform;
             GameObject row = new GameObject(key.ToString());

@@ -72,7 +72,6 @@ namespace UnityEngine
 
         internal MonoBehaviour _Owner;
         internal IEnumerator _Routine;
-        internal string _MethodName;
         internal bool _Done;
         internal WaitKind _Wait;
         internal int _ResumeFrame;
@@ -90,7 +89,7 @@ namespace UnityEngine
     {
         internal static readonly List<Coroutine> _Coroutines = new List<Coroutine>();
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null)
                 throw new NullReferenceException("routine is null");
@@ -99,7 +98,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            Coroutine co = new Coroutine { _Owner = owner, _Routine = routine, _MethodName = methodName };
+            Coroutine co = new Coroutine { _Owner = owner, _Routine = routine };
             _Coroutines.Add(co);
             Step(co);
             return co;

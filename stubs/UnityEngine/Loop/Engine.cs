@@ -48,11 +48,9 @@ namespace UnityEngine
                 return type == typeof(RectTransform) ? ToRectTransform(go) : go._Transform;
             foreach (RequireComponent require in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type required in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
-                {
-                    if (required != null && go.GetComponent(required) == null && !IsEngineBase(required))
-                        AddComponent(go, required);
-                }
+                Type required = require.m_Type0;
+                if (required != null && go.GetComponent(required) == null && !IsEngineBase(required))
+                    AddComponent(go, required);
             }
             Component c;
             try

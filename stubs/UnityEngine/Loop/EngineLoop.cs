@@ -101,8 +101,7 @@ namespace UnityEngine
         /// <summary>Delivers OnCollisionEnter/Stay/Exit(Collision) to every script of the receiver that has it.</summary>
         public static void SendCollision(GameObject receiver, string message, Collider other, Vector3 point, Vector3 normal)
         {
-            Collider self = receiver.GetComponent<Collider>();
-            Collision collision = new Collision(other, new[] { new ContactPoint(point, normal, self, other) });
+            Collision collision = new Collision(other, new[] { new ContactPoint(point, normal, other) });
             Engine.SendToAll(receiver, message, collision);
         }
 

@@ -85,7 +85,7 @@ namespace UnityEngine
                     continue;
                 object result = Call(start, mb, null);
                 if (result is IEnumerator routine && mb._GameObject._IsLive)
-                    StartCoroutine(mb, routine, "Start");
+                    StartCoroutine(mb, routine);
             }
         }
 

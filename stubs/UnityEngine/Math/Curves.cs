@@ -50,19 +50,6 @@ namespace UnityEngine
 
         public Keyframe this[int index] { get { return _Keys[index]; } }
 
-        public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
-
-        public int AddKey(Keyframe key)
-        {
-            int index = 0;
-            while (index < _Keys.Count && _Keys[index].time < key.time)
-                index++;
-            if (index < _Keys.Count && _Keys[index].time == key.time)
-                return -1;
-            _Keys.Insert(index, key);
-            return index;
-        }
-
         public float Evaluate(float time)
         {
             if (_Keys.Count == 0)

@@ -20,10 +20,6 @@ namespace UnityEngine
             _Height = height;
         }
 
-        public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y)
-        {
-        }
-
         public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax)
         {
             return new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
@@ -37,7 +33,6 @@ namespace UnityEngine
         public float yMin { get { return _Y; } }
         public float xMax { get { return _X + _Width; } }
         public float yMax { get { return _Y + _Height; } }
-        public Vector2 position { get { return new Vector2(_X, _Y); } }
         public Vector2 size { get { return new Vector2(_Width, _Height); } }
         public Vector2 center { get { return new Vector2(_X + _Width / 2f, _Y + _Height / 2f); } }
 
@@ -48,14 +43,6 @@ namespace UnityEngine
             _Width = width;
             _Height = height;
         }
-
-        public bool Contains(Vector2 point)
-        {
-            return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-        }
-
-        public static bool operator ==(Rect a, Rect b) { return a.Equals(b); }
-        public static bool operator !=(Rect a, Rect b) { return !a.Equals(b); }
 
         public bool Equals(Rect other) { return _X.Equals(other._X) && _Y.Equals(other._Y) && _Width.Equals(other._Width) && _Height.Equals(other._Height); }
 
@@ -81,17 +68,7 @@ namespace UnityEngine
             _Extents = size * 0.5f;
         }
 
-        public Vector3 center { get { return _Center; } set { _Center = value; } }
         public Vector3 extents { get { return _Extents; } set { _Extents = value; } }
-        public Vector3 size { get { return _Extents * 2f; } set { _Extents = value * 0.5f; } }
-        public Vector3 min { get { return _Center - _Extents; } }
-        public Vector3 max { get { return _Center + _Extents; } }
-
-        public bool Contains(Vector3 point)
-        {
-            Vector3 lo = min, hi = max;
-            return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
-        }
 
         public override string ToString() { return "Center: " + _Center + ", Extents: " + _Extents; }
     }
@@ -126,10 +103,6 @@ namespace UnityEngine
             _Normal = inNormal.normalized;
             _Distance = -Vector3.Dot(_Normal, inPoint);
         }
-
-        public Vector3 normal { get { return _Normal; } }
-
-        public float distance { get { return _Distance; } }
 
         /// <summary>Where the ray meets the plane; false when parallel or behind the origin (enter then holds the signed distance, or 0).</summary>
         public bool Raycast(Ray ray, out float enter)

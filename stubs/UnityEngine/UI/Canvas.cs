@@ -28,8 +28,6 @@ namespace UnityEngine
         public RenderMode renderMode { get; set; }
 
         public Camera worldCamera { get; set; }
-
-        public int sortingOrder { get; set; }
     }
 
     public partial class CanvasGroup : Behaviour
@@ -42,28 +40,15 @@ namespace UnityEngine
     [Serializable]
     public partial class RectOffset
     {
-        [SerializeField] private int _Left;
-        [SerializeField] private int _Right;
+#pragma warning disable CS0649 // filled only from serialized data, as in Unity
         [SerializeField] private int _Top;
         [SerializeField] private int _Bottom;
+#pragma warning restore CS0649
 
         public RectOffset()
         {
         }
 
-        public RectOffset(int left, int right, int top, int bottom)
-        {
-            _Left = left;
-            _Right = right;
-            _Top = top;
-            _Bottom = bottom;
-        }
-
-        public int left { get { return _Left; } set { _Left = value; } }
-        public int right { get { return _Right; } set { _Right = value; } }
-        public int top { get { return _Top; } set { _Top = value; } }
-        public int bottom { get { return _Bottom; } set { _Bottom = value; } }
-        public int horizontal { get { return _Left + _Right; } }
         public int vertical { get { return _Top + _Bottom; } }
     }
 }

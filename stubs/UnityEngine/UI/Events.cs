@@ -6,8 +6,6 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
 
-    public delegate void UnityAction<T0>(T0 arg0);
-
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     [Serializable]
@@ -25,8 +23,6 @@ namespace UnityEngine.Events
 
         public void RemoveListener(UnityAction call) { Listeners.Remove(call); }
 
-        public void RemoveAllListeners() { Listeners.Clear(); }
-
         public void Invoke()
         {
             foreach (UnityAction call in Listeners.ToArray())
@@ -34,25 +30,5 @@ namespace UnityEngine.Events
         }
 
         private List<UnityAction> Listeners { get { return _Listeners ?? (_Listeners = new List<UnityAction>()); } }
-    }
-
-    [Serializable]
-    public partial class UnityEvent<T0> : UnityEventBase
-    {
-        [NonSerialized] private List<UnityAction<T0>> _Listeners = new List<UnityAction<T0>>();
-
-        public void AddListener(UnityAction<T0> call) { Listeners.Add(call); }
-
-        public void RemoveListener(UnityAction<T0> call) { Listeners.Remove(call); }
-
-        public void RemoveAllListeners() { Listeners.Clear(); }
-
-        public void Invoke(T0 arg0)
-        {
-            foreach (UnityAction<T0> call in Listeners.ToArray())
-                call(arg0);
-        }
-
-        private List<UnityAction<T0>> Listeners { get { return _Listeners ?? (_Listeners = new List<UnityAction<T0>>()); } }
     }
 }

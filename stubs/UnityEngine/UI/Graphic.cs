@@ -35,26 +35,14 @@ namespace UnityEngine.UI
 
         public Font font { get; set; }
 
-        public int fontSize { get; set; } = 14;
-
         public TextAnchor alignment { get; set; }
     }
 
     public partial class Image : MaskableGraphic
     {
-        public enum Type
-        {
-            Simple = 0,
-            Sliced = 1,
-            Tiled = 2,
-            Filled = 3
-        }
-
         private float _FillAmount = 1f;
 
         public Sprite sprite { get; set; }
-
-        public Type type { get; set; }
 
         /// <summary>Where a fill starts (for a horizontal fill 0 is left, 1 is right).</summary>
         public int fillOrigin { get; set; }

@@ -21,7 +21,6 @@ namespace UnityEngine.UI
 
     public abstract partial class HorizontalOrVerticalLayoutGroup : LayoutGroup
     {
-        public float spacing { get; set; }
     }
 
     public partial class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
@@ -41,8 +40,6 @@ namespace UnityEngine.UI
 
     public partial class ScrollRect : UIBehaviour
     {
-        public RectTransform content { get; set; }
-
         /// <summary>0 at the bottom, 1 at the top.</summary>
         public float verticalNormalizedPosition { get; set; } = 1f;
     }
