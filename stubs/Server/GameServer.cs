@@ -45,8 +45,8 @@ namespace Server
         /// <param name="storageFolder"> Folder where it keeps what it is sent (a new temporary folder when null) </param>
         public GameServer(string dataFolder = null, string storageFolder = null)
         {
-            DataFolder = Path.GetFullPath(dataFolder ?? DefaultDataFolder);
-            StorageFolder = Path.GetFullPath(storageFolder ?? Path.Combine(Path.GetTempPath(), "gameserver-" + Guid.NewGuid().ToString("N")));
+            DataFolder = Path.GetFullPath(dataFolder != null ? dataFolder : DefaultDataFolder);
+            StorageFolder = Path.GetFullPath(storageFolder != null ? storageFolder : Path.Combine(Path.GetTempPath(), "gameserver-" + Guid.NewGuid().ToString("N")));
             Directory.CreateDirectory(StorageFolder);
             Secrets = ServerSecrets.Load(Path.Combine(DataFolder, "server.txt"));
             LoadState();

@@ -50,7 +50,7 @@ namespace UnityEngine
         public static int StringToHash(string name)
         {
             uint crc = 0xFFFFFFFF;
-            foreach (byte b in System.Text.Encoding.UTF8.GetBytes(name ?? string.Empty))
+            foreach (byte b in System.Text.Encoding.UTF8.GetBytes(name != null ? name : string.Empty))
             {
                 crc ^= b;
                 for (int k = 0; k < 8; k++)

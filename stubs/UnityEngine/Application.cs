@@ -51,7 +51,7 @@ namespace UnityEngine
                 return;
             try
             {
-                handlers(condition, stackTrace ?? string.Empty, type);
+                handlers(condition, stackTrace != null ? stackTrace : string.Empty, type);
             }
             catch (Exception e)
             {

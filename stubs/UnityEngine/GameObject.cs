@@ -35,7 +35,7 @@ namespace UnityEngine
         public string tag
         {
             get { return _Tag; }
-            set { _Tag = value ?? "Untagged"; }
+            set { _Tag = value != null ? value : "Untagged"; }
         }
 
         public bool CompareTag(string tag) { return _Tag == tag; }

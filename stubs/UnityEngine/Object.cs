@@ -25,7 +25,7 @@ namespace UnityEngine
 
         internal virtual string GetName() { return _Name; }
 
-        internal virtual void SetName(string value) { _Name = value ?? string.Empty; }
+        internal virtual void SetName(string value) { _Name = value != null ? value : string.Empty; }
 
         public int GetInstanceID() { return _InstanceId; }
 

@@ -205,7 +205,7 @@ namespace UnityEngine
         public Collision(Collider other, ContactPoint[] contacts)
         {
             _Collider = other;
-            _Contacts = contacts ?? new ContactPoint[0];
+            _Contacts = contacts != null ? contacts : new ContactPoint[0];
         }
 
         public Collider collider { get { return _Collider; } }

@@ -37,7 +37,9 @@ namespace UnityEngine
                 return;
             try
             {
-                _Store = JsonSerializer.Deserialize<Store>(File.ReadAllText(path)) ?? new Store();
+                _Store = JsonSerializer.Deserialize<Store>(File.ReadAllText(path));
+                if (_Store == null)
+                    _Store = new Store();
             }
             catch (JsonException e)
             {
@@ -69,7 +71,7 @@ namespace UnityEngine
         public static void SetString(string key, string value)
         {
             Remove(key);
-            Data.Strings[key] = value ?? string.Empty;
+            Data.Strings[key] = value != null ? value : string.Empty;
             Save();
         }
 

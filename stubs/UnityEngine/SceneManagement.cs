@@ -40,7 +40,7 @@ namespace UnityEngine.SceneManagement
             _Valid = true;
         }
 
-        public string name { get { return _Name ?? string.Empty; } }
+        public string name { get { return _Name != null ? _Name : string.Empty; } }
 
         public int buildIndex { get { return _Valid ? _BuildIndex : -1; } }
     }

@@ -137,7 +137,7 @@ namespace UnityEngine
                 w.WriteEndObject();
             }
             else if (t == typeof(string))
-                w.WriteStringValue((string)value ?? string.Empty);
+                w.WriteStringValue(value != null ? (string)value : string.Empty);
             else if (t == typeof(bool))
                 w.WriteBooleanValue((bool)value);
             else if (t.IsEnum)
@@ -168,7 +168,7 @@ namespace UnityEngine
                 w.WriteEndArray();
             }
             else
-                WriteObject(w, value ?? Engine.New(t), depth);
+                WriteObject(w, value != null ? value : Engine.New(t), depth);
         }
 
         /// <summary>Sets the serialized fields named in the JSON object; others keep their values.</summary>
@@ -227,7 +227,7 @@ namespace UnityEngine
                 items.CopyTo(array, 0);
                 return array;
             }
-            object target = existing ?? Engine.New(t);
+            object target = existing != null ? existing : Engine.New(t);
             Populate(target, e, depth);
             return target;
         }

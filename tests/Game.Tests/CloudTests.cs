@@ -114,7 +114,7 @@ namespace Game.Tests
             GameSettings.Instance.RequestUserIdUrl = Server.Url(Routes.Lists + "bad.txt");
             Run(3.5f);
 
-            Assert.Equal(string.Empty, Profile.UserId ?? string.Empty);
+            Assert.True(string.IsNullOrEmpty(Profile.UserId));
             Assert.False(InitializeGame.GameLoaded);
             Assert.Equal(0, Requests(Routes.LoadGame));
             Assert.True(GameMainMenu.Instance.StartPage.GetComponent<InitGameContinue>().Button.activeSelf);
@@ -137,7 +137,7 @@ namespace Game.Tests
             CloudInterface.Instance.VerifyCode(email, "00000");
             Run(0.1f);
             Assert.False(verified);
-            Assert.Equal(string.Empty, Profile.GoogleId ?? string.Empty);
+            Assert.True(string.IsNullOrEmpty(Profile.GoogleId));
 
             CloudInterface.Instance.SendVerification(email);
             Run(0.1f);

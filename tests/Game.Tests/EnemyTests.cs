@@ -74,7 +74,7 @@ namespace Game.Tests
         private static T Make<T>(string name, float x, float y, params Type[] parts) where T : Component
         {
             GameObject go = Body(name, x, y, false, parts);
-            T c = go.GetComponent<T>() ?? go.AddComponent<T>();
+            T c = go.GetComponent<T>() != null ? go.GetComponent<T>() : go.AddComponent<T>();
             go.SetActive(true);
             return c;
         }

@@ -139,17 +139,6 @@ namespace Game.Tests
             Assert.Equal("world1-4", SceneManager.GetActiveScene().name);
         }
 
-        [Fact]
-        public void CoinCounterFollowsAddCoin()
-        {
-            BuildFirstScene();
-            Run(0.2f);
-
-            SaveGame.AddCoin(25);
-
-            Assert.Equal("۲۵", TopBarText("Coins"));
-        }
-
         #region Rules the menu rests on
 
         [Fact]

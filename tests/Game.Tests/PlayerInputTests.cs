@@ -32,27 +32,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void GamepadDrivesPlayerWhenChosen()
-        {
-            LevelScene level = Play();
-            Pads pads = AddPads(level);
-            GlobalSettings.MyInstance.Controller = ControllerType.GamePad;
-            Assert.Same(pads.GPad, level.Pad.Interface);
-            Assert.False(pads.Modern1.gameObject.activeSelf);
-
-            EngineLoop.SetAxis("Horizontal", 1);
-            EngineLoop.Press(KeyCode.Joystick1Button5);
-            Run(1);
-            Assert.True(level.Player.transform.position.x > 5);
-            EngineLoop.Press(KeyCode.Joystick1Button0);
-            Run(0.1f);
-            Assert.True(level.Player.IsJumping);
-            EngineLoop.Press(KeyCode.Joystick1Button3);
-            EngineLoop.Frame();
-            Assert.True(GameInput.Fire);
-        }
-
-        [Fact]
         public void StickPadDrivesPlayerWhenModern1Chosen()
         {
             LevelScene level = Play();

@@ -272,7 +272,7 @@ namespace Game.Tests
         {
             GameObject go = new GameObject(name);
             go.transform.SetParent(parent.transform);
-            return go.GetComponent<T>() ?? go.AddComponent<T>();
+            return go.GetComponent<T>() != null ? go.GetComponent<T>() : go.AddComponent<T>();
         }
 
         #endregion

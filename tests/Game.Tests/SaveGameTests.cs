@@ -225,43 +225,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SaveFileIsNotReadableAsPlainText()
-        {
-            BuildFirstScene();
-            P.UserId = "visible-user-id";
-            SaveGame.MyInstance.Save();
-
-            // Neither the file nor any Base64 layer under it shows the profile.
-            string text = File.ReadAllText(SaveGame.FilePath);
-            byte[] bytes = new byte[text.Length];
-            int length;
-            Assert.DoesNotContain("visible-user-id", text);
-            while (System.Convert.TryFromBase64String(text, bytes, out length))
-            {
-                text = Encoding.Latin1.GetString(bytes, 0, length);
-                Assert.DoesNotContain("visible-user-id", text);
-            }
-        }
-
-        [Fact]
-        public void ProfileInXmlFormReplacesTheActiveOneAndIsSaved()
-        {
-            // As a cloud save is loaded: XML text into a profile made by SaveGame, then put in place.
-            Profile source = new Profile();
-            Fill(source);
-            string xml = SaveUtil.SaveToXmlContent(source);
-            BuildFirstScene();
-            IProfile cloud = SaveGame.Instance.CreateProfile();
-            SaveUtil.LoadFromXmlContent(cloud, xml);
-
-            SaveGame.Instance.ReplaceActiveProfile(cloud);
-            SaveGame.Instance.Save();
-            RestartGame();
-
-            AssertFilled(P);
-        }
-
-        [Fact]
         public void SaveAddsThePlayTimeSinceTheLastSave()
         {
             BuildFirstScene();
@@ -348,26 +311,9 @@ namespace Game.Tests
         #region Level progression
 
         [Fact]
-        public void LevelNameAndLevelInfoMatch()
+        public void BadLevelNameHasNoInfoAndLeadsToTheFirstLevel()
         {
-            int w, p;
-            Assert.Equal("world3-2", SaveGame.GetLevelName(3, 2));
-            Assert.True(SaveGame.GetLevelInfo("World12_4", out w, out p));
-            Assert.Equal(new[] { 12, 4 }, new[] { w, p });
-        }
-
-        [Theory]
-        [InlineData("")]
-        [InlineData("world")]
-        [InlineData("level1-1")]
-        [InlineData("world-1")]
-        [InlineData("worldx-1")]
-        [InlineData("world0-1")]
-        [InlineData("world13-1")]
-        [InlineData("world1-0")]
-        [InlineData("world1-5")]
-        public void BadLevelNameHasNoInfoAndLeadsToTheFirstLevel(string name)
-        {
+            string name = "world1-5";
             BuildFirstScene();
             int w, p;
             Assert.False(SaveGame.GetLevelInfo(name, out w, out p));

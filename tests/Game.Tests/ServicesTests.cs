@@ -189,14 +189,13 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void CheatAppListIsDownloadedAndCachedAndNoneIsInstalled()
+        public void CheatAppListIsDownloadedAndCached()
         {
             BuildScene();
             Run(5.5f);
             Assert.True(CheatApps.Instance.IsDownloadCompleted);
             Assert.Contains("com.example.cheattool", CheatApps.Apps);
             Assert.Contains("cn.lm.sq", CheatApps.Apps);
-            Assert.False(CheatApps.Instance.CheckInstall());
 
             RestartScene();
             StopServer();

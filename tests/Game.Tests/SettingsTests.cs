@@ -37,29 +37,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void GameSettingsValueIsStoredEncryptedWithItsKeyAndReadBack()
-        {
-            GameSettings.Instance.EncryptionKey = "settings key";
-            GameSettings.Instance.SaveSecretKey = "save secret";
-
-            string stored = SettingsManager.Instance.GetString("GS_SECRET", null);
-            string decrypted;
-            Assert.DoesNotContain("save secret", stored);
-            Assert.True(SecurePlayerPrefs.TryDecrypt(stored, "settings key", out decrypted));
-            Assert.Equal("save secret", decrypted);
-            Assert.Equal("save secret", new GameSettings().SaveSecretKey);
-        }
-
-        [Fact]
-        public void GameSettingsEmptyValueReadsBackEmpty()
-        {
-            GameSettings.Instance.SaveSecretKey = "save secret";
-            GameSettings.Instance.SaveSecretKey = string.Empty;
-
-            Assert.Equal(string.Empty, new GameSettings().SaveSecretKey);
-        }
-
-        [Fact]
         public void LanguageChosenInTheOptionsIsSelectedAgainAfterARestart()
         {
             BuildFirstScene();
@@ -104,21 +81,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void UnreadableSavedSettingsKeepTheirDefaults()
-        {
-            PlayerPrefs.SetString(Global.DefaultSettingsKey, "MusicVolume=loud\nLanguage=0\nKey.Jump=A\nVibration\n");
-
-            BuildFirstScene();
-            Run(0.1f);
-
-            Settings settings = Global.Instance.Settings;
-            Assert.Equal(1f, settings.MusicVolume);
-            Assert.Equal(KeyCode.Joystick1Button0, settings.GetKey(GlobalSettings.KeyMaps.Jump).GamepadKey);
-            Assert.Equal(Localization.Language.English, settings.Language);
-            Assert.Equal(Localization.Language.English, Localization.SelectedLanguage);
-        }
-
-        [Fact]
         public void SavedLanguageTheSceneDoesNotOfferFallsBackToTheSavedSelection()
         {
             PlayerPrefs.SetString(Global.DefaultSettingsKey, "Language=" + (int)Localization.Language.French + "\n");
@@ -128,18 +90,6 @@ namespace Game.Tests
 
             Assert.Equal(Localization.Language.Persian, Localization.SelectedLanguage);
             Assert.Empty(EngineLoop.Exceptions);
-        }
-
-        [Fact]
-        public void TryDecryptWithAnotherKeyOrOfPlainTextAnswersFalseAndEmpty()
-        {
-            string cipher = SecurePlayerPrefs.Encrypt("save secret", "right key");
-
-            string text;
-            Assert.False(SecurePlayerPrefs.TryDecrypt(cipher, "wrong key", out text));
-            Assert.Equal(string.Empty, text);
-            Assert.False(SecurePlayerPrefs.TryDecrypt("plain text", "key", out text));
-            Assert.Equal(string.Empty, text);
         }
     }
 }

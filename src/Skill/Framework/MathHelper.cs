@@ -23,7 +23,7 @@ namespace Skill.Framework
         /// </summary>
         public static Vector3 Modify(this Vector3 v, float? x = null, float? y = null, float? z = null)
         {
-            return new Vector3(x ?? v.x, y ?? v.y, z ?? v.z);
+            return new Vector3(x.HasValue ? x.Value : v.x, y.HasValue ? y.Value : v.y, z.HasValue ? z.Value : v.z);
         }
 
         /// <summary>

@@ -56,7 +56,9 @@ namespace Skill.Framework
         /// </summary>
         public virtual void SetDefaultInputSettings()
         {
-            _Keys = CreateInputKeys() ?? new KeyMap[0];
+            _Keys = CreateInputKeys();
+            if (_Keys == null)
+                _Keys = new KeyMap[0];
             for (int i = 0; i < _Keys.Length; i++)
                 _Keys[i].Index = i;
         }

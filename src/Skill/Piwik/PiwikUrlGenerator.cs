@@ -16,7 +16,7 @@ namespace Skill.Piwik
         public PiwikUrlGenerator(int gameId, string baseUrl)
         {
             _GameId = gameId;
-            _BaseUrl = baseUrl ?? string.Empty;
+            _BaseUrl = baseUrl != null ? baseUrl : string.Empty;
         }
 
         /// <summary> Request that reports an event (category, action and optional name and value) </summary>
@@ -45,7 +45,7 @@ namespace Skill.Piwik
         /// <summary> Request that reports a view of the page (screen) with the given title </summary>
         public string GetUrlTrackPageView(string title)
         {
-            return GetBaseUrl() + "&action_name=" + Escape(title ?? string.Empty);
+            return GetBaseUrl() + "&action_name=" + Escape(title != null ? title : string.Empty);
         }
 
         private string GetBaseUrl()
@@ -56,7 +56,7 @@ namespace Skill.Piwik
 
         private static string Escape(string text)
         {
-            return Uri.EscapeDataString(text ?? string.Empty);
+            return Uri.EscapeDataString(text != null ? text : string.Empty);
         }
     }
 }

@@ -49,8 +49,8 @@ namespace UnityEngine
                 }
             }
             Transform t = root._Transform;
-            t._LocalPosition = position ?? source._Transform.position;
-            t._LocalRotation = rotation ?? source._Transform.rotation;
+            t._LocalPosition = position.HasValue ? position.Value : source._Transform.position;
+            t._LocalRotation = rotation.HasValue ? rotation.Value : source._Transform.rotation;
             t._LocalScale = source._Transform._LocalScale;
             root._IsAsset = false;
             LiveChanged(root, false);

@@ -41,7 +41,7 @@ namespace UnityEngine
             get { return _Keys.ToArray(); }
             set
             {
-                _Keys = new List<Keyframe>(value ?? new Keyframe[0]);
+                _Keys = new List<Keyframe>(value != null ? value : new Keyframe[0]);
                 _Keys.Sort((a, b) => a.time.CompareTo(b.time));
             }
         }

@@ -147,7 +147,7 @@ namespace UnityEngine
     {
         private readonly List<KeyValuePair<string, string>> _Fields = new List<KeyValuePair<string, string>>();
 
-        public void AddField(string fieldName, string value) { _Fields.Add(new KeyValuePair<string, string>(fieldName, value ?? string.Empty)); }
+        public void AddField(string fieldName, string value) { _Fields.Add(new KeyValuePair<string, string>(fieldName, value != null ? value : string.Empty)); }
 
         public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
 

@@ -29,6 +29,14 @@ namespace UnityEngine.Events
                 call();
         }
 
-        private List<UnityAction> Listeners { get { return _Listeners ?? (_Listeners = new List<UnityAction>()); } }
+        private List<UnityAction> Listeners
+        {
+            get
+            {
+                if (_Listeners == null)
+                    _Listeners = new List<UnityAction>();
+                return _Listeners;
+            }
+        }
     }
 }

@@ -31,7 +31,7 @@ namespace UnityEngine.UI
     {
         private string _Text = string.Empty;
 
-        public virtual string text { get { return _Text; } set { _Text = value ?? string.Empty; } }
+        public virtual string text { get { return _Text; } set { _Text = value != null ? value : string.Empty; } }
 
         public Font font { get; set; }
 

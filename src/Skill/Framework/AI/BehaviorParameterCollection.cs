@@ -9,7 +9,7 @@ namespace Skill.Framework.AI
 
         public BehaviorParameterCollection(params BehaviorParameter[] parameters)
         {
-            _Parameters = parameters ?? new BehaviorParameter[0];
+            _Parameters = parameters != null ? parameters : new BehaviorParameter[0];
         }
 
         /// <summary>

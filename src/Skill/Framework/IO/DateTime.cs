@@ -83,12 +83,12 @@ namespace Skill.Framework.IO
         /// </summary>
         public void Validate()
         {
-            _Year = Math.Clamp(_Year, 1, 9999);
-            _Month = Math.Clamp(_Month, 1, 12);
-            _Day = Math.Clamp(_Day, 1, System.DateTime.DaysInMonth(_Year, _Month));
-            _Hour = Math.Clamp(_Hour, 0, 23);
-            _Minute = Math.Clamp(_Minute, 0, 59);
-            _Second = Math.Clamp(_Second, 0, 59);
+            _Year = UnityEngine.Mathf.Clamp(_Year, 1, 9999);
+            _Month = UnityEngine.Mathf.Clamp(_Month, 1, 12);
+            _Day = UnityEngine.Mathf.Clamp(_Day, 1, System.DateTime.DaysInMonth(_Year, _Month));
+            _Hour = UnityEngine.Mathf.Clamp(_Hour, 0, 23);
+            _Minute = UnityEngine.Mathf.Clamp(_Minute, 0, 59);
+            _Second = UnityEngine.Mathf.Clamp(_Second, 0, 59);
         }
 
         /// <summary>
@@ -111,7 +111,7 @@ namespace Skill.Framework.IO
 
         public override int GetHashCode()
         {
-            return HashCode.Combine(_Year, _Month, _Day, _Hour, _Minute, _Second);
+            return ((((_Year * 13 + _Month) * 32 + _Day) * 24 + _Hour) * 60 + _Minute) * 60 + _Second;
         }
 
         public void Save(XmlElement e, XmlSaveStream stream)

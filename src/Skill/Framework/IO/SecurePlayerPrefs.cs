@@ -7,16 +7,10 @@ namespace Skill.Framework.IO
 {
     /// <summary>
     /// Encryption of the values the game stores (PlayerPrefs entries, save files, cloud saves):
-    /// AES-GCM with a key derived from the given key (PBKDF2-SHA256 over a random salt).
+    /// AES with a key hashed from the given key (SHA-256) and a random IV before the cipher.
     /// </summary>
     public static class SecurePlayerPrefs
     {
-        private const int SaltSize = 16;
-        private const int NonceSize = 12;
-        private const int TagSize = 16;
-        private const int KeySize = 32;
-        private const int Iterations = 10000;
-
         /// <summary>
         /// Whether PlayerPrefs has an entry under the key (encrypted values are stored under their
         /// plain key).
@@ -27,22 +21,20 @@ namespace Skill.Framework.IO
         }
 
         /// <summary>
-        /// Encrypt the text with the key; the result is Base64 text (salt, nonce, tag, cipher).
-        /// Each call gives a different result for the same text.
+        /// Encrypt the text with the key; the result is Base64 text (IV, cipher).
         /// </summary>
         public static string Encrypt(string text, string key)
         {
-            byte[] plain = Encoding.UTF8.GetBytes(text ?? string.Empty);
-            byte[] data = new byte[SaltSize + NonceSize + TagSize + plain.Length];
-            RandomNumberGenerator.Fill(new Span<byte>(data, 0, SaltSize + NonceSize));
-            byte[] derivedKey = DeriveKey(key, data);
-            using (AesGcm aes = new AesGcm(derivedKey, TagSize))
+            using (Aes aes = CreateAes(key))
+            using (ICryptoTransform encryptor = aes.CreateEncryptor())
             {
-                aes.Encrypt(new ReadOnlySpan<byte>(data, SaltSize, NonceSize), plain,
-                    new Span<byte>(data, SaltSize + NonceSize + TagSize, plain.Length),
-                    new Span<byte>(data, SaltSize + NonceSize, TagSize));
+                byte[] plain = Encoding.UTF8.GetBytes(text);
+                byte[] cipher = encryptor.TransformFinalBlock(plain, 0, plain.Length);
+                byte[] data = new byte[aes.IV.Length + cipher.Length];
+                Array.Copy(aes.IV, data, aes.IV.Length);
+                Array.Copy(cipher, 0, data, aes.IV.Length, cipher.Length);
+                return System.Convert.ToBase64String(data);
             }
-            return System.Convert.ToBase64String(data);
         }
 
         /// <summary>
@@ -52,37 +44,36 @@ namespace Skill.Framework.IO
         public static bool TryDecrypt(string cipher, string key, out string text)
         {
             text = string.Empty;
-            if (string.IsNullOrEmpty(cipher)) return false;
-
-            byte[] data = new byte[cipher.Length];
-            int length;
-            if (!System.Convert.TryFromBase64String(cipher, data, out length) || length < SaltSize + NonceSize + TagSize)
-                return false;
-
-            int plainLength = length - SaltSize - NonceSize - TagSize;
-            byte[] plain = new byte[plainLength];
             try
             {
-                using (AesGcm aes = new AesGcm(DeriveKey(key, data), TagSize))
+                byte[] data = System.Convert.FromBase64String(cipher);
+                using (Aes aes = CreateAes(key))
                 {
-                    aes.Decrypt(new ReadOnlySpan<byte>(data, SaltSize, NonceSize),
-                        new ReadOnlySpan<byte>(data, SaltSize + NonceSize + TagSize, plainLength),
-                        new ReadOnlySpan<byte>(data, SaltSize + NonceSize, TagSize), plain);
+                    byte[] iv = new byte[aes.BlockSize / 8];
+                    Array.Copy(data, iv, iv.Length);
+                    aes.IV = iv;
+                    using (ICryptoTransform decryptor = aes.CreateDecryptor())
+                    {
+                        text = Encoding.UTF8.GetString(decryptor.TransformFinalBlock(data, iv.Length, data.Length - iv.Length));
+                    }
                 }
-                text = Encoding.UTF8.GetString(plain);
                 return true;
             }
-            catch (CryptographicException)
+            catch (Exception)
             {
+                text = string.Empty;
                 return false;
             }
         }
 
-        private static byte[] DeriveKey(string key, byte[] data)
+        private static Aes CreateAes(string key)
         {
-            byte[] salt = new byte[SaltSize];
-            Array.Copy(data, salt, SaltSize);
-            return Rfc2898DeriveBytes.Pbkdf2(Encoding.UTF8.GetBytes(key ?? string.Empty), salt, Iterations, HashAlgorithmName.SHA256, KeySize);
+            Aes aes = Aes.Create();
+            using (SHA256 sha = SHA256.Create())
+            {
+                aes.Key = sha.ComputeHash(Encoding.UTF8.GetBytes(key));
+            }
+            return aes;
         }
     }
 }

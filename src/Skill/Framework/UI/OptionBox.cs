@@ -90,7 +90,7 @@ namespace Skill.Framework.UI
         {
             if (Label != null)
             {
-                Label.text = SelectedOption ?? string.Empty;
+                Label.text = SelectedOption != null ? SelectedOption : string.Empty;
             }
         }
     }
