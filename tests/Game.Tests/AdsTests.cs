@@ -227,7 +227,7 @@ namespace Game.Tests
             Assert.Equal(coins + GameDatabase.Instance.Gifts[0].Coins, Profile.Coins);
             Assert.Equal(1, Profile.GiftIndex);
             Assert.Same(SharedMenu.Instance.TransactionDialog, GameMainMenu.Instance.TopDialog);
-            Assert.False(dialog.IsVisible);
+            Assert.False(GameMainMenu.Instance.IsInStack(dialog));
         }
 
         [Fact]

@@ -243,7 +243,7 @@ namespace Game.Tests
             for (int i = 0; i < tally.Icons.Length; i++)
                 tally.Icons[i] = new EndSceneScores.EnemyIcon { Type = (EnemyType)i };
 
-            GameObject item = new GameObject("EnemyItem");
+            GameObject item = new GameObject("EnemyItem", typeof(RectTransform));
             EngineLoop.SetResource("Tests/EnemyItem", item);
             EnemyCountItem count = item.AddComponent<EnemyCountItem>();
             count.Icon = Child<Image>("Icon", item);
