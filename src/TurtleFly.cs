@@ -207,6 +207,8 @@ public class TurtleFly : Enemy
         {
             return;
         }
+        // TurtleFlyHorizontal flies along x in its own Update and takes only Enemy's from here.
+        if (this is TurtleFlyHorizontal) { base.Update(); return; }
 
         _Height.Update(_Smoothing);
         if (_IsGoingUp)

@@ -1,24 +1,18 @@
 using UnityEngine;
 using Skill.Framework;
-using Skill.Framework.Managers;
 
 /// <summary>
 /// Flying turtle that flies back and forth along x, from its start to Width beyond it (Width may
-/// be negative), turning to face where it goes. A hit drops a walking Turtle. (TurtleFly is its
-/// vertical sibling.)
+/// be negative), turning to face where it goes. A hit drops a walking Turtle. The score, the hit
+/// (FallDirection 0: the turtle drops facing away), the death and Threshold are those of
+/// TurtleFly, its vertical sibling, whose height bob it skips.
 /// </summary>
-public class TurtleFlyHorizontal : Enemy
+public class TurtleFlyHorizontal : TurtleFly
 {
     /// <summary>
     /// Distance flown from the start along x.
     /// </summary>
     public float Width = 4f;
-    /// <summary>
-    /// Distance from either end at which the turtle turns back.
-    /// </summary>
-    public float Threshold = 0.2f;
-    public GameObject TurtlePrefab;
-    public GameObject DeadPrefab;
     public SmoothingParameters OutSmoothing = new SmoothingParameters();
     public SmoothingParameters BackSmoothing = new SmoothingParameters();
 
@@ -26,15 +20,6 @@ public class TurtleFlyHorizontal : Enemy
     private bool _IsGoingOut;
     private Smoothing _Offset;
     private SmoothingParameters _Smoothing;
-
-    public override int Score
-    {
-        get
-        {
-            // Worth twice a walking turtle, as TurtleFly.
-            return ScoreValues.Turtle * 2;
-        }
-    }
 
     protected override void Start()
     {
@@ -58,40 +43,6 @@ public class TurtleFlyHorizontal : Enemy
         _Offset.Target = 0;
         _Smoothing = BackSmoothing;
         SetFaceDirection(Width < 0 ? 1 : -1, false);
-    }
-
-    public override void OnDamage(float damage)
-    {
-        // Drops a walking turtle that faces away and turns to the player on landing; the full
-        // double Score is awarded. Without a turtle prefab nothing is scored.
-        if (TurtlePrefab != null)
-        {
-            DisableColliders();
-            GameObject turtle = CacheManager.Spawn(TurtlePrefab, transform.position, transform.rotation);
-            Turtle enemy = turtle.GetComponent<Turtle>();
-            enemy.BackOnGround = true;
-            enemy.SetFaceDirection(-_FaceDirectionX, true);
-            SaveGame.AddScore(Score);
-            SaveGame.AddEnemy(Type);
-            ScoreHud.ShowScore(transform.position, Score, 0.5f);
-        }
-        DestroySelf();
-    }
-
-    public override void OnDie(int scoreFactor = 1)
-    {
-        if (IsDead)
-        {
-            return;
-        }
-        base.OnDie(scoreFactor);
-        if (DeadPrefab != null)
-        {
-            GameObject dead = CacheManager.Spawn(DeadPrefab, transform.position, DeadPrefab.transform.rotation);
-            Kill kill = dead.GetComponent<Kill>();
-            kill.Die();
-        }
-        DestroySelf();
     }
 
     protected override void Update()
@@ -123,11 +74,6 @@ public class TurtleFlyHorizontal : Enemy
             transform.position = position;
         }
         base.Update();
-    }
-
-    protected override void FixedUpdate()
-    {
-
     }
 
     private void OnDrawGizmos()

@@ -195,7 +195,12 @@ namespace Game.Tests
             Assert.False(player.IsDead);
             Assert.Equal(PlayerSize.Small, player.Size);
             Assert.True(level.Timer.TimeLeft >= 29 && level.Timer.TimeLeft <= 30);
-            Assert.Contains(player.GetComponentsInChildren<BlinkRenderer>(), b => b.IsBlinking);
+            // blinking: the shown body's mesh is hidden and shown again within an interval or so
+            Renderer mesh = player.GetComponentInChildren<SkinnedMeshRenderer>();
+            bool shown = mesh.enabled;
+            for (int i = 0; i < 10 && mesh.enabled == shown; i++)
+                EngineLoop.Frame();
+            Assert.NotEqual(shown, mesh.enabled);
             Assert.False(level.Hud.SaveMeInfo.activeSelf);
             Assert.Equal(SaveGame.StartLifeCount - 1, SaveGame.Lifes);
             Assert.Equal("world1-1", SceneManager.GetActiveScene().name);

@@ -4,23 +4,11 @@ using UnityEngine;
 namespace Skill.Framework
 {
     /// <summary>
-    /// Subtitles of an audio clip: the texts shown while it plays.
+    /// The subtitle entry of an audio clip in a Dictionary: the clip it belongs to.
     /// </summary>
     [Serializable]
     public class AudioClipSubtitle
     {
-        /// <summary>
-        /// A text shown from Time for Duration seconds of the clip.
-        /// </summary>
-        [Serializable]
-        public class Subtitle
-        {
-            public float Time;
-            public float Duration;
-            public string Text;
-        }
-
         public AudioClip Clip;
-        public Subtitle[] Titles;
     }
 }

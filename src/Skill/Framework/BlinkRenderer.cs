@@ -15,8 +15,6 @@ namespace Skill.Framework
         private TimeWatch _IntervalTW;
         private bool _Visible = true;
 
-        public bool IsBlinking { get { return _BlinkTW.IsEnabled; } }
-
         /// <summary> Blink for the given seconds </summary>
         public void Blink(float time)
         {

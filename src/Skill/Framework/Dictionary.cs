@@ -50,7 +50,7 @@ namespace Skill.Framework
         }
 
         /// <summary>
-        /// Subtitles of the clip; one with no titles when the dictionary has none for it.
+        /// Subtitles of the clip; one with only the clip when the dictionary has none for it.
         /// </summary>
         public AudioClipSubtitle GetSubtitle(AudioClip clip)
         {

@@ -8,10 +8,8 @@ namespace Skill.Plugins
         bool GetBool(string name, bool defaultValue = false);
         string GetString(string name, string defaultValue);
         int GetInt(string name, int defaultValue = 0);
-        float GetFloat(string name, float defaultValue = 0);
         void Set(string name, bool value);
         void Set(string name, string value);
         void Set(string name, int value);
-        void Set(string name, float value);
     }
 }

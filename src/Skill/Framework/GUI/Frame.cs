@@ -7,14 +7,12 @@ namespace Skill.Framework.GUI
     /// </summary>
     public class Frame
     {
-        public string Name { get; private set; }
         public Rect Position { get; set; }
         public Grid Grid { get; private set; }
         public ControlCollection Controls { get; private set; }
 
         public Frame(string name)
         {
-            Name = name;
             Grid = new Grid();
             Controls = new ControlCollection();
         }

@@ -7,7 +7,6 @@ namespace Skill.Framework.IO
     {
         IProfile[] GetProfiles();
         void AddProfile(IProfile profile);
-        void RemoveAllProfiles();
         void ReplaceProfile(int index, IProfile newProfile);
         int ActiveProfileIndex { get; set; }
     }

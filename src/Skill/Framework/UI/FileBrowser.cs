@@ -4,22 +4,18 @@ using UnityEngine;
 namespace Skill.Framework.UI
 {
     /// <summary>
-    /// Lists the folders of CurrentPath as BrowserPathItems under Content; clicking one opens it.
+    /// Lists the subfolders of a clicked BrowserPathItem's folder as BrowserPathItems under Content.
     /// </summary>
     public class FileBrowser : MonoBehaviour
     {
         public BrowserPathItem ItemPrefab;
         public RectTransform Content;
 
-        /// <summary> The folder whose subfolders are listed </summary>
-        public string CurrentPath { get; private set; }
-
         /// <summary>
         /// List the subfolders of path (none when it does not exist)
         /// </summary>
-        public void Browse(string path)
+        private void Browse(string path)
         {
-            CurrentPath = path;
             Utility.DestroyChildren(Content);
             if (!Directory.Exists(path)) return;
             string[] folders = Directory.GetDirectories(path);
