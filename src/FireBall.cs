@@ -18,7 +18,9 @@ public class FireBall : DynamicBehaviour
     private float _VerticalSpeed;
     private TimeWatch _LifeTW;
 
-    /// <summary> Start flying (direction: 1 right, -1 left) </summary>
+    /// <summary>
+    /// Start flying (direction: 1 right, -1 left)
+    /// </summary>
     public void Throw(float direction)
     {
         _Direction = direction;

@@ -11,13 +11,21 @@ public class Flagpole : MonoBehaviour
 {
     public static Flagpole Instance { get; private set; }
 
-    /// <summary> Height of the pole above this object's position (the foot of the pole) </summary>
+    /// <summary>
+    /// Height of the pole above this object's position (the foot of the pole)
+    /// </summary>
     public float Height = 9;
-    /// <summary> Optional flag that slides down with the player </summary>
+    /// <summary>
+    /// Optional flag that slides down with the player
+    /// </summary>
     public Transform Flag;
-    /// <summary> Sliding speed in units per second </summary>
+    /// <summary>
+    /// Sliding speed in units per second
+    /// </summary>
     public float SlideSpeed = 6;
-    /// <summary> Seconds the player walks right after leaving the pole </summary>
+    /// <summary>
+    /// Seconds the player walks right after leaving the pole
+    /// </summary>
     public float WalkTime = 2;
 
     public bool IsCaptured { get; private set; }

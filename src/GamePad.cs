@@ -10,7 +10,9 @@ public class GamePad : MonoBehaviour
 
     public GamePadInterface[] Pads;
 
-    /// <summary> The active control scheme </summary>
+    /// <summary>
+    /// The active control scheme
+    /// </summary>
     public GamePadInterface Interface { get; private set; }
 
     void Awake()
@@ -25,7 +27,9 @@ public class GamePad : MonoBehaviour
             Instance = null;
     }
 
-    /// <summary> Select the pad of the current controller setting </summary>
+    /// <summary>
+    /// Select the pad of the current controller setting
+    /// </summary>
     public void UpdatePad()
     {
         var controller = GlobalSettings.MyInstance.Controller;

@@ -6,7 +6,9 @@ using UnityEngine;
 /// </summary>
 public abstract class GamePadInterface : MonoBehaviour
 {
-    /// <summary> The controller setting this scheme serves </summary>
+    /// <summary>
+    /// The controller setting this scheme serves
+    /// </summary>
     public abstract ControllerType Type { get; }
     public abstract float Horizontal { get; }
     public abstract float Vertical { get; }

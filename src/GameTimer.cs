@@ -11,20 +11,30 @@ public class GameTimer : MonoBehaviour
 {
     public static GameTimer Instance { get; private set; }
 
-    /// <summary> Seconds of the level </summary>
+    /// <summary>
+    /// Seconds of the level
+    /// </summary>
     public float LevelTime = 300;
-    /// <summary> Below this many seconds the fast music plays </summary>
+    /// <summary>
+    /// Below this many seconds the fast music plays
+    /// </summary>
     public float HarryTime = 100;
-    /// <summary> Seconds the time-over offer waits for a purchase </summary>
+    /// <summary>
+    /// Seconds the time-over offer waits for a purchase
+    /// </summary>
     public float BuyTimeWait = 5;
-    /// <summary> Optional label of the seconds left </summary>
+    /// <summary>
+    /// Optional label of the seconds left
+    /// </summary>
     public Text Text;
 
     private TimeWatch _TimeOverTW;
 
     public float TimeLeft { get; private set; }
     public bool TimerEnable { get; private set; }
-    /// <summary> Time is short (fast music) </summary>
+    /// <summary>
+    /// Time is short (fast music)
+    /// </summary>
     public bool Harry { get; private set; }
 
     void Awake()
@@ -93,7 +103,9 @@ public class GameTimer : MonoBehaviour
             Hud.Instance.TimeOverInfo.SetActive(false);
     }
 
-    /// <summary> Add seconds (bought time); the music follows the new hurry state </summary>
+    /// <summary>
+    /// Add seconds (bought time); the music follows the new hurry state
+    /// </summary>
     public void AddMoreTime(float time)
     {
         bool harry = Harry;
@@ -105,7 +117,9 @@ public class GameTimer : MonoBehaviour
         }
     }
 
-    /// <summary> Set the seconds left and run the timer again (the caller picks the music) </summary>
+    /// <summary>
+    /// Set the seconds left and run the timer again (the caller picks the music)
+    /// </summary>
     public void ReTime(float time)
     {
         EndTimeOver();
@@ -115,7 +129,9 @@ public class GameTimer : MonoBehaviour
         UpdateText();
     }
 
-    /// <summary> Turn the seconds left into score (ScoreValues.Second each) and stop the timer </summary>
+    /// <summary>
+    /// Turn the seconds left into score (ScoreValues.Second each) and stop the timer
+    /// </summary>
     public void AddLeftToScoreNoFirework()
     {
         SaveGame.AddScore(Mathf.FloorToInt(TimeLeft) * ScoreValues.Second);

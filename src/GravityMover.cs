@@ -14,7 +14,9 @@ public class GravityMover : DynamicBehaviour
     /// </summary>
     public Vector3 MoveDirection = Vector3.right;
     public float Speed = 10;
-    /// <summary> Degrees above MoveDirection; 0 throws level, negative throws downward </summary>
+    /// <summary>
+    /// Degrees above MoveDirection; 0 throws level, negative throws downward
+    /// </summary>
     public float Angle = 45;
 
     private bool _IsMoving;

@@ -9,7 +9,9 @@ using Skill.Plugins;
 /// </summary>
 public class InitializeGame : CloudInterface
 {
-    /// <summary> True once the cloud profile was fetched and applied </summary>
+    /// <summary>
+    /// True once the cloud profile was fetched and applied
+    /// </summary>
     public static new bool GameLoaded { get; private set; }
 
     public InitGameContinue Continue;

@@ -10,11 +10,17 @@ public class LevelSettings : MonoBehaviour
 {
     public static LevelSettings Instance { get; private set; }
 
-    /// <summary> Below this height the player dies and objects are removed </summary>
+    /// <summary>
+    /// Below this height the player dies and objects are removed
+    /// </summary>
     public float DeadHeight = -5;
-    /// <summary> The level starts under water </summary>
+    /// <summary>
+    /// The level starts under water
+    /// </summary>
     public bool Swim;
-    /// <summary> Particle spawned where a kicked shell hits an enemy </summary>
+    /// <summary>
+    /// Particle spawned where a kicked shell hits an enemy
+    /// </summary>
     public GameObject HitParticle;
 
     void Awake()

@@ -40,13 +40,17 @@ public class MusicPlayer : MonoBehaviour
         _Audio.Stop();
     }
 
-    /// <summary> Play the normal music (from the start when restart is true) </summary>
+    /// <summary>
+    /// Play the normal music (from the start when restart is true)
+    /// </summary>
     public void PlayMusic(bool restart)
     {
         Play(Music, restart);
     }
 
-    /// <summary> Play the fast music (from the start when restart is true) </summary>
+    /// <summary>
+    /// Play the fast music (from the start when restart is true)
+    /// </summary>
     public void PlayFastMusic(bool restart)
     {
         Play(FastMusic, restart);

@@ -28,12 +28,18 @@ public class Player : DynamicBehaviour
     public float Acceleration = 20;
     public float JumpSpeed = 12;
     public float Gravity = -40;
-    /// <summary> Gravity while rising with the jump held (higher jumps) </summary>
+    /// <summary>
+    /// Gravity while rising with the jump held (higher jumps)
+    /// </summary>
     public float HoldJumpGravity = -18;
     public float MaxFallSpeed = 15;
-    /// <summary> Upward speed after stomping an enemy </summary>
+    /// <summary>
+    /// Upward speed after stomping an enemy
+    /// </summary>
     public float StompSpeed = 8;
-    /// <summary> Damage of a stomp or a kick </summary>
+    /// <summary>
+    /// Damage of a stomp or a kick
+    /// </summary>
     public float HeadDamage = 10;
     public float SwimSpeed = 2.5f;
     public float SwimJumpSpeed = 3;
@@ -41,19 +47,31 @@ public class Player : DynamicBehaviour
     public float SwimMaxFallSpeed = 2;
     public float SmallHeight = 0.9f;
     public float BigHeight = 1.8f;
-    /// <summary> Seconds of blinking (no damage) after a hit or a respawn </summary>
+    /// <summary>
+    /// Seconds of blinking (no damage) after a hit or a respawn
+    /// </summary>
     public float BlinkTime = 2;
-    /// <summary> Seconds between dying and the save-me offer or the reload </summary>
+    /// <summary>
+    /// Seconds between dying and the save-me offer or the reload
+    /// </summary>
     public float DeadTime = 3;
-    /// <summary> Seconds the save-me offer waits </summary>
+    /// <summary>
+    /// Seconds the save-me offer waits
+    /// </summary>
     public float SaveMeTime = 5;
     public float FireInterval = 0.3f;
     public float StarLerpSpeed = 4;
-    /// <summary> Fireball (FireBall) thrown by Fire() </summary>
+    /// <summary>
+    /// Fireball (FireBall) thrown by Fire()
+    /// </summary>
     public GameObject FirePrefab;
-    /// <summary> Where fireballs start (in front of the player's middle when null) </summary>
+    /// <summary>
+    /// Where fireballs start (in front of the player's middle when null)
+    /// </summary>
     public Transform FirePosition;
-    /// <summary> Body of each PlayerSize (a size without its own body uses the one before) </summary>
+    /// <summary>
+    /// Body of each PlayerSize (a size without its own body uses the one before)
+    /// </summary>
     public PlayerBody[] Bodies;
 
     private PlayerSize _Size;
@@ -82,24 +100,42 @@ public class Player : DynamicBehaviour
 
     public bool IsDead { get; private set; }
     public bool Swim { get; set; }
-    /// <summary> Standing on something (a contact with an upward normal holds) </summary>
+    /// <summary>
+    /// Standing on something (a contact with an upward normal holds)
+    /// </summary>
     public bool IsGrounded { get { return _Grounds.Count > 0; } }
-    /// <summary> In the air after a jump, a spring or a stomp, until landing </summary>
+    /// <summary>
+    /// In the air after a jump, a spring or a stomp, until landing
+    /// </summary>
     public bool IsJumping { get; private set; }
-    /// <summary> Height of the player above its position (its feet) </summary>
+    /// <summary>
+    /// Height of the player above its position (its feet)
+    /// </summary>
     public float Height { get { return _Size == PlayerSize.Small ? SmallHeight : BigHeight; } }
-    /// <summary> X moved by the player last frame </summary>
+    /// <summary>
+    /// X moved by the player last frame
+    /// </summary>
     public float DeltaMove { get; private set; }
-    /// <summary> Multiplier of enemy scores: 1 on the ground, one more for each stomp in the air </summary>
+    /// <summary>
+    /// Multiplier of enemy scores: 1 on the ground, one more for each stomp in the air
+    /// </summary>
     public int KillCombo { get; private set; }
-    /// <summary> Collider that enemies touch (the PlayerCollider's, else the player's own) </summary>
+    /// <summary>
+    /// Collider that enemies touch (the PlayerCollider's, else the player's own)
+    /// </summary>
     public Collider EnemyCollider { get; private set; }
-    /// <summary> Move added by a carrying lift, applied and cleared in the next Update </summary>
+    /// <summary>
+    /// Move added by a carrying lift, applied and cleared in the next Update
+    /// </summary>
     public Vector3 PullDown { get; set; }
-    /// <summary> Called once after the next move of the player, then cleared </summary>
+    /// <summary>
+    /// Called once after the next move of the player, then cleared
+    /// </summary>
     public ShiftHandler Shift { get; set; }
 
-    /// <summary> Size of the player; setting it changes the body at once, without flicker </summary>
+    /// <summary>
+    /// Size of the player; setting it changes the body at once, without flicker
+    /// </summary>
     public PlayerSize Size
     {
         get { return _Size; }
@@ -282,7 +318,9 @@ public class Player : DynamicBehaviour
 
     #region Contacts
 
-    /// <summary> Collision of a child collider, relayed by PlayerCollider </summary>
+    /// <summary>
+    /// Collision of a child collider, relayed by PlayerCollider
+    /// </summary>
     public void OnColliderCollide(Collision collision)
     {
         OnContact(collision);
@@ -363,7 +401,9 @@ public class Player : DynamicBehaviour
             OnDamage();
     }
 
-    /// <summary> Pick up a coin or a power-up; false when other is none </summary>
+    /// <summary>
+    /// Pick up a coin or a power-up; false when other is none
+    /// </summary>
     private bool TakeItem(Collider other)
     {
         Coin coin = other.GetComponentInParent<Coin>();
@@ -484,7 +524,9 @@ public class Player : DynamicBehaviour
         }
     }
 
-    /// <summary> Grow one step: Small to Big, Big to BigFire </summary>
+    /// <summary>
+    /// Grow one step: Small to Big, Big to BigFire
+    /// </summary>
     public void Grow()
     {
         if (_Size == PlayerSize.Small)
@@ -494,7 +536,9 @@ public class Player : DynamicBehaviour
         PlayerSounds.PlayPowerUp();
     }
 
-    /// <summary> A hit: shrink to Small and blink, or die when already small </summary>
+    /// <summary>
+    /// A hit: shrink to Small and blink, or die when already small
+    /// </summary>
     public void OnDamage()
     {
         if (IsDead || IsInvincible || _OnFlag) return;
@@ -508,7 +552,9 @@ public class Player : DynamicBehaviour
         Blink();
     }
 
-    /// <summary> Blink for BlinkTime, taking no damage </summary>
+    /// <summary>
+    /// Blink for BlinkTime, taking no damage
+    /// </summary>
     public void Blink()
     {
         _BlinkTW.Begin(BlinkTime);
@@ -517,7 +563,9 @@ public class Player : DynamicBehaviour
             body.Blink.Blink(BlinkTime);
     }
 
-    /// <summary> Throw a fireball (animation event of the PlayerBody) </summary>
+    /// <summary>
+    /// Throw a fireball (animation event of the PlayerBody)
+    /// </summary>
     public void Fire()
     {
         if (IsDead || _Size != PlayerSize.BigFire || FirePrefab == null) return;
@@ -533,7 +581,9 @@ public class Player : DynamicBehaviour
 
     #region Moves by others
 
-    /// <summary> Pushed (e.g. by wind); walls stop the push </summary>
+    /// <summary>
+    /// Pushed (e.g. by wind); walls stop the push
+    /// </summary>
     public void Move(Vector3 delta)
     {
         if (IsDead || _OnFlag || Transition.TansitionEnable) return;
@@ -542,7 +592,9 @@ public class Player : DynamicBehaviour
         transform.position += delta;
     }
 
-    /// <summary> Thrown up by a spring (power times JumpSpeed); running keeps the run speed in the air </summary>
+    /// <summary>
+    /// Thrown up by a spring (power times JumpSpeed); running keeps the run speed in the air
+    /// </summary>
     public void JumpSpring(float power, bool running)
     {
         if (IsDead) return;
@@ -550,7 +602,9 @@ public class Player : DynamicBehaviour
         LeaveGround(JumpSpeed * power);
     }
 
-    /// <summary> Whether the player may go into the pipe now (the input aside) </summary>
+    /// <summary>
+    /// Whether the player may go into the pipe now (the input aside)
+    /// </summary>
     public bool CanGoToPipe(Pipe pipe, PipeDirection direction)
     {
         return !IsDead && !_OnFlag && !Transition.TansitionEnable && (IsGrounded || Swim);
@@ -577,14 +631,18 @@ public class Player : DynamicBehaviour
         pipe.Enter(direction);
     }
 
-    /// <summary> After a respawn: no checkpoint until the player moved away (DynamicCheckPointSaver) </summary>
+    /// <summary>
+    /// After a respawn: no checkpoint until the player moved away (DynamicCheckPointSaver)
+    /// </summary>
     public void DisableCheckPoint()
     {
         if (DynamicCheckPointSaver.Instance != null)
             DynamicCheckPointSaver.Instance.SetPreSaveX(transform.position.x);
     }
 
-    /// <summary> Hold the flagpole at x: no input or gravity until FlagDown (Flagpole moves the player) </summary>
+    /// <summary>
+    /// Hold the flagpole at x: no input or gravity until FlagDown (Flagpole moves the player)
+    /// </summary>
     public void GetFlag(float x)
     {
         _OnFlag = true;
@@ -593,7 +651,9 @@ public class Player : DynamicBehaviour
         if (Anim != null) Anim.GetFlag.Set();
     }
 
-    /// <summary> Leave the flagpole </summary>
+    /// <summary>
+    /// Leave the flagpole
+    /// </summary>
     public void FlagDown()
     {
         _OnFlag = false;
@@ -604,7 +664,9 @@ public class Player : DynamicBehaviour
 
     #region Death
 
-    /// <summary> Die (a hit while small, time over) </summary>
+    /// <summary>
+    /// Die (a hit while small, time over)
+    /// </summary>
     public void Die()
     {
         Die(false);

@@ -22,7 +22,9 @@ public class PlayerSounds : MonoBehaviour
     public AudioClip Fire;
     public AudioClip Pipe;
     public AudioClip Dead;
-    /// <summary> Sound of a hit that shrinks the player; each area may set its own (ChangeAudio) </summary>
+    /// <summary>
+    /// Sound of a hit that shrinks the player; each area may set its own (ChangeAudio)
+    /// </summary>
     public AudioClip Damage;
 
     private AudioSource _Audio;

@@ -18,7 +18,9 @@ public class ScoreHud : MonoBehaviour
     public static ScoreHud Instance { get; private set; }
 
     public GameObject Prefab;
-    /// <summary> Rising speed in units per second </summary>
+    /// <summary>
+    /// Rising speed in units per second
+    /// </summary>
     public float Speed = 1.5f;
 
     private List<Popup> _Popups = new List<Popup>();
@@ -34,13 +36,17 @@ public class ScoreHud : MonoBehaviour
             Instance = null;
     }
 
-    /// <summary> Show a score at the world position for duration seconds </summary>
+    /// <summary>
+    /// Show a score at the world position for duration seconds
+    /// </summary>
     public static void ShowScore(Vector3 position, int score, float duration)
     {
         ShowScore(position, score.ToString(), duration);
     }
 
-    /// <summary> Show a text (e.g. "1 Up") at the world position for duration seconds </summary>
+    /// <summary>
+    /// Show a text (e.g. "1 Up") at the world position for duration seconds
+    /// </summary>
     public static void ShowScore(Vector3 position, string text, float duration)
     {
         if (Instance == null || Instance.Prefab == null) return;
@@ -59,7 +65,9 @@ public class ScoreHud : MonoBehaviour
         Instance._Popups.Add(popup);
     }
 
-    /// <summary> Remove every popup </summary>
+    /// <summary>
+    /// Remove every popup
+    /// </summary>
     public static void Clear()
     {
         if (Instance == null) return;

@@ -9,7 +9,9 @@ public class SharedMenu : MonoBehaviour
 {
     public static SharedMenu Instance { get; private set; }
 
-    /// <summary> Icon of a coin, for dialogs about coins </summary>
+    /// <summary>
+    /// Icon of a coin, for dialogs about coins
+    /// </summary>
     public Sprite CoinIcon;
 
     [SerializeField] private Dialog _AskDialog;
@@ -21,11 +23,17 @@ public class SharedMenu : MonoBehaviour
 
     private MenuManager _ActiveMenu;
 
-    /// <summary> Yes/No question </summary>
+    /// <summary>
+    /// Yes/No question
+    /// </summary>
     public Dialog AskDialog { get { return Bind(_AskDialog); } set { _AskDialog = value; } }
-    /// <summary> Asks to pay coins (Yes/No) </summary>
+    /// <summary>
+    /// Asks to pay coins (Yes/No)
+    /// </summary>
     public Dialog CostDialog { get { return Bind(_CostDialog); } set { _CostDialog = value; } }
-    /// <summary> Tells of a done transaction </summary>
+    /// <summary>
+    /// Tells of a done transaction
+    /// </summary>
     public Dialog TransactionDialog { get { return Bind(_TransactionDialog); } set { _TransactionDialog = value; } }
     public StorePage Store { get { return Bind(_Store); } set { _Store = value; } }
     public MenuPage BuyCoin { get { return Bind(_BuyCoin); } set { _BuyCoin = value; } }

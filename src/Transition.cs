@@ -26,31 +26,57 @@ public class Transition : MonoBehaviour
     /// </summary>
     public static bool TansitionEnable { get; private set; }
 
-    /// <summary> The player arrives up out of a pipe whose top is DestPosition </summary>
+    /// <summary>
+    /// The player arrives up out of a pipe whose top is DestPosition
+    /// </summary>
     public bool PipeOut;
-    /// <summary> The player arrives climbing up to DestPosition from below </summary>
+    /// <summary>
+    /// The player arrives climbing up to DestPosition from below
+    /// </summary>
     public bool BeanUp;
-    /// <summary> Where the player arrives (the player stays in place when null) </summary>
+    /// <summary>
+    /// Where the player arrives (the player stays in place when null)
+    /// </summary>
     public Transform DestPosition;
-    /// <summary> Height of the camera at the destination </summary>
+    /// <summary>
+    /// Height of the camera at the destination
+    /// </summary>
     public float CameraY = 2f;
-    /// <summary> Below this height the player dies at the destination (LevelSettings.DeadHeight) </summary>
+    /// <summary>
+    /// Below this height the player dies at the destination (LevelSettings.DeadHeight)
+    /// </summary>
     public float DeadHeight = -5f;
-    /// <summary> The camera stays still at the destination instead of following the player </summary>
+    /// <summary>
+    /// The camera stays still at the destination instead of following the player
+    /// </summary>
     public bool FixedCamera;
-    /// <summary> X of the fixed camera, from DestPosition </summary>
+    /// <summary>
+    /// X of the fixed camera, from DestPosition
+    /// </summary>
     public float FixedCameraOffset;
-    /// <summary> The destination is under water </summary>
+    /// <summary>
+    /// The destination is under water
+    /// </summary>
     public bool Swim;
-    /// <summary> Music of the destination (the music does not change when null) </summary>
+    /// <summary>
+    /// Music of the destination (the music does not change when null)
+    /// </summary>
     public AudioClip Music;
-    /// <summary> Music of the destination when time is short </summary>
+    /// <summary>
+    /// Music of the destination when time is short
+    /// </summary>
     public AudioClip FastMusic;
-    /// <summary> Damage sound of the destination </summary>
+    /// <summary>
+    /// Damage sound of the destination
+    /// </summary>
     public AudioClip DamageSound;
-    /// <summary> Objects shown at the destination </summary>
+    /// <summary>
+    /// Objects shown at the destination
+    /// </summary>
     public GameObject[] EnableBacks;
-    /// <summary> Objects hidden at the destination </summary>
+    /// <summary>
+    /// Objects hidden at the destination
+    /// </summary>
     public GameObject[] DisableBacks;
 
     /// <summary>

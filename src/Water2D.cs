@@ -7,15 +7,25 @@ using UnityEngine;
 /// </summary>
 public class Water2D : MonoBehaviour
 {
-    /// <summary> Units per second a wave travels </summary>
+    /// <summary>
+    /// Units per second a wave travels
+    /// </summary>
     public float WaveSpeed = 3f;
-    /// <summary> Distance between two crests </summary>
+    /// <summary>
+    /// Distance between two crests
+    /// </summary>
     public float WaveLength = 1.5f;
-    /// <summary> How fast a wave dies out (per second) </summary>
+    /// <summary>
+    /// How fast a wave dies out (per second)
+    /// </summary>
     public float Damping = 1.5f;
-    /// <summary> Height of a splash per unit of its speed </summary>
+    /// <summary>
+    /// Height of a splash per unit of its speed
+    /// </summary>
     public float SplashScale = 0.03f;
-    /// <summary> Largest rise or fall of the surface </summary>
+    /// <summary>
+    /// Largest rise or fall of the surface
+    /// </summary>
     public float MaxHeight = 0.5f;
 
     private struct Wave

@@ -11,12 +11,16 @@ public class Water2DRenderer : DynamicBehaviour
     public Water2D Water;
     public float Width = 10f;
     public float Height = 1f;
-    /// <summary> Points of the top edge per unit of width </summary>
+    /// <summary>
+    /// Points of the top edge per unit of width
+    /// </summary>
     public int Resolution = 4;
 
     public Vector3[] Surface { get; private set; }
 
-    /// <summary> x of the left edge; the transform is the centre of the bottom edge </summary>
+    /// <summary>
+    /// x of the left edge; the transform is the centre of the bottom edge
+    /// </summary>
     protected virtual float Left
     {
         get { return transform.position.x - Width * 0.5f; }

@@ -12,15 +12,25 @@ using Skill.Framework;
 /// </summary>
 public static class Program
 {
-    /// <summary> Game time run, in seconds </summary>
+    /// <summary>
+    /// Game time run, in seconds
+    /// </summary>
     private const float RunSeconds = 6f;
-    /// <summary> Length of one frame, in seconds </summary>
+    /// <summary>
+    /// Length of one frame, in seconds
+    /// </summary>
     private const float FrameSeconds = 1f / 30f;
-    /// <summary> Id of the game in the scene's components (log, market) </summary>
+    /// <summary>
+    /// Id of the game in the scene's components (log, market)
+    /// </summary>
     private const string AppId = "platformer";
-    /// <summary> The server stand-in the first scene is pointed at (none: the services fetch nothing) </summary>
+    /// <summary>
+    /// The server stand-in the first scene is pointed at (none: the services fetch nothing)
+    /// </summary>
     private static GameServer _Server;
-    /// <summary> Address that stands for the game's servers in this build </summary>
+    /// <summary>
+    /// Address that stands for the game's servers in this build
+    /// </summary>
     private static string LocalServer { get { return _Server != null ? _Server.BaseUrl : "http://127.0.0.1/"; } }
 
     public static int Main(string[] args)
@@ -330,7 +340,9 @@ public static class Program
         menuObject.AddComponent<Skill.Framework.UI.InfoDialog>().MediumDialog = info;
     }
 
-    /// <summary> A text label, child of parent </summary>
+    /// <summary>
+    /// A text label, child of parent
+    /// </summary>
     private static UnityEngine.UI.Text Label(string name, GameObject parent)
     {
         return Child(name, parent).AddComponent<UnityEngine.UI.Text>();
@@ -357,13 +369,17 @@ public static class Program
         settings.GiftCheckUrl = Url(Routes.GiftCheck);
     }
 
-    /// <summary> URL of a request to the server stand-in; empty without one </summary>
+    /// <summary>
+    /// URL of a request to the server stand-in; empty without one
+    /// </summary>
     private static string Url(string route)
     {
         return _Server != null ? _Server.Url(route) : string.Empty;
     }
 
-    /// <summary> An inactive object, child of parent when given </summary>
+    /// <summary>
+    /// An inactive object, child of parent when given
+    /// </summary>
     private static GameObject Inactive(string name, GameObject parent)
     {
         GameObject go = new GameObject(name);
@@ -373,7 +389,9 @@ public static class Program
         return go;
     }
 
-    /// <summary> A child of parent (active, so it follows the parent) </summary>
+    /// <summary>
+    /// A child of parent (active, so it follows the parent)
+    /// </summary>
     private static GameObject Child(string name, GameObject parent)
     {
         GameObject go = new GameObject(name);
@@ -381,7 +399,9 @@ public static class Program
         return go;
     }
 
-    /// <summary> A popup page or dialog (pulse, alpha group), inactive until shown </summary>
+    /// <summary>
+    /// A popup page or dialog (pulse, alpha group), inactive until shown
+    /// </summary>
     private static T Popup<T>(string name, GameObject parent) where T : Component
     {
         GameObject go = Inactive(name, parent);

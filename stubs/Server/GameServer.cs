@@ -26,19 +26,31 @@ namespace Server
         private readonly List<ReceivedRequest> _Requests = new List<ReceivedRequest>();
         private int _Port;
 
-        /// <summary> Data folder of the sample data that comes with the server (ServerData beside this assembly) </summary>
+        /// <summary>
+        /// Data folder of the sample data that comes with the server (ServerData beside this assembly)
+        /// </summary>
         public static string DefaultDataFolder { get { return Path.Combine(AppContext.BaseDirectory, "ServerData"); } }
 
-        /// <summary> Folder of the lists, media, gifts, purchases and secrets the server answers from </summary>
+        /// <summary>
+        /// Folder of the lists, media, gifts, purchases and secrets the server answers from
+        /// </summary>
         public string DataFolder { get; private set; }
-        /// <summary> Folder where the server keeps what it was sent (state.json) </summary>
+        /// <summary>
+        /// Folder where the server keeps what it was sent (state.json)
+        /// </summary>
         public string StorageFolder { get; private set; }
-        /// <summary> Secrets of Data/server.txt </summary>
+        /// <summary>
+        /// Secrets of Data/server.txt
+        /// </summary>
         public ServerSecrets Secrets { get; private set; }
-        /// <summary> "http://127.0.0.1:port/" while started </summary>
+        /// <summary>
+        /// "http://127.0.0.1:port/" while started
+        /// </summary>
         public string BaseUrl { get; private set; }
         public bool IsRunning { get { return _Listener != null && _Listener.IsListening; } }
-        /// <summary> When set, one line per request handled </summary>
+        /// <summary>
+        /// When set, one line per request handled
+        /// </summary>
         public TextWriter Log { get; set; }
 
         /// <param name="dataFolder"> Folder of the server's data (DefaultDataFolder when null) </param>
@@ -52,7 +64,9 @@ namespace Server
             LoadState();
         }
 
-        /// <summary> Full URL of a route, e.g. Url(Routes.SaveGame) </summary>
+        /// <summary>
+        /// Full URL of a route, e.g. Url(Routes.SaveGame)
+        /// </summary>
         public string Url(string route)
         {
             if (BaseUrl == null)
@@ -105,7 +119,9 @@ namespace Server
             BaseUrl = null;
         }
 
-        /// <summary> Every request handled so far, oldest first </summary>
+        /// <summary>
+        /// Every request handled so far, oldest first
+        /// </summary>
         public List<ReceivedRequest> Requests
         {
             get { lock (_Lock) return new List<ReceivedRequest>(_Requests); }
@@ -196,7 +212,9 @@ namespace Server
             }
         }
 
-        /// <summary> Fields of a query string or of an application/x-www-form-urlencoded body </summary>
+        /// <summary>
+        /// Fields of a query string or of an application/x-www-form-urlencoded body
+        /// </summary>
         private static Dictionary<string, string> ParseFields(string text)
         {
             Dictionary<string, string> fields = new Dictionary<string, string>();
@@ -214,7 +232,9 @@ namespace Server
             return fields;
         }
 
-        /// <summary> Lower-case hexadecimal md5 of the UTF-8 text, as the game signs its requests </summary>
+        /// <summary>
+        /// Lower-case hexadecimal md5 of the UTF-8 text, as the game signs its requests
+        /// </summary>
         public static string Md5(string text)
         {
             byte[] hash = MD5.HashData(Encoding.UTF8.GetBytes(text));
@@ -312,56 +332,92 @@ namespace Server
         #endregion
     }
 
-    /// <summary> Path of each request the game sends, relative to the server's address (GameServer.Url) </summary>
+    /// <summary>
+    /// Path of each request the game sends, relative to the server's address (GameServer.Url)
+    /// </summary>
     public static class Routes
     {
-        /// <summary> GameSettings.RequestUserIdUrl (CloudInterface.RequestId): devid, devmodel, market → "success|id" </summary>
+        /// <summary>
+        /// GameSettings.RequestUserIdUrl (CloudInterface.RequestId): devid, devmodel, market → "success|id"
+        /// </summary>
         public const string RequestUserId = "account/requestid";
-        /// <summary> GameSettings.LoadUrl (CloudInterface.LoadFromCloudById): userid → "success|content" or "success|empty" </summary>
+        /// <summary>
+        /// GameSettings.LoadUrl (CloudInterface.LoadFromCloudById): userid → "success|content" or "success|empty"
+        /// </summary>
         public const string LoadGame = "account/load";
-        /// <summary> GameSettings.SaveUrl (SaveGame cloud save, CloudInterface.SaveCloudById): userid, content → "success" </summary>
+        /// <summary>
+        /// GameSettings.SaveUrl (SaveGame cloud save, CloudInterface.SaveCloudById): userid, content → "success"
+        /// </summary>
         public const string SaveGame = "account/save";
-        /// <summary> GameSettings.RegisterEmailUrl (CloudInterface.SendVerification): email, lang → "success", the code is mailed </summary>
+        /// <summary>
+        /// GameSettings.RegisterEmailUrl (CloudInterface.SendVerification): email, lang → "success", the code is mailed
+        /// </summary>
         public const string RegisterEmail = "account/email";
-        /// <summary> GameSettings.VerifyUrl (CloudInterface.VerifyCode): email, code, userid, devid → "success|id of the e-mail's account" </summary>
+        /// <summary>
+        /// GameSettings.VerifyUrl (CloudInterface.VerifyCode): email, code, userid, devid → "success|id of the e-mail's account"
+        /// </summary>
         public const string VerifyEmail = "account/verify";
-        /// <summary> GameSettings.FreeUserIdUrl (CloudInterface, DeviceIdVerifier): userid, devid → "success" </summary>
+        /// <summary>
+        /// GameSettings.FreeUserIdUrl (CloudInterface, DeviceIdVerifier): userid, devid → "success"
+        /// </summary>
         public const string FreeUserId = "account/freeid";
-        /// <summary> GameSettings.GiftCheckUrl (GiftChecker): userid → "success|giftId|v1|v2..." or "nogift" </summary>
+        /// <summary>
+        /// GameSettings.GiftCheckUrl (GiftChecker): userid → "success|giftId|v1|v2..." or "nogift"
+        /// </summary>
         public const string GiftCheck = "gift/check";
-        /// <summary> Logger.PostUrl: gameid, type, version, condition, stacktrace, device → "success" </summary>
+        /// <summary>
+        /// Logger.PostUrl: gameid, type, version, condition, stacktrace, device → "success"
+        /// </summary>
         public const string Log = "log";
-        /// <summary> PiwikTracker.PiwikBaseUrl (the tracker appends "piwik.php?...") </summary>
+        /// <summary>
+        /// PiwikTracker.PiwikBaseUrl (the tracker appends "piwik.php?...")
+        /// </summary>
         public const string PiwikBase = "piwik/";
         public const string Piwik = "piwik/piwik.php";
-        /// <summary> AdvertisementManager.PostViewUrl: id, media, result → "success" </summary>
+        /// <summary>
+        /// AdvertisementManager.PostViewUrl: id, media, result → "success"
+        /// </summary>
         public const string AdViews = "ads/views";
-        /// <summary> CustomInterstitialManager.PostUrl: vidid, devid, gameid → "success" </summary>
+        /// <summary>
+        /// CustomInterstitialManager.PostUrl: vidid, devid, gameid → "success"
+        /// </summary>
         public const string VideoSuccess = "videoads/success";
-        /// <summary> DefaultServerSideVerification.BazaarAddress1 (the market's developer API, token) </summary>
+        /// <summary>
+        /// DefaultServerSideVerification.BazaarAddress1 (the market's developer API, token)
+        /// </summary>
         public const string BazaarToken = "bazaar/token/";
-        /// <summary> DefaultServerSideVerification.BazaarAddress2: Url(BazaarValidate) + "{0}/inapp/{1}/purchases/{2}/?access_token={3}" </summary>
+        /// <summary>
+        /// DefaultServerSideVerification.BazaarAddress2: Url(BazaarValidate) + "{0}/inapp/{1}/purchases/{2}/?access_token={3}"
+        /// </summary>
         public const string BazaarValidate = "bazaar/validate/";
         /// <summary> Lists: Url(Lists + "interstitial.xml") for InterstitialManager.Url, "custominterstitial.xml" for
         /// CustomInterstitialManager.GetUrl, "GameList.xml" for AdvertisementManager.Url, "NotificationList.xml" for
         /// NotificationManager.Url, "version.xml" for AppVersionManager.Url, "prices.xml" for PriceManager.Url,
         /// "cheatapps.txt" for CheatApps.Url </summary>
         public const string Lists = "lists/";
-        /// <summary> Images and videos the lists name </summary>
+        /// <summary>
+        /// Images and videos the lists name
+        /// </summary>
         public const string Media = "media/";
     }
 
-    /// <summary> One request the server handled </summary>
+    /// <summary>
+    /// One request the server handled
+    /// </summary>
     public class ReceivedRequest
     {
         public DateTime Time;
         public string Method;
-        /// <summary> Path without the leading '/', e.g. "account/save" </summary>
+        /// <summary>
+        /// Path without the leading '/', e.g. "account/save"
+        /// </summary>
         public string Path;
         public Dictionary<string, string> Query;
         public Dictionary<string, string> Form;
         public int Status;
-        /// <summary> The answer's text (or its length for a file) </summary>
+        /// <summary>
+        /// The answer's text (or its length for a file)
+        /// </summary>
         public string Answer;
     }
 
@@ -372,13 +428,21 @@ namespace Server
     /// </summary>
     public class ServerSecrets
     {
-        /// <summary> GameSettings.MD5: account, cloud save and gift requests </summary>
+        /// <summary>
+        /// GameSettings.MD5: account, cloud save and gift requests
+        /// </summary>
         public string Md5;
-        /// <summary> GameSettings.CustomInterstitialHash: success posts of the game's own videos </summary>
+        /// <summary>
+        /// GameSettings.CustomInterstitialHash: success posts of the game's own videos
+        /// </summary>
         public string CustomInterstitial;
-        /// <summary> AdvertisementManager.HashSecurity: view reports of the cross-promotion </summary>
+        /// <summary>
+        /// AdvertisementManager.HashSecurity: view reports of the cross-promotion
+        /// </summary>
         public string Advertisement;
-        /// <summary> GameSettings.BZClientId / BZClientSecret / BZRefreshToken: the market's developer API </summary>
+        /// <summary>
+        /// GameSettings.BZClientId / BZClientSecret / BZRefreshToken: the market's developer API
+        /// </summary>
         public string BazaarClientId;
         public string BazaarClientSecret;
         public string BazaarRefreshToken;

@@ -14,7 +14,9 @@ namespace Server
 
         private string StateFile { get { return Path.Combine(StorageFolder, "state.json"); } }
 
-        /// <summary> A copy of what the server keeps </summary>
+        /// <summary>
+        /// A copy of what the server keeps
+        /// </summary>
         public ServerState State
         {
             get { lock (_Lock) return JsonSerializer.Deserialize<ServerState>(JsonSerializer.Serialize(_State)); }
@@ -88,7 +90,9 @@ namespace Server
             return Text("success");
         }
 
-        /// <summary> Mails a new code to the address (kept in State.Mails, the stand-in's mail box) </summary>
+        /// <summary>
+        /// Mails a new code to the address (kept in State.Mails, the stand-in's mail box)
+        /// </summary>
         private Answer RegisterEmail(Dictionary<string, string> form)
         {
             string email = Field(form, "email").Trim();
@@ -140,7 +144,9 @@ namespace Server
             return Text("success|" + linked.Id);
         }
 
-        /// <summary> Frees an id of this device that no e-mail holds; an id already free counts as freed </summary>
+        /// <summary>
+        /// Frees an id of this device that no e-mail holds; an id already free counts as freed
+        /// </summary>
         private Answer FreeUserId(Dictionary<string, string> form)
         {
             string userid = Field(form, "userid");
@@ -196,7 +202,9 @@ namespace Server
             return Text(best != null ? "success|" + best : "nogift");
         }
 
-        /// <summary> Adds a gift line to Data/gifts.txt ("*" as userId for every user) </summary>
+        /// <summary>
+        /// Adds a gift line to Data/gifts.txt ("*" as userId for every user)
+        /// </summary>
         public void AddGift(string userId, int giftId, params int[] values)
         {
             lock (_Lock)
@@ -216,7 +224,9 @@ namespace Server
             return Text("success");
         }
 
-        /// <summary> Piwik's tracking request: the site and "rec=1" are required </summary>
+        /// <summary>
+        /// Piwik's tracking request: the site and "rec=1" are required
+        /// </summary>
         private Answer Track(ReceivedRequest r)
         {
             if (Field(r.Query, "idsite").Length == 0 || Field(r.Query, "rec") != "1")
@@ -302,7 +312,9 @@ namespace Server
             return Json("{\"error\":\"not_found\",\"error_description\":\"The requested purchase is not found!\"}", 404);
         }
 
-        /// <summary> Adds a purchase the market knows of to Data/purchases.txt (purchaseState 0 = paid) </summary>
+        /// <summary>
+        /// Adds a purchase the market knows of to Data/purchases.txt (purchaseState 0 = paid)
+        /// </summary>
         public void AddPurchase(string token, string productId, string developerPayload, int purchaseState = 0)
         {
             lock (_Lock)
@@ -312,21 +324,33 @@ namespace Server
         #endregion
     }
 
-    /// <summary> What the server keeps of what it was sent (saved as state.json in its storage folder) </summary>
+    /// <summary>
+    /// What the server keeps of what it was sent (saved as state.json in its storage folder)
+    /// </summary>
     public class ServerState
     {
         public int NextUserId { get; set; } = 1001;
         public List<Account> Accounts { get; set; } = new List<Account>();
-        /// <summary> Codes mailed by the e-mail registration, oldest first </summary>
+        /// <summary>
+        /// Codes mailed by the e-mail registration, oldest first
+        /// </summary>
         public List<Mail> Mails { get; set; } = new List<Mail>();
         public List<string> FreedIds { get; set; } = new List<string>();
-        /// <summary> Fields of each error report (gameid, type, version, condition, stacktrace, device) </summary>
+        /// <summary>
+        /// Fields of each error report (gameid, type, version, condition, stacktrace, device)
+        /// </summary>
         public List<Dictionary<string, string>> Logs { get; set; } = new List<Dictionary<string, string>>();
-        /// <summary> Query of each tracking request (idsite, e_c, e_a, ...) </summary>
+        /// <summary>
+        /// Query of each tracking request (idsite, e_c, e_a, ...)
+        /// </summary>
         public List<Dictionary<string, string>> Analytics { get; set; } = new List<Dictionary<string, string>>();
-        /// <summary> Fields of each view report of the cross-promotion (id, media, result) </summary>
+        /// <summary>
+        /// Fields of each view report of the cross-promotion (id, media, result)
+        /// </summary>
         public List<Dictionary<string, string>> AdViews { get; set; } = new List<Dictionary<string, string>>();
-        /// <summary> Fields of each watched video of the game's own ads (vidid, devid, gameid) </summary>
+        /// <summary>
+        /// Fields of each watched video of the game's own ads (vidid, devid, gameid)
+        /// </summary>
         public List<Dictionary<string, string>> VideoViews { get; set; } = new List<Dictionary<string, string>>();
         public List<string> AccessTokens { get; set; } = new List<string>();
         public List<PurchaseCheck> PurchaseChecks { get; set; } = new List<PurchaseCheck>();
@@ -336,7 +360,9 @@ namespace Server
             return Accounts.Find(a => a.Id == id);
         }
 
-        /// <summary> The code last mailed to the address (null if none) </summary>
+        /// <summary>
+        /// The code last mailed to the address (null if none)
+        /// </summary>
         public string LastCode(string email)
         {
             Mail mail = Mails.FindLast(m => string.Equals(m.Email, email, StringComparison.OrdinalIgnoreCase));
@@ -350,9 +376,13 @@ namespace Server
         public string DeviceId { get; set; }
         public string DeviceModel { get; set; }
         public string Market { get; set; }
-        /// <summary> E-mail the account is linked to (empty until verified) </summary>
+        /// <summary>
+        /// E-mail the account is linked to (empty until verified)
+        /// </summary>
         public string Email { get; set; }
-        /// <summary> The cloud save as the game sent it (encrypted by the game) </summary>
+        /// <summary>
+        /// The cloud save as the game sent it (encrypted by the game)
+        /// </summary>
         public string Save { get; set; }
         public int SaveCount { get; set; }
     }

@@ -4,7 +4,9 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    /// <summary>Bool parameters by name or hash (triggers are bools that stay set); float and int parameters are not kept; Play/CrossFade record the state.</summary>
+    /// <summary>
+    /// Bool parameters by name or hash (triggers are bools that stay set); float and int parameters are not kept; Play/CrossFade record the state.
+    /// </summary>
     public partial class Animator : Behaviour
     {
         [NonSerialized] private Dictionary<int, bool> _Bools = new Dictionary<int, bool>();
@@ -35,7 +37,9 @@ namespace UnityEngine
         public void Play(string stateName) { _State = new AnimatorStateInfo(stateName, StringToHash(stateName)); }
         public void CrossFade(string stateName, float transitionDuration) { Play(stateName); }
 
-        /// <summary>The state last asked for by Play or CrossFade.</summary>
+        /// <summary>
+        /// The state last asked for by Play or CrossFade.
+        /// </summary>
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return _State; }
 
         public void SetLookAtPosition(Vector3 lookAtPosition)
@@ -46,7 +50,9 @@ namespace UnityEngine
         {
         }
 
-        /// <summary>The CRC-32 of the name, as Unity computes it.</summary>
+        /// <summary>
+        /// The CRC-32 of the name, as Unity computes it.
+        /// </summary>
         public static int StringToHash(string name)
         {
             uint crc = 0xFFFFFFFF;

@@ -19,14 +19,18 @@ namespace UnityEngine
 
         public static event LogCallback logMessageReceived;
 
-        /// <summary>Always false: the game's licence check stays in force.</summary>
+        /// <summary>
+        /// Always false: the game's licence check stays in force.
+        /// </summary>
         public static bool genuine { get { return false; } }
 
         public static bool isPlaying { get { return true; } }
 
         public static string identifier { get { return "com.Company.ProductName"; } }
 
-        /// <summary>EngineLoop.DataPath (created when asked for).</summary>
+        /// <summary>
+        /// EngineLoop.DataPath (created when asked for).
+        /// </summary>
         public static string persistentDataPath
         {
             get
@@ -36,10 +40,14 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Recorded in EngineLoop.OpenedUrls; nothing is opened.</summary>
+        /// <summary>
+        /// Recorded in EngineLoop.OpenedUrls; nothing is opened.
+        /// </summary>
         public static void OpenURL(string url) { EngineLoop.OpenedUrls.Add(url); }
 
-        /// <summary>Recorded in EngineLoop.QuitCalled; the program goes on.</summary>
+        /// <summary>
+        /// Recorded in EngineLoop.QuitCalled; the program goes on.
+        /// </summary>
         public static void Quit() { EngineLoop.QuitCalled = true; }
 
         internal static void Log(string condition, string stackTrace, LogType type)
@@ -85,7 +93,9 @@ namespace UnityEngine
         private static string _DeviceId;
         private static string _DeviceIdPath;
 
-        /// <summary>A stable id, kept in a file of the data folder.</summary>
+        /// <summary>
+        /// A stable id, kept in a file of the data folder.
+        /// </summary>
         public static string deviceUniqueIdentifier
         {
             get
@@ -126,7 +136,9 @@ namespace UnityEngine
 
     public static partial class Handheld
     {
-        /// <summary>Recorded in EngineLoop.PlayedMovies; returns at once, as after the movie.</summary>
+        /// <summary>
+        /// Recorded in EngineLoop.PlayedMovies; returns at once, as after the movie.
+        /// </summary>
         public static bool PlayFullScreenMovie(string path, Color bgColor = default(Color),
             FullScreenMovieControlMode controlMode = FullScreenMovieControlMode.Full,
             FullScreenMovieScalingMode scalingMode = FullScreenMovieScalingMode.AspectFit)
@@ -138,7 +150,9 @@ namespace UnityEngine
 
     public static partial class ScreenCapture
     {
-        /// <summary>Nothing is rendered, so no file is written.</summary>
+        /// <summary>
+        /// Nothing is rendered, so no file is written.
+        /// </summary>
         public static void CaptureScreenshot(string filename)
         {
         }

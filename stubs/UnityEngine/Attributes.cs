@@ -3,7 +3,9 @@ using System;
 
 namespace UnityEngine
 {
-    /// <summary>Serializes a private field (JsonUtility, Resources assets).</summary>
+    /// <summary>
+    /// Serializes a private field (JsonUtility, Resources assets).
+    /// </summary>
     [AttributeUsage(AttributeTargets.Field)]
     public sealed partial class SerializeField : Attribute
     {
@@ -30,7 +32,9 @@ namespace UnityEngine
     {
     }
 
-    /// <summary>AddComponent adds the required components first when the object lacks them.</summary>
+    /// <summary>
+    /// AddComponent adds the required components first when the object lacks them.
+    /// </summary>
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed partial class RequireComponent : Attribute
     {

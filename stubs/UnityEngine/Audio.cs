@@ -15,7 +15,9 @@ namespace UnityEngine
 
         public int frequency { get; private set; } = 44100;
 
-        /// <summary>Seconds (0 for a placeholder clip).</summary>
+        /// <summary>
+        /// Seconds (0 for a placeholder clip).
+        /// </summary>
         public float length { get { return frequency > 0 ? samples / (float)frequency : 0f; } }
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
@@ -24,7 +26,9 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Playing lasts the clip's length in real (unscaled) time, or until stopped when it loops.</summary>
+    /// <summary>
+    /// Playing lasts the clip's length in real (unscaled) time, or until stopped when it loops.
+    /// </summary>
     public partial class AudioSource : Behaviour
     {
         [NonSerialized] private bool _Playing;
@@ -63,7 +67,9 @@ namespace UnityEngine
             _Playing = false;
         }
 
-        /// <summary>Plays the clip over whatever plays; does not change isPlaying.</summary>
+        /// <summary>
+        /// Plays the clip over whatever plays; does not change isPlaying.
+        /// </summary>
         public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
         {
         }

@@ -3,14 +3,18 @@ using System;
 
 namespace UnityEngine
 {
-    /// <summary>A camera looking along its forward (z) axis; screen points are in pixels of Screen.width x Screen.height.</summary>
+    /// <summary>
+    /// A camera looking along its forward (z) axis; screen points are in pixels of Screen.width x Screen.height.
+    /// </summary>
     public partial class Camera : Behaviour
     {
         public bool orthographic { get; set; }
 
         public float orthographicSize { get; set; } = 5f;
 
-        /// <summary>Vertical field of view in degrees.</summary>
+        /// <summary>
+        /// Vertical field of view in degrees.
+        /// </summary>
         public float fieldOfView { get; set; } = 60f;
 
         public float nearClipPlane { get; set; } = 0.3f;
@@ -21,7 +25,9 @@ namespace UnityEngine
 
         public int pixelHeight { get { return Screen.height; } }
 
-        /// <summary>The first enabled camera tagged MainCamera, else the first enabled camera (on active objects).</summary>
+        /// <summary>
+        /// The first enabled camera tagged MainCamera, else the first enabled camera (on active objects).
+        /// </summary>
         public static Camera main
         {
             get
@@ -41,14 +47,18 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Half the view's width and height at one unit of depth (perspective) or in world units (orthographic).</summary>
+        /// <summary>
+        /// Half the view's width and height at one unit of depth (perspective) or in world units (orthographic).
+        /// </summary>
         private Vector2 HalfExtent(float depth)
         {
             float halfHeight = orthographic ? orthographicSize : (float)Math.Tan(fieldOfView * Mathf.Deg2Rad / 2f) * depth;
             return new Vector2(halfHeight * aspect, halfHeight);
         }
 
-        /// <summary>Pixels from the lower left corner; z is the depth in front of the camera.</summary>
+        /// <summary>
+        /// Pixels from the lower left corner; z is the depth in front of the camera.
+        /// </summary>
         public Vector3 WorldToScreenPoint(Vector3 position)
         {
             Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
@@ -58,7 +68,9 @@ namespace UnityEngine
             return new Vector3((nx + 1f) / 2f * pixelWidth, (ny + 1f) / 2f * pixelHeight, local.z);
         }
 
-        /// <summary>The world point at that pixel, position.z units in front of the camera.</summary>
+        /// <summary>
+        /// The world point at that pixel, position.z units in front of the camera.
+        /// </summary>
         public Vector3 ScreenToWorldPoint(Vector3 position)
         {
             Vector2 half = HalfExtent(position.z);
@@ -68,7 +80,9 @@ namespace UnityEngine
             return transform.position + transform.rotation * local;
         }
 
-        /// <summary>A ray from the near plane through that pixel.</summary>
+        /// <summary>
+        /// A ray from the near plane through that pixel.
+        /// </summary>
         public Ray ScreenPointToRay(Vector3 position)
         {
             Vector3 near = ScreenToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
@@ -79,10 +93,14 @@ namespace UnityEngine
 
     public static partial class Screen
     {
-        /// <summary>Pixels; the host may set it (default 1280).</summary>
+        /// <summary>
+        /// Pixels; the host may set it (default 1280).
+        /// </summary>
         public static int width { get; set; } = 1280;
 
-        /// <summary>Pixels; the host may set it (default 720).</summary>
+        /// <summary>
+        /// Pixels; the host may set it (default 720).
+        /// </summary>
         public static int height { get; set; } = 720;
 
         internal static void Clear()

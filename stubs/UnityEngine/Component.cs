@@ -38,11 +38,15 @@ namespace UnityEngine
         public T GetComponentInParent<T>() { return _GameObject.GetComponentInParent<T>(); }
     }
 
-    /// <summary>A component that can be enabled; enabling and disabling drive OnEnable/OnDisable.</summary>
+    /// <summary>
+    /// A component that can be enabled; enabling and disabling drive OnEnable/OnDisable.
+    /// </summary>
     public partial class Behaviour : Component
     {
         internal bool _Enabled = true;
-        /// <summary>OnEnable was sent and OnDisable not yet.</summary>
+        /// <summary>
+        /// OnEnable was sent and OnDisable not yet.
+        /// </summary>
         internal bool _EnableSent;
 
         public bool enabled
@@ -59,7 +63,9 @@ namespace UnityEngine
 
         public bool isActiveAndEnabled { get { return _Enabled && _GameObject != null && _GameObject._IsLive; } }
 
-        /// <summary>Engine-side work of a built-in behaviour when it becomes enabled and active (e.g. play on awake).</summary>
+        /// <summary>
+        /// Engine-side work of a built-in behaviour when it becomes enabled and active (e.g. play on awake).
+        /// </summary>
         internal virtual void EngineEnabled()
         {
         }

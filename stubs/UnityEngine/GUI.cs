@@ -1,7 +1,9 @@
 // Stand-in for the Unity engine: immediate-mode GUI and Gizmos; nothing is drawn. No rendering and no physics.
 namespace UnityEngine
 {
-    /// <summary>State of the immediate-mode GUI; the drawing calls draw nothing.</summary>
+    /// <summary>
+    /// State of the immediate-mode GUI; the drawing calls draw nothing.
+    /// </summary>
     public partial class GUI
     {
         public static Color color { get; set; } = Color.white;
@@ -22,7 +24,9 @@ namespace UnityEngine
         public int fontSize { get; set; }
     }
 
-    /// <summary>Editor drawing helpers; nothing is drawn.</summary>
+    /// <summary>
+    /// Editor drawing helpers; nothing is drawn.
+    /// </summary>
     public static partial class Gizmos
     {
         public static Color color { get; set; } = Color.white;

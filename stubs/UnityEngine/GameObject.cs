@@ -9,7 +9,9 @@ namespace UnityEngine
         internal readonly List<Component> _Components = new List<Component>();
         internal Transform _Transform;
         internal bool _ActiveSelf = true;
-        /// <summary>Set on the root of a prefab asset (and of a clone being built): such a hierarchy gets no messages.</summary>
+        /// <summary>
+        /// Set on the root of a prefab asset (and of a clone being built): such a hierarchy gets no messages.
+        /// </summary>
         internal bool _IsAsset;
         internal bool _KeepOnLoad;
         private string _Tag = "Untagged";
@@ -55,7 +57,9 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Active in hierarchy, not destroyed and part of the scene (not a prefab asset).</summary>
+        /// <summary>
+        /// Active in hierarchy, not destroyed and part of the scene (not a prefab asset).
+        /// </summary>
         internal bool _IsLive
         {
             get
@@ -75,7 +79,9 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Activates or deactivates the object; OnEnable/OnDisable run for the components whose state changes.</summary>
+        /// <summary>
+        /// Activates or deactivates the object; OnEnable/OnDisable run for the components whose state changes.
+        /// </summary>
         public void SetActive(bool value)
         {
             if (_ActiveSelf == value)
@@ -126,7 +132,9 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        /// <summary>Depth first over this object and its children; only active objects unless asked.</summary>
+        /// <summary>
+        /// Depth first over this object and its children; only active objects unless asked.
+        /// </summary>
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
             if (!includeInactive && !activeInHierarchy)
@@ -159,7 +167,9 @@ namespace UnityEngine
                 child._GameObject.CollectInChildren(list, includeInactive);
         }
 
-        /// <summary>This object and its parents, nearest first; only active objects.</summary>
+        /// <summary>
+        /// This object and its parents, nearest first; only active objects.
+        /// </summary>
         public T GetComponentInParent<T>()
         {
             for (Transform t = _Transform; t != null; t = t._Parent)

@@ -17,7 +17,9 @@ namespace UnityEngine
 
         internal static void QueueTouches(Touch[] touches) { _QueuedTouches = (Touch[])touches.Clone(); }
 
-        /// <summary>Takes in what the host delivered since the last frame; down/up last one frame.</summary>
+        /// <summary>
+        /// Takes in what the host delivered since the last frame; down/up last one frame.
+        /// </summary>
         internal static void BeginFrame()
         {
             _Down.Clear();
@@ -113,7 +115,9 @@ namespace UnityEngine
         FaceDown = 6
     }
 
-    /// <summary>Unity's key codes, with Unity's numbers.</summary>
+    /// <summary>
+    /// Unity's key codes, with Unity's numbers.
+    /// </summary>
     public enum KeyCode
     {
         None = 0,

@@ -3,7 +3,9 @@ using System;
 
 namespace UnityEngine
 {
-    /// <summary>No Android device here: calls do nothing and answer default values (an inert object where an object is asked for).</summary>
+    /// <summary>
+    /// No Android device here: calls do nothing and answer default values (an inert object where an object is asked for).
+    /// </summary>
     public partial class AndroidJavaObject : IDisposable
     {
         public AndroidJavaObject(string className, params object[] args)

@@ -9,13 +9,17 @@ namespace UnityEngine
         internal bool _Awoken;
         internal bool _Started;
 
-        /// <summary>Runs the routine at once up to its first yield, then from the frame loop (after Update).</summary>
+        /// <summary>
+        /// Runs the routine at once up to its first yield, then from the frame loop (after Update).
+        /// </summary>
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             return Engine.StartCoroutine(this, routine);
         }
 
-        /// <summary>Starts the IEnumerator method of that name (private ones and those of base classes too).</summary>
+        /// <summary>
+        /// Starts the IEnumerator method of that name (private ones and those of base classes too).
+        /// </summary>
         public Coroutine StartCoroutine(string methodName)
         {
             MethodInfo method = Engine.FindMethod(GetType(), methodName, System.Type.EmptyTypes);

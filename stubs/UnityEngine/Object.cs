@@ -4,7 +4,9 @@ using System.Threading;
 
 namespace UnityEngine
 {
-    /// <summary>Base class of every engine object. A destroyed object compares equal to null.</summary>
+    /// <summary>
+    /// Base class of every engine object. A destroyed object compares equal to null.
+    /// </summary>
     public partial class Object
     {
         private static int _NextInstanceId;
@@ -29,7 +31,9 @@ namespace UnityEngine
 
         public int GetInstanceID() { return _InstanceId; }
 
-        /// <summary>A member-wise copy with its own instance id.</summary>
+        /// <summary>
+        /// A member-wise copy with its own instance id.
+        /// </summary>
         internal Object ShallowCopy()
         {
             Object copy = (Object)MemberwiseClone();
@@ -65,10 +69,14 @@ namespace UnityEngine
 
         public static implicit operator bool(Object exists) { return !(exists == null); }
 
-        /// <summary>Destroys the object at the end of the current frame (a GameObject with its children and components).</summary>
+        /// <summary>
+        /// Destroys the object at the end of the current frame (a GameObject with its children and components).
+        /// </summary>
         public static void Destroy(Object obj) { Destroy(obj, 0f); }
 
-        /// <summary>Destroys the object at the end of the frame in which <paramref name="t"/> seconds of scaled time have passed.</summary>
+        /// <summary>
+        /// Destroys the object at the end of the frame in which <paramref name="t"/> seconds of scaled time have passed.
+        /// </summary>
         public static void Destroy(Object obj, float t)
         {
             if (obj == null)
@@ -76,7 +84,9 @@ namespace UnityEngine
             Engine.QueueDestroy(obj, t);
         }
 
-        /// <summary>Keeps a root GameObject (or the GameObject of a component) when a scene is loaded.</summary>
+        /// <summary>
+        /// Keeps a root GameObject (or the GameObject of a component) when a scene is loaded.
+        /// </summary>
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject;
@@ -96,7 +106,9 @@ namespace UnityEngine
             return (T)Engine.Clone(original, position, rotation);
         }
 
-        /// <summary>The first object of type T on an active GameObject of the scene, in creation order.</summary>
+        /// <summary>
+        /// The first object of type T on an active GameObject of the scene, in creation order.
+        /// </summary>
         public static T FindObjectOfType<T>() where T : Object
         {
             foreach (Object o in Engine.FindObjects(typeof(T)))
@@ -104,7 +116,9 @@ namespace UnityEngine
             return null;
         }
 
-        /// <summary>Every object of type T on active GameObjects of the scene, in creation order.</summary>
+        /// <summary>
+        /// Every object of type T on active GameObjects of the scene, in creation order.
+        /// </summary>
         public static T[] FindObjectsOfType<T>() where T : Object
         {
             List<T> found = new List<T>();

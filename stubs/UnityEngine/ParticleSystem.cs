@@ -8,7 +8,9 @@ namespace UnityEngine
         Custom = 2
     }
 
-    /// <summary>The modules are handles, as in Unity: setting a property on a copy of a module changes the system.</summary>
+    /// <summary>
+    /// The modules are handles, as in Unity: setting a property on a copy of a module changes the system.
+    /// </summary>
     public partial class ParticleSystem : Component
     {
         private bool _EmissionEnabled = true;

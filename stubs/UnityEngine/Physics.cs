@@ -4,7 +4,9 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    /// <summary>Detects nothing: casts answer no hit. Collisions and triggers come only from EngineLoop.SendCollision/SendTrigger.</summary>
+    /// <summary>
+    /// Detects nothing: casts answer no hit. Collisions and triggers come only from EngineLoop.SendCollision/SendTrigger.
+    /// </summary>
     public static partial class Physics
     {
         public const int DefaultRaycastLayers = -5;
@@ -28,7 +30,9 @@ namespace UnityEngine
             return new RaycastHit[0];
         }
 
-        /// <summary>Records that collisions between the two colliders are ignored (or no longer).</summary>
+        /// <summary>
+        /// Records that collisions between the two colliders are ignored (or no longer).
+        /// </summary>
         public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true)
         {
             if (collider1 == null || collider2 == null)
@@ -77,7 +81,9 @@ namespace UnityEngine
         FreezeAll = 126
     }
 
-    /// <summary>A body's data; nothing integrates it. Forces change velocity as one physics step would; MovePosition moves at once.</summary>
+    /// <summary>
+    /// A body's data; nothing integrates it. Forces change velocity as one physics step would; MovePosition moves at once.
+    /// </summary>
     public partial class Rigidbody : Component
     {
         public Vector3 velocity { get; set; }
@@ -114,12 +120,16 @@ namespace UnityEngine
 
         public bool isTrigger { get; set; }
 
-        /// <summary>World-space box around the collider (from its center and size and the transform).</summary>
+        /// <summary>
+        /// World-space box around the collider (from its center and size and the transform).
+        /// </summary>
         public Bounds bounds { get { return ComputeBounds(); } }
 
         internal virtual Bounds ComputeBounds() { return Box(Vector3.zero, Vector3.zero); }
 
-        /// <summary>The world-space box around a local box of that center and size.</summary>
+        /// <summary>
+        /// The world-space box around a local box of that center and size.
+        /// </summary>
         internal Bounds Box(Vector3 center, Vector3 size)
         {
             Transform t = transform;
@@ -171,7 +181,9 @@ namespace UnityEngine
 
         public float height { get; set; } = 2f;
 
-        /// <summary>The axis of the capsule: 0 x, 1 y, 2 z.</summary>
+        /// <summary>
+        /// The axis of the capsule: 0 x, 1 y, 2 z.
+        /// </summary>
         public int direction { get; set; } = 1;
 
         internal override Bounds ComputeBounds()
@@ -196,7 +208,9 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>What a collision message carries: the other collider and the contacts.</summary>
+    /// <summary>
+    /// What a collision message carries: the other collider and the contacts.
+    /// </summary>
     public partial class Collision
     {
         private readonly Collider _Collider;

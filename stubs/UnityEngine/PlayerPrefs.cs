@@ -5,7 +5,9 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-    /// <summary>Values held in memory and written to PlayerPrefs.json on Save and on every change, so they survive a restart.</summary>
+    /// <summary>
+    /// Values held in memory and written to PlayerPrefs.json on Save and on every change, so they survive a restart.
+    /// </summary>
     public static partial class PlayerPrefs
     {
         private sealed partial class Store
@@ -28,7 +30,9 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Reads the file again (an empty store when there is none).</summary>
+        /// <summary>
+        /// Reads the file again (an empty store when there is none).
+        /// </summary>
         internal static void Reload()
         {
             _Store = new Store();
@@ -47,7 +51,9 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Forgets the values in memory; the file is read on next use.</summary>
+        /// <summary>
+        /// Forgets the values in memory; the file is read on next use.
+        /// </summary>
         internal static void Unload() { _Store = null; }
 
         public static void Save()

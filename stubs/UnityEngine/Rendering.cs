@@ -10,7 +10,9 @@ namespace UnityEngine
 
         public bool enabled { get; set; } = true;
 
-        /// <summary>Nothing is drawn here: a renderer counts as visible while it is enabled on an active object.</summary>
+        /// <summary>
+        /// Nothing is drawn here: a renderer counts as visible while it is enabled on an active object.
+        /// </summary>
         public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
 
         public Material sharedMaterial
@@ -31,7 +33,9 @@ namespace UnityEngine
             set { _SharedMaterials = value == null ? new Material[0] : (Material[])value.Clone(); }
         }
 
-        /// <summary>This renderer's own copy of its first material, made on first use as Unity does.</summary>
+        /// <summary>
+        /// This renderer's own copy of its first material, made on first use as Unity does.
+        /// </summary>
         public Material material
         {
             get
@@ -66,7 +70,9 @@ namespace UnityEngine
         {
         }
 
-        /// <summary>A stable id for a property name, for this run of the program.</summary>
+        /// <summary>
+        /// A stable id for a property name, for this run of the program.
+        /// </summary>
         public static int PropertyToID(string name)
         {
             lock (_PropertyIds)
@@ -82,7 +88,9 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Material textures by property id; colors and floats are not kept (nothing is drawn).</summary>
+    /// <summary>
+    /// Material textures by property id; colors and floats are not kept (nothing is drawn).
+    /// </summary>
     public partial class Material : Object
     {
         private Dictionary<int, Texture> _Textures = new Dictionary<int, Texture>();
@@ -142,7 +150,9 @@ namespace UnityEngine
         public virtual int height { get { return _Height; } set { _Height = value; } }
     }
 
-    /// <summary>A texture that keeps the encoded image bytes it was given; its size is read from a PNG or JPEG header.</summary>
+    /// <summary>
+    /// A texture that keeps the encoded image bytes it was given; its size is read from a PNG or JPEG header.
+    /// </summary>
     public partial class Texture2D : Texture
     {
         private byte[] _Encoded;
@@ -166,7 +176,9 @@ namespace UnityEngine
             return true;
         }
 
-        /// <summary>The bytes given to LoadImage (empty for a texture that never had any).</summary>
+        /// <summary>
+        /// The bytes given to LoadImage (empty for a texture that never had any).
+        /// </summary>
         public byte[] EncodeToPNG() { return _Encoded != null ? (byte[])_Encoded.Clone() : new byte[0]; }
 
         public byte[] EncodeToJPG() { return EncodeToPNG(); }
@@ -236,7 +248,9 @@ namespace UnityEngine
     {
     }
 
-    /// <summary>Legacy screen text, as data.</summary>
+    /// <summary>
+    /// Legacy screen text, as data.
+    /// </summary>
     public partial class GUIText : GUIElement
     {
         public string text { get; set; } = string.Empty;

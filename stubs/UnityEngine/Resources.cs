@@ -48,7 +48,9 @@ namespace UnityEngine
             return asset;
         }
 
-        /// <summary>Forgets the loaded asset: the next Load reads it again.</summary>
+        /// <summary>
+        /// Forgets the loaded asset: the next Load reads it again.
+        /// </summary>
         public static void UnloadAsset(Object assetToUnload)
         {
             foreach (List<Object> loaded in _Loaded.Values)
@@ -166,12 +168,16 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>An asset holding data, created in code or loaded from Resources.</summary>
+    /// <summary>
+    /// An asset holding data, created in code or loaded from Resources.
+    /// </summary>
     public partial class ScriptableObject : Object
     {
         public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
 
-        /// <summary>A new instance (field initializers run) with Awake and OnEnable sent.</summary>
+        /// <summary>
+        /// A new instance (field initializers run) with Awake and OnEnable sent.
+        /// </summary>
         public static ScriptableObject CreateInstance(Type type) { return Create(type, true); }
 
         internal static ScriptableObject Create(Type type, bool sendMessages)
@@ -196,7 +202,9 @@ namespace UnityEngine
             _Bytes = bytes;
         }
 
-        /// <summary>The bytes as UTF-8 text (a byte order mark is dropped).</summary>
+        /// <summary>
+        /// The bytes as UTF-8 text (a byte order mark is dropped).
+        /// </summary>
         public string text
         {
             get

@@ -5,7 +5,9 @@ using UnityEngine.Events;
 
 namespace UnityEngine
 {
-    /// <summary>A scene load in progress: progress reaches 0.9, then the load completes once allowSceneActivation is true.</summary>
+    /// <summary>
+    /// A scene load in progress: progress reaches 0.9, then the load completes once allowSceneActivation is true.
+    /// </summary>
     public partial class AsyncOperation : YieldInstruction
     {
         internal float _Progress;
@@ -64,7 +66,9 @@ namespace UnityEngine.SceneManagement
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
-        /// <summary>The last scene loaded in Single mode; before any load, the first of EngineLoop.BuildScenes.</summary>
+        /// <summary>
+        /// The last scene loaded in Single mode; before any load, the first of EngineLoop.BuildScenes.
+        /// </summary>
         public static Scene GetActiveScene()
         {
             if (_Active.HasValue)
@@ -97,7 +101,9 @@ namespace UnityEngine.SceneManagement
             _Pending.Add(new PendingLoad { Scene = scene, Mode = mode, Operation = operation });
         }
 
-        /// <summary>Moves loads on; called at the start of each frame.</summary>
+        /// <summary>
+        /// Moves loads on; called at the start of each frame.
+        /// </summary>
         internal static void BeginFrame()
         {
             foreach (PendingLoad load in _Pending.ToArray())

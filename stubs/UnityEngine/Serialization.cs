@@ -17,7 +17,9 @@ namespace UnityEngine
         void OnAfterDeserialize();
     }
 
-    /// <summary>JSON of an object's serialized fields (public ones and [SerializeField] private ones), as Unity's JsonUtility.</summary>
+    /// <summary>
+    /// JSON of an object's serialized fields (public ones and [SerializeField] private ones), as Unity's JsonUtility.
+    /// </summary>
     public static partial class JsonUtility
     {
         public static string ToJson(object obj) { return ToJson(obj, false); }
@@ -65,12 +67,16 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Unity's serialization rules over reflection: which fields are serialized, and their JSON form.</summary>
+    /// <summary>
+    /// Unity's serialization rules over reflection: which fields are serialized, and their JSON form.
+    /// </summary>
     internal static partial class Serializer
     {
         private static readonly Dictionary<Type, FieldInfo[]> _Fields = new Dictionary<Type, FieldInfo[]>();
 
-        /// <summary>Public fields and [SerializeField] private ones of serializable types, base classes first.</summary>
+        /// <summary>
+        /// Public fields and [SerializeField] private ones of serializable types, base classes first.
+        /// </summary>
         internal static FieldInfo[] Fields(Type type)
         {
             lock (_Fields)
@@ -171,7 +177,9 @@ namespace UnityEngine
                 WriteObject(w, value != null ? value : Engine.New(t), depth);
         }
 
-        /// <summary>Sets the serialized fields named in the JSON object; others keep their values.</summary>
+        /// <summary>
+        /// Sets the serialized fields named in the JSON object; others keep their values.
+        /// </summary>
         internal static void Populate(object target, JsonElement json, int depth)
         {
             if (json.ValueKind != JsonValueKind.Object || depth > 10)

@@ -9,7 +9,9 @@ namespace UnityEngine
         Self = 1
     }
 
-    /// <summary>Position, rotation and scale of an object, local to its parent; world values are computed through the parent chain.</summary>
+    /// <summary>
+    /// Position, rotation and scale of an object, local to its parent; world values are computed through the parent chain.
+    /// </summary>
     public partial class Transform : Component
     {
         internal Transform _Parent;
@@ -118,14 +120,18 @@ namespace UnityEngine
             set { rotation = Quaternion.LookRotation(value); }
         }
 
-        /// <summary>A point from this transform's local space to world space.</summary>
+        /// <summary>
+        /// A point from this transform's local space to world space.
+        /// </summary>
         public Vector3 TransformPoint(Vector3 p)
         {
             Vector3 inParent = _LocalPosition + _LocalRotation * Vector3.Scale(_LocalScale, p);
             return _Parent == null ? inParent : _Parent.TransformPoint(inParent);
         }
 
-        /// <summary>A point from world space to this transform's local space.</summary>
+        /// <summary>
+        /// A point from world space to this transform's local space.
+        /// </summary>
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             Vector3 inParent = _Parent == null ? p : _Parent.InverseTransformPoint(p);
@@ -155,7 +161,9 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>The transform of a UI element: anchors, pivot and size as plain data.</summary>
+    /// <summary>
+    /// The transform of a UI element: anchors, pivot and size as plain data.
+    /// </summary>
     public partial class RectTransform : Transform
     {
         private Vector2 _AnchorMin = new Vector2(0.5f, 0.5f);
@@ -172,7 +180,9 @@ namespace UnityEngine
 
         public Vector2 sizeDelta { get { return _SizeDelta; } set { _SizeDelta = value; } }
 
-        /// <summary>Lower left corner relative to the lower left anchor.</summary>
+        /// <summary>
+        /// Lower left corner relative to the lower left anchor.
+        /// </summary>
         public Vector2 offsetMin
         {
             get { return _AnchoredPosition - Vector2.Scale(_SizeDelta, _Pivot); }
@@ -184,7 +194,9 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Upper right corner relative to the upper right anchor.</summary>
+        /// <summary>
+        /// Upper right corner relative to the upper right anchor.
+        /// </summary>
         public Vector2 offsetMax
         {
             get { return _AnchoredPosition + Vector2.Scale(_SizeDelta, Vector2.one - _Pivot); }
@@ -196,7 +208,9 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>The rectangle in local space: the parent's size between the anchors plus sizeDelta, placed by the pivot.</summary>
+        /// <summary>
+        /// The rectangle in local space: the parent's size between the anchors plus sizeDelta, placed by the pivot.
+        /// </summary>
         public Rect rect
         {
             get

@@ -322,13 +322,17 @@ namespace Game.Tests
             Assert.False(AdOffset.IsEnable);
         }
 
-        /// <summary> The game's own videos are not listed: the networks are the only services with ads </summary>
+        /// <summary>
+        /// The game's own videos are not listed: the networks are the only services with ads
+        /// </summary>
         private void NetworkAdsOnly()
         {
             File.Delete(Path.Combine(DataFolder, "lists", "custominterstitial.xml"));
         }
 
-        /// <summary> The first scene once its zone config is in, then an ad shown in the zone: what the callback got </summary>
+        /// <summary>
+        /// The first scene once its zone config is in, then an ad shown in the zone: what the callback got
+        /// </summary>
         private bool? Show(string zone, float seconds = 0.2f)
         {
             bool? watched = null;
@@ -339,7 +343,9 @@ namespace Game.Tests
             return watched;
         }
 
-        /// <summary> The first scene pointed at the server, then the profile's level as its scene holds it, its zones in </summary>
+        /// <summary>
+        /// The first scene pointed at the server, then the profile's level as its scene holds it, its zones in
+        /// </summary>
         private new LevelScene BuildLevel()
         {
             BuildScene();

@@ -321,7 +321,9 @@ namespace Game.Tests
             LevelScene.Collide(level.Player.gameObject, box.GetComponent<Collider>(), head, Vector3.down);
         }
 
-        /// <summary> Bump, then the player falls back on the ground </summary>
+        /// <summary>
+        /// Bump, then the player falls back on the ground
+        /// </summary>
         private static void BumpAndLand(LevelScene level, QBox box)
         {
             Bump(level, box);
@@ -352,7 +354,9 @@ namespace Game.Tests
             return box;
         }
 
-        /// <summary> A green box at (5, 3) with a 1-up, and GlobalSettings' replacement boxes </summary>
+        /// <summary>
+        /// A green box at (5, 3) with a 1-up, and GlobalSettings' replacement boxes
+        /// </summary>
         private static QBoxGreenMashroom GreenBox()
         {
             GameObject oneUp = Prefab("1-up", typeof(Rigidbody), typeof(BoxCollider));
@@ -367,7 +371,9 @@ namespace Game.Tests
             return box;
         }
 
-        /// <summary> A bean prefab: MagicBean with a chain of 16 bones under its Root, and a Transition </summary>
+        /// <summary>
+        /// A bean prefab: MagicBean with a chain of 16 bones under its Root, and a Transition
+        /// </summary>
         private static GameObject BeanPrefab()
         {
             GameObject bean = Prefab("Bean", typeof(AudioSource));

@@ -203,7 +203,9 @@ namespace Game.Tests
             Assert.False(button.activeSelf);
         }
 
-        /// <summary> The popup of the main menu's canvas, inactive until a cloud save answers </summary>
+        /// <summary>
+        /// The popup of the main menu's canvas, inactive until a cloud save answers
+        /// </summary>
         private static CloudSaveNotification BuildNotification()
         {
             GameObject go = new GameObject("CloudSaveNotification");
@@ -218,7 +220,9 @@ namespace Game.Tests
             return note;
         }
 
-        /// <summary> The profile the server holds for the user, decrypted with the game's save key </summary>
+        /// <summary>
+        /// The profile the server holds for the user, decrypted with the game's save key
+        /// </summary>
         private Profile CloudProfile(string userId)
         {
             string content = Server.State.Accounts.Find(a => a.Id == userId).Save, xml;
@@ -229,7 +233,9 @@ namespace Game.Tests
             return profile;
         }
 
-        /// <summary> The local profile changed and saved on this device only </summary>
+        /// <summary>
+        /// The local profile changed and saved on this device only
+        /// </summary>
         private static void SaveLocally(float playTime, int coins)
         {
             SaveGame.MyInstance.DisableCloudSave();

@@ -239,7 +239,9 @@ namespace Game.Tests
             };
         }
 
-        /// <summary> A sale badge of the main menu (OffSign) </summary>
+        /// <summary>
+        /// A sale badge of the main menu (OffSign)
+        /// </summary>
         private static GameObject Badge()
         {
             GameObject sign = new GameObject("OffSign");

@@ -17,7 +17,9 @@ namespace Game.Tests
     {
         private LevelScene _Level;
 
-        /// <summary> The level with the player standing at x 0 </summary>
+        /// <summary>
+        /// The level with the player standing at x 0
+        /// </summary>
         private LevelScene Level(string levelName = null)
         {
             Random.InitState(1); // the same draws whatever ran before
@@ -29,7 +31,9 @@ namespace Game.Tests
             return _Level;
         }
 
-        /// <summary> Run frames; the ground holds the player up (as the physics engine would) </summary>
+        /// <summary>
+        /// Run frames; the ground holds the player up (as the physics engine would)
+        /// </summary>
         private void Play(float seconds)
         {
             for (float t = 0; t < seconds; t += EngineLoop.FrameTime)
@@ -41,7 +45,9 @@ namespace Game.Tests
             }
         }
 
-        /// <summary> Run frames until an object of T shows up </summary>
+        /// <summary>
+        /// Run frames until an object of T shows up
+        /// </summary>
         private T Await<T>(float seconds) where T : Object
         {
             T found = null;
@@ -54,7 +60,9 @@ namespace Game.Tests
             return found;
         }
 
-        /// <summary> An enemy as a level holds it (inactive, or a prefab): tagged, collider (first part or a box), body, animator, mesh </summary>
+        /// <summary>
+        /// An enemy as a level holds it (inactive, or a prefab): tagged, collider (first part or a box), body, animator, mesh
+        /// </summary>
         private static GameObject Body(string name, float x, float y, bool prefab, Type[] parts)
         {
             GameObject go = new GameObject(name);
@@ -98,7 +106,9 @@ namespace Game.Tests
 
         private static T[] All<T>() where T : Object { return Object.FindObjectsOfType<T>(); }
 
-        /// <summary> The score now plus an enemy's value at the player's kill combo </summary>
+        /// <summary>
+        /// The score now plus an enemy's value at the player's kill combo
+        /// </summary>
         private static long Combo(Func<EntityValues, int> value, int factor = 1)
         {
             return SaveGame.Score + value(GameDatabase.Instance.Values) * Player.Instance.KillCombo * factor;
@@ -113,13 +123,17 @@ namespace Game.Tests
             return go.AddComponent<BoxCollider>();
         }
 
-        /// <summary> a touches b, b on the side the normal comes from (the normal points to a) </summary>
+        /// <summary>
+        /// a touches b, b on the side the normal comes from (the normal points to a)
+        /// </summary>
         private static void Touch(Component a, Component b, Vector3 normal)
         {
             LevelScene.Collide(a.gameObject, C(b), a.transform.position - normal * 0.5f, normal);
         }
 
-        /// <summary> The player (made BigFire) throws a fireball that hits the enemy </summary>
+        /// <summary>
+        /// The player (made BigFire) throws a fireball that hits the enemy
+        /// </summary>
         private static void Fireball(Component enemy)
         {
             Player player = Player.Instance;
@@ -136,7 +150,9 @@ namespace Game.Tests
             Touch(ball, enemy, enemy.transform.position.x > ball.transform.position.x ? Vector3.left : Vector3.right);
         }
 
-        /// <summary> An event of the enemy's animation clip calls its method, as the Animator would </summary>
+        /// <summary>
+        /// An event of the enemy's animation clip calls its method, as the Animator would
+        /// </summary>
         private static void AnimationEvent(Component c, string method, params object[] args)
         {
             c.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(c, args);
@@ -347,7 +363,9 @@ namespace Game.Tests
             Assert.True(!met.IsDead && C(met).enabled);
         }
 
-        /// <summary> A launcher in a block (the block's collider is its parent's) </summary>
+        /// <summary>
+        /// A launcher in a block (the block's collider is its parent's)
+        /// </summary>
         private static KillerLauncher Launcher(float x, GameObject bullet)
         {
             GameObject block = new GameObject("Block");
@@ -423,7 +441,9 @@ namespace Game.Tests
             }
         }
 
-        /// <summary> A flower in a pipe (the pipe 2 high at x) </summary>
+        /// <summary>
+        /// A flower in a pipe (the pipe 2 high at x)
+        /// </summary>
         private static PipeFlower Flower(float x)
         {
             GameObject pipe = new GameObject("Pipe");
@@ -602,7 +622,9 @@ namespace Game.Tests
             Assert.Empty(All<Enemy>());
         }
 
-        /// <summary> A fire bullet as its prefab holds it: it hurts the player it touches </summary>
+        /// <summary>
+        /// A fire bullet as its prefab holds it: it hurts the player it touches
+        /// </summary>
         private static GameObject FireBulletPrefab()
         {
             GameObject go = new GameObject("FireBullet");
@@ -642,7 +664,9 @@ namespace Game.Tests
             Assert.DoesNotContain(All<Transform>(), t => t.name == "Explosion(Clone)");
         }
 
-        /// <summary> A Bros on floors 0, 4, 8 that throws hammers </summary>
+        /// <summary>
+        /// A Bros on floors 0, 4, 8 that throws hammers
+        /// </summary>
         private static Bros MakeBros(float x, float y)
         {
             Bros bros = Make<Bros>("Bros", x, y, typeof(BrosAnimator), typeof(BrosStockHelper));
@@ -654,13 +678,17 @@ namespace Game.Tests
             return bros;
         }
 
-        /// <summary> The state of the Bros' own tree </summary>
+        /// <summary>
+        /// The state of the Bros' own tree
+        /// </summary>
         private static string State(Bros bros)
         {
             return ((BrosBehavior)typeof(Bros).GetField("_Behavior", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(bros)).CurrentState.Name;
         }
 
-        /// <summary> One frame; the Throw clip's event throws the hammer </summary>
+        /// <summary>
+        /// One frame; the Throw clip's event throws the hammer
+        /// </summary>
         private Hammer BrosFrame(Bros bros)
         {
             Play(EngineLoop.FrameTime);
@@ -797,7 +825,9 @@ namespace Game.Tests
             }
         }
 
-        /// <summary> A trigger volume at x with its component, set before it wakes </summary>
+        /// <summary>
+        /// A trigger volume at x with its component, set before it wakes
+        /// </summary>
         private static T Trigger<T>(float x, Action<T> set) where T : Component
         {
             GameObject go = new GameObject(typeof(T).Name);
@@ -851,7 +881,9 @@ namespace Game.Tests
             Assert.Single(All<PipeFlower>());
         }
 
-        /// <summary> The boss as the castle holds it (feet, mouth, fire bullets) with its state weights </summary>
+        /// <summary>
+        /// The boss as the castle holds it (feet, mouth, fire bullets) with its state weights
+        /// </summary>
         private static Bowser MakeBowser(float x, float health, params Bowser.BowserState[] states)
         {
             Bowser bowser = Make<Bowser>("Bowser", x, 0, typeof(BowserAnimator), typeof(BowserSounds), typeof(Kill));
@@ -869,7 +901,9 @@ namespace Game.Tests
 
         private readonly HashSet<Hammer> _Hammers = new HashSet<Hammer>();
 
-        /// <summary> The boss's states over that many seconds, each once in a row (hammers thrown are kept) </summary>
+        /// <summary>
+        /// The boss's states over that many seconds, each once in a row (hammers thrown are kept)
+        /// </summary>
         private string Fight(Bowser bowser, float seconds)
         {
             string states = "";

@@ -49,7 +49,9 @@ namespace Game.Tests
             ClearStatics();
         }
 
-        /// <summary> The descendant at that path of child names ("a/b"), or null </summary>
+        /// <summary>
+        /// The descendant at that path of child names ("a/b"), or null
+        /// </summary>
         protected static Transform FindChild(Transform parent, string path)
         {
             foreach (string name in path.Split('/'))
@@ -67,13 +69,17 @@ namespace Game.Tests
             return parent;
         }
 
-        /// <summary> Run frames (EngineLoop.FrameTime each) for that many unscaled seconds </summary>
+        /// <summary>
+        /// Run frames (EngineLoop.FrameTime each) for that many unscaled seconds
+        /// </summary>
         protected static void Run(float seconds)
         {
             EngineLoop.Step(seconds);
         }
 
-        /// <summary> The game's first scene, built by the start exactly as the program builds it </summary>
+        /// <summary>
+        /// The game's first scene, built by the start exactly as the program builds it
+        /// </summary>
         protected static void BuildFirstScene()
         {
             Program.BuildFirstScene();
@@ -135,7 +141,9 @@ namespace Game.Tests
             return type.GetField(name, AnyStatic).GetValue(null);
         }
 
-        /// <summary> Set a static field or property (throws when the game renamed it) </summary>
+        /// <summary>
+        /// Set a static field or property (throws when the game renamed it)
+        /// </summary>
         private static void SetStatic(Type type, string name, object value)
         {
             FieldInfo field = type.GetField(name, AnyStatic);

@@ -10,7 +10,9 @@ namespace Game.Tests
     {
         private static int _Prefabs;
 
-        /// <summary> The level, the player standing on its ground </summary>
+        /// <summary>
+        /// The level, the player standing on its ground
+        /// </summary>
         protected static LevelScene Level()
         {
             Random.InitState(1); // the same draws whatever ran before
@@ -21,7 +23,9 @@ namespace Game.Tests
             return level;
         }
 
-        /// <summary> The player leaves the ground and lands on other (top above it, dx along it) </summary>
+        /// <summary>
+        /// The player leaves the ground and lands on other (top above it, dx along it)
+        /// </summary>
         protected static void StandOn(LevelScene level, Collider other, float top, float dx = 0)
         {
             Player player = level.Player;
@@ -32,7 +36,9 @@ namespace Game.Tests
             LevelScene.Collide(player.gameObject, other, point, Vector3.up);
         }
 
-        /// <summary> The player walks right (the arrow key) until it is past x, then stops </summary>
+        /// <summary>
+        /// The player walks right (the arrow key) until it is past x, then stops
+        /// </summary>
         protected static void WalkTo(LevelScene level, float x)
         {
             EngineLoop.SetAxis("Horizontal", 1);
@@ -41,7 +47,9 @@ namespace Game.Tests
             Run(0.3f);
         }
 
-        /// <summary> Frames until done (at most that many seconds) </summary>
+        /// <summary>
+        /// Frames until done (at most that many seconds)
+        /// </summary>
         protected static void RunUntil(System.Func<bool> done, float seconds)
         {
             for (float t = 0; t < seconds && !done(); t += EngineLoop.FrameTime)
@@ -63,7 +71,9 @@ namespace Game.Tests
             return go;
         }
 
-        /// <summary> A prefab as the asset database holds it, with those components </summary>
+        /// <summary>
+        /// A prefab as the asset database holds it, with those components
+        /// </summary>
         protected static GameObject Prefab(string name, params System.Type[] components)
         {
             GameObject prefab = new GameObject(name);

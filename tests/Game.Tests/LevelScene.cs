@@ -15,9 +15,13 @@ namespace Game.Tests
     /// </summary>
     public sealed class LevelScene
     {
-        /// <summary> Where LevelSettings brings the player in, above the ground </summary>
+        /// <summary>
+        /// Where LevelSettings brings the player in, above the ground
+        /// </summary>
         public static readonly Vector3 StartPosition = new Vector3(0, 1, 0);
-        /// <summary> Height of the top of the ground </summary>
+        /// <summary>
+        /// Height of the top of the ground
+        /// </summary>
         public const float GroundTop = 0;
 
         public GameObject PlayerPrefab { get; private set; }
@@ -31,7 +35,9 @@ namespace Game.Tests
         public Hud Hud { get; private set; }
         public GamePad Pad { get; private set; }
 
-        /// <summary> The player of the level (brought in by LevelSettings) </summary>
+        /// <summary>
+        /// The player of the level (brought in by LevelSettings)
+        /// </summary>
         public Player Player { get { return Player.Instance; } }
 
         /// <summary>
@@ -140,21 +146,27 @@ namespace Game.Tests
             EngineLoop.SendCollision(b.gameObject, "OnCollisionEnter", a.GetComponent<Collider>(), point, -normal);
         }
 
-        /// <summary> The two colliders part: OnCollisionExit to both </summary>
+        /// <summary>
+        /// The two colliders part: OnCollisionExit to both
+        /// </summary>
         public static void Part(GameObject a, Collider b)
         {
             EngineLoop.SendCollision(a, "OnCollisionExit", b, a.transform.position, Vector3.zero);
             EngineLoop.SendCollision(b.gameObject, "OnCollisionExit", a.GetComponent<Collider>(), a.transform.position, Vector3.zero);
         }
 
-        /// <summary> The player lands on the ground below it </summary>
+        /// <summary>
+        /// The player lands on the ground below it
+        /// </summary>
         public void StandOnGround()
         {
             Vector3 p = Player.transform.position;
             Collide(Player.gameObject, Ground, new Vector3(p.x, GroundTop, p.z), Vector3.up);
         }
 
-        /// <summary> The player runs into other at its own height, from the side other is on </summary>
+        /// <summary>
+        /// The player runs into other at its own height, from the side other is on
+        /// </summary>
         public void HitFromSide(Collider other)
         {
             Vector3 p = Player.transform.position;
@@ -162,13 +174,17 @@ namespace Game.Tests
             Collide(Player.gameObject, other, p + new Vector3(-normal.x * 0.4f, Player.Height / 2, 0), normal);
         }
 
-        /// <summary> The player falls on top of other (an enemy: a stomp) </summary>
+        /// <summary>
+        /// The player falls on top of other (an enemy: a stomp)
+        /// </summary>
         public void Stomp(Collider other)
         {
             Collide(Player.gameObject, other, Player.transform.position, Vector3.up);
         }
 
-        /// <summary> The player enters the trigger: OnTriggerEnter to both objects </summary>
+        /// <summary>
+        /// The player enters the trigger: OnTriggerEnter to both objects
+        /// </summary>
         public void EnterTrigger(Collider trigger)
         {
             EngineLoop.SendTrigger(trigger.gameObject, "OnTriggerEnter", Player.GetComponent<Collider>());
@@ -177,7 +193,9 @@ namespace Game.Tests
 
         #endregion
 
-        /// <summary> An inactive object, child of parent when given </summary>
+        /// <summary>
+        /// An inactive object, child of parent when given
+        /// </summary>
         private static GameObject Inactive(string name, GameObject parent)
         {
             GameObject go = new GameObject(name);
@@ -187,7 +205,9 @@ namespace Game.Tests
             return go;
         }
 
-        /// <summary> A child of parent (active, so it follows the parent) </summary>
+        /// <summary>
+        /// A child of parent (active, so it follows the parent)
+        /// </summary>
         private static GameObject Child(string name, GameObject parent)
         {
             GameObject go = new GameObject(name);

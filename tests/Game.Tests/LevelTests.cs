@@ -602,7 +602,9 @@ namespace Game.Tests
             return menu;
         }
 
-        /// <summary> Walk right with the arrow key for that many seconds, then stand </summary>
+        /// <summary>
+        /// Walk right with the arrow key for that many seconds, then stand
+        /// </summary>
         private static void WalkRight(float seconds)
         {
             EngineLoop.SetAxis("Horizontal", 1);
@@ -698,7 +700,9 @@ namespace Game.Tests
             return go;
         }
 
-        /// <summary> The pipe's question: a PauseMenu (woken after the level's) with its page </summary>
+        /// <summary>
+        /// The pipe's question: a PauseMenu (woken after the level's) with its page
+        /// </summary>
         private static PauseMenu BuildPipeDialog()
         {
             GameObject go = new GameObject("PipeDialog");
@@ -709,7 +713,9 @@ namespace Game.Tests
             return dialog;
         }
 
-        /// <summary> Frames until the transition that runs has ended (at most 10 s) </summary>
+        /// <summary>
+        /// Frames until the transition that runs has ended (at most 10 s)
+        /// </summary>
         private static void RunTransition()
         {
             Assert.True(Transition.TansitionEnable);
@@ -718,7 +724,9 @@ namespace Game.Tests
             Assert.False(Transition.TansitionEnable);
         }
 
-        /// <summary> The player, out of a transition or a jump, lands on the ground </summary>
+        /// <summary>
+        /// The player, out of a transition or a jump, lands on the ground
+        /// </summary>
         private static void Land(LevelScene level)
         {
             EngineLoop.Frame();
@@ -803,7 +811,9 @@ namespace Game.Tests
             return page;
         }
 
-        /// <summary> Press and release a key over a frame </summary>
+        /// <summary>
+        /// Press and release a key over a frame
+        /// </summary>
         private static void PressKey(KeyCode key)
         {
             EngineLoop.Press(key);

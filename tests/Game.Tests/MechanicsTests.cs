@@ -466,7 +466,9 @@ namespace Game.Tests
 
         #region The level
 
-        /// <summary> A spring at x 2: base at 0, middle at 0.5 and the top the player stands on at 1 </summary>
+        /// <summary>
+        /// A spring at x 2: base at 0, middle at 0.5 and the top the player stands on at 1
+        /// </summary>
         private static Spring BuildSpring()
         {
             GameObject go = Inactive("Spring", new Vector3(2, 0, 0));
@@ -483,7 +485,9 @@ namespace Game.Tests
             return spring;
         }
 
-        /// <summary> How high the spring throws the player (holding jump or not), who then comes back on the ground </summary>
+        /// <summary>
+        /// How high the spring throws the player (holding jump or not), who then comes back on the ground
+        /// </summary>
         private static float SpringApex(LevelScene level, Spring spring, bool holdJump)
         {
             if (holdJump)
@@ -503,7 +507,9 @@ namespace Game.Tests
             return apex;
         }
 
-        /// <summary> Wind from x 'start' to 20 further, 5 of lead-in each side, with particles, sound and overlay </summary>
+        /// <summary>
+        /// Wind from x 'start' to 20 further, 5 of lead-in each side, with particles, sound and overlay
+        /// </summary>
         private static Windzone BuildWind(float start)
         {
             GameObject go = Inactive("Wind", new Vector3(start, 0, 0));
@@ -518,7 +524,9 @@ namespace Game.Tests
             return wind;
         }
 
-        /// <summary> Lava with its surface at -2, a burst at x 3: fire (ThrowUp, DamageOnCollid), particles, splash </summary>
+        /// <summary>
+        /// Lava with its surface at -2, a burst at x 3: fire (ThrowUp, DamageOnCollid), particles, splash
+        /// </summary>
         private static Lava BuildLava(out LavaUp burst)
         {
             GameObject go = Inactive("Lava", new Vector3(0, -4, 0));
@@ -542,7 +550,9 @@ namespace Game.Tests
             return lava;
         }
 
-        /// <summary> A fire bar: a post with a renderer, the turning bar and its three flames (renderers) </summary>
+        /// <summary>
+        /// A fire bar: a post with a renderer, the turning bar and its three flames (renderers)
+        /// </summary>
         private static RollingFire BuildFireBar(out Transform flame)
         {
             GameObject post = Inactive("FireBar", new Vector3(5, 3, 0));
@@ -561,7 +571,9 @@ namespace Game.Tests
             return rolling;
         }
 
-        /// <summary> A trigger of that kind (a trigger box collider), its fields set by setup </summary>
+        /// <summary>
+        /// A trigger of that kind (a trigger box collider), its fields set by setup
+        /// </summary>
         private static Collider TriggerBox<T>(Vector3 position, System.Action<T> setup = null) where T : Component
         {
             GameObject go = Inactive(typeof(T).Name, position);

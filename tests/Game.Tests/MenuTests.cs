@@ -301,7 +301,9 @@ namespace Game.Tests
 
         #region Helpers
 
-        /// <summary> The menu key pressed and released (two frames) </summary>
+        /// <summary>
+        /// The menu key pressed and released (two frames)
+        /// </summary>
         internal static void PressBack()
         {
             EngineLoop.Press(KeyCode.Escape);
@@ -310,13 +312,17 @@ namespace Game.Tests
             EngineLoop.Frame();
         }
 
-        /// <summary> Whether an object of that name is in the world </summary>
+        /// <summary>
+        /// Whether an object of that name is in the world
+        /// </summary>
         private static bool Exists(string name)
         {
             return System.Array.Exists(Object.FindObjectsOfType<Transform>(), t => t.name == name);
         }
 
-        /// <summary> A plain page of the main menu, hidden, as the scene holds it before it wakes </summary>
+        /// <summary>
+        /// A plain page of the main menu, hidden, as the scene holds it before it wakes
+        /// </summary>
         private MenuPage Page(string name)
         {
             GameObject go = new GameObject(name, typeof(MenuPage));

@@ -84,7 +84,9 @@ namespace Game.Tests
             public ModernPad2 Classic;
         }
 
-        /// <summary> The touch pads beside the keyboard pad of the level's GamePad, as the scene holds them </summary>
+        /// <summary>
+        /// The touch pads beside the keyboard pad of the level's GamePad, as the scene holds them
+        /// </summary>
         private static Pads AddPads(LevelScene level)
         {
             Pads pads = new Pads { GPad = (GPad)level.Pad.Pads[0] };
@@ -114,7 +116,9 @@ namespace Game.Tests
             return pads;
         }
 
-        /// <summary> A pad element in the slot-th place of a row along the bottom of the screen </summary>
+        /// <summary>
+        /// A pad element in the slot-th place of a row along the bottom of the screen
+        /// </summary>
         private static T Element<T>(string name, GameObject pad, int slot) where T : JoyElement
         {
             T element = Child(name, pad).AddComponent<T>();
@@ -129,13 +133,17 @@ namespace Game.Tests
             return go;
         }
 
-        /// <summary> Centre of the element in touch coordinates (pixels, origin bottom-left) </summary>
+        /// <summary>
+        /// Centre of the element in touch coordinates (pixels, origin bottom-left)
+        /// </summary>
         private static Vector2 Center(JoyElement element)
         {
             return new Vector2(element.Position.center.x, Screen.height - element.Position.center.y);
         }
 
-        /// <summary> One finger on the screen (a second finger on other, if given), held from the next frame </summary>
+        /// <summary>
+        /// One finger on the screen (a second finger on other, if given), held from the next frame
+        /// </summary>
         private static void Touch(Vector2 position, TouchPhase phase = TouchPhase.Began, Vector2? other = null)
         {
             Touch first = new Touch { fingerId = Finger, position = position, phase = phase };

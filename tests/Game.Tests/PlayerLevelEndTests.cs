@@ -227,7 +227,9 @@ namespace Game.Tests
             return flag;
         }
 
-        /// <summary> The tally on the Hud's result panel, as the level scene holds it </summary>
+        /// <summary>
+        /// The tally on the Hud's result panel, as the level scene holds it
+        /// </summary>
         internal static EndSceneScores Tally(LevelScene level)
         {
             GameObject panel = level.Hud.ResultPanel;
@@ -252,7 +254,9 @@ namespace Game.Tests
             return tally;
         }
 
-        /// <summary> The menu's character page, as the main menu holds it </summary>
+        /// <summary>
+        /// The menu's character page, as the main menu holds it
+        /// </summary>
         private static CharacterSelectPage CharacterSelect()
         {
             GameObject go = new GameObject("CharacterSelect");

@@ -353,7 +353,9 @@ namespace Game.Tests
 
         #region Helpers
 
-        /// <summary> Jump and rise for a moment </summary>
+        /// <summary>
+        /// Jump and rise for a moment
+        /// </summary>
         private static void Jump(LevelScene level)
         {
             EngineLoop.Press(KeyCode.Space);
@@ -361,7 +363,9 @@ namespace Game.Tests
             EngineLoop.Release(KeyCode.Space);
         }
 
-        /// <summary> Frames until the falling player reaches the ground, which it then touches </summary>
+        /// <summary>
+        /// Frames until the falling player reaches the ground, which it then touches
+        /// </summary>
         private static void Land(LevelScene level)
         {
             for (int i = 0; i < 600 && level.Player.transform.position.y > LevelScene.GroundTop; i++)
@@ -369,7 +373,9 @@ namespace Game.Tests
             level.StandOnGround();
         }
 
-        /// <summary> Frames until the jumping player starts to fall; its highest point </summary>
+        /// <summary>
+        /// Frames until the jumping player starts to fall; its highest point
+        /// </summary>
         private static float Peak(LevelScene level)
         {
             float top = 0;
@@ -381,13 +387,17 @@ namespace Game.Tests
             return top;
         }
 
-        /// <summary> An enemy's attack hits the player (as FlyFish and TogezoBall report it) </summary>
+        /// <summary>
+        /// An enemy's attack hits the player (as FlyFish and TogezoBall report it)
+        /// </summary>
         private static void EnemyHit(LevelScene level)
         {
             level.Player.Events.RaiseHit(null, new HitEventArgs(null, HitType.Collision, HitSource.Enemy, null));
         }
 
-        /// <summary> A power-up out of its box </summary>
+        /// <summary>
+        /// A power-up out of its box
+        /// </summary>
         private static T Item<T>(string name, Vector3 position) where T : Component
         {
             GameObject go = new GameObject(name);
@@ -401,7 +411,9 @@ namespace Game.Tests
             return item;
         }
 
-        /// <summary> A Met as a level holds it, that leaves a shell of the prefab when stomped </summary>
+        /// <summary>
+        /// A Met as a level holds it, that leaves a shell of the prefab when stomped
+        /// </summary>
         private static Met Met(Vector3 position, GameObject shellPrefab)
         {
             GameObject go = new GameObject("Met");
@@ -442,7 +454,9 @@ namespace Game.Tests
             return prefab;
         }
 
-        /// <summary> The last score popup shown </summary>
+        /// <summary>
+        /// The last score popup shown
+        /// </summary>
         private static TextMesh Popup()
         {
             TextMesh last = null;
@@ -454,10 +468,14 @@ namespace Game.Tests
         #endregion
     }
 
-    /// <summary> What the tests of a level played (issue 6) share </summary>
+    /// <summary>
+    /// What the tests of a level played (issue 6) share
+    /// </summary>
     internal static class LevelPlay
     {
-        /// <summary> The level, the player standing on its ground </summary>
+        /// <summary>
+        /// The level, the player standing on its ground
+        /// </summary>
         public static LevelScene Play()
         {
             Program.BuildFirstScene();
@@ -468,7 +486,9 @@ namespace Game.Tests
             return level;
         }
 
-        /// <summary> A Goomba as a level holds it </summary>
+        /// <summary>
+        /// A Goomba as a level holds it
+        /// </summary>
         public static Goomba Goomba(Vector3 position)
         {
             GameObject go = new GameObject("Goomba");

@@ -36,14 +36,18 @@ namespace Game.Tests
         private void OnMushrooms() { _MushroomEvents++; }
         private void OnScore() { _ScoreEvents++; }
 
-        /// <summary> A new start of the program with the data folder kept </summary>
+        /// <summary>
+        /// A new start of the program with the data folder kept
+        /// </summary>
         private static void RestartGame()
         {
             Restart();
             BuildFirstScene();
         }
 
-        /// <summary> The save file as SaveGame writes it, holding this one profile </summary>
+        /// <summary>
+        /// The save file as SaveGame writes it, holding this one profile
+        /// </summary>
         private static void WriteSaveFile(Profile profile)
         {
             SaveData data = new SaveData();
@@ -52,7 +56,9 @@ namespace Game.Tests
             File.WriteAllText(SaveGame.FilePath, SecurePlayerPrefs.Encrypt(text, GameSettings.Instance.SaveSecretKey));
         }
 
-        /// <summary> A profile far from the default one, every field set </summary>
+        /// <summary>
+        /// A profile far from the default one, every field set
+        /// </summary>
         private static void Fill(Profile p)
         {
             p.UserId = "user-7";
@@ -412,7 +418,9 @@ namespace Game.Tests
 
         #region Free lives and accounts
 
-        /// <summary> The menu's free-life label (a Text with FreeLifeText), as a scene holds it </summary>
+        /// <summary>
+        /// The menu's free-life label (a Text with FreeLifeText), as a scene holds it
+        /// </summary>
         private static Text FreeLifeLabel()
         {
             GameObject go = new GameObject("FreeLife");

@@ -16,7 +16,9 @@ namespace Game.Tests
         private readonly string _Folder;
 
         protected GameServer Server { get; private set; }
-        /// <summary> The server's data folder (lists, media, gifts, secrets) </summary>
+        /// <summary>
+        /// The server's data folder (lists, media, gifts, secrets)
+        /// </summary>
         protected string DataFolder { get { return Server.DataFolder; } }
 
         protected ServerTest()
@@ -46,26 +48,34 @@ namespace Game.Tests
             }
         }
 
-        /// <summary> The first scene, pointed at this test's server </summary>
+        /// <summary>
+        /// The first scene, pointed at this test's server
+        /// </summary>
         protected void BuildScene()
         {
             Program.BuildFirstScene(Server);
         }
 
-        /// <summary> A new start of the game with the same data folder, pointed at the server </summary>
+        /// <summary>
+        /// A new start of the game with the same data folder, pointed at the server
+        /// </summary>
         protected void RestartScene()
         {
             Restart();
             BuildScene();
         }
 
-        /// <summary> The server goes away (its port closes); Server.Start brings it back at the same address </summary>
+        /// <summary>
+        /// The server goes away (its port closes); Server.Start brings it back at the same address
+        /// </summary>
         protected void StopServer()
         {
             Server.Stop();
         }
 
-        /// <summary> Requests the server handled on that path </summary>
+        /// <summary>
+        /// Requests the server handled on that path
+        /// </summary>
         protected int Requests(string path)
         {
             return Server.Requests.Count(r => r.Path == path);

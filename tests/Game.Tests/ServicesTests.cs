@@ -203,7 +203,9 @@ namespace Game.Tests
             Assert.Contains("com.example.cheattool", CheatApps.Apps);
         }
 
-        /// <summary> The inbox page of the main menu, with its list and item prefab, as the scene holds it </summary>
+        /// <summary>
+        /// The inbox page of the main menu, with its list and item prefab, as the scene holds it
+        /// </summary>
         private static EmailPage BuildInbox()
         {
             GameObject go = Page("Inbox");
@@ -222,7 +224,9 @@ namespace Game.Tests
             return page;
         }
 
-        /// <summary> The cross-promotion page of the main menu, as the scene holds it </summary>
+        /// <summary>
+        /// The cross-promotion page of the main menu, as the scene holds it
+        /// </summary>
         private static AdvertisementPage BuildPromotionPage(AdvertisementManager manager)
         {
             GameObject go = Page("Promotion");

@@ -160,7 +160,9 @@ namespace Game.Tests
 
         #region Helpers
 
-        /// <summary> An object on the settings page (which is hidden until shown) </summary>
+        /// <summary>
+        /// An object on the settings page (which is hidden until shown)
+        /// </summary>
         private static GameObject OnSettingsPage(string name)
         {
             GameObject go = new GameObject(name, typeof(RectTransform));
@@ -168,7 +170,9 @@ namespace Game.Tests
             return go;
         }
 
-        /// <summary> The main menu shows the settings page; the page comes in </summary>
+        /// <summary>
+        /// The main menu shows the settings page; the page comes in
+        /// </summary>
         private static void ShowSettings()
         {
             Run(1.5f);
@@ -176,7 +180,9 @@ namespace Game.Tests
             Run(0.5f);
         }
 
-        /// <summary> A key pressed in one frame and released in the next </summary>
+        /// <summary>
+        /// A key pressed in one frame and released in the next
+        /// </summary>
         private static void Tap(KeyCode key)
         {
             EngineLoop.Press(key);
@@ -190,7 +196,9 @@ namespace Game.Tests
             return PlayerPrefs.GetString(Global.DefaultSettingsKey);
         }
 
-        /// <summary> The GamePad of a level with its touch pad (Modern: jump and shoot buttons) and the gamepad pad </summary>
+        /// <summary>
+        /// The GamePad of a level with its touch pad (Modern: jump and shoot buttons) and the gamepad pad
+        /// </summary>
         private static GamePad BuildGamePad()
         {
             GameObject go = new GameObject("GamePad");
@@ -209,7 +217,9 @@ namespace Game.Tests
             return pad;
         }
 
-        /// <summary> A gamepad key row under the page's GPadConfig, with its pulse, button and label </summary>
+        /// <summary>
+        /// A gamepad key row under the page's GPadConfig, with its pulse, button and label
+        /// </summary>
         private static GamePadKeyConfig KeyRow(GPadConfig.KeyCode key)
         {
             Transform keys = FindChild(SettingsPage.transform, "GamepadKeys");

@@ -287,7 +287,9 @@ namespace Game.Tests
             }
         }
 
-        /// <summary> The server stand-in with a copy of its sample data, less its gift and the files named </summary>
+        /// <summary>
+        /// The server stand-in with a copy of its sample data, less its gift and the files named
+        /// </summary>
         protected GameServer StartServer(params string[] leftOut)
         {
             _ServerData = Path.Combine(Path.GetTempPath(), "store-server-" + Guid.NewGuid().ToString("N"));
@@ -306,7 +308,9 @@ namespace Game.Tests
             return _Server;
         }
 
-        /// <summary> The first scene (pointed at the server when one is started), run until the menu is up, with that many coins </summary>
+        /// <summary>
+        /// The first scene (pointed at the server when one is started), run until the menu is up, with that many coins
+        /// </summary>
         protected void Start(int coins)
         {
             Skill.Framework.Dictionary texts = ScriptableObject.CreateInstance<Skill.Framework.Dictionary>();
@@ -327,7 +331,9 @@ namespace Game.Tests
             Run(0.5f);
         }
 
-        /// <summary> The cost dialog is on top: answer it as the player would </summary>
+        /// <summary>
+        /// The cost dialog is on top: answer it as the player would
+        /// </summary>
         protected static void Confirm(DialogResult result)
         {
             Assert.Same(SharedMenu.Instance.CostDialog, Menu.TopDialog);

@@ -13,7 +13,9 @@ namespace Skill.Framework
     {
         private List<AnimatorStateGroup> _Groups = new List<AnimatorStateGroup>();
 
-        /// <summary> Animator of this object (or of a child); null when there is none </summary>
+        /// <summary>
+        /// Animator of this object (or of a child); null when there is none
+        /// </summary>
         public Animator Animator { get; private set; }
 
         protected virtual void Awake()
@@ -25,10 +27,14 @@ namespace Skill.Framework
             CreateStates();
         }
 
-        /// <summary> Create the parameters (call base first) </summary>
+        /// <summary>
+        /// Create the parameters (call base first)
+        /// </summary>
         protected virtual void CreateParameters() { }
 
-        /// <summary> Create the state groups (call base first) </summary>
+        /// <summary>
+        /// Create the state groups (call base first)
+        /// </summary>
         protected virtual void CreateStates() { }
 
         protected virtual void Update()
@@ -50,7 +56,9 @@ namespace Skill.Framework
             return group;
         }
 
-        /// <summary> Base of the parameters: owner and hash of the name </summary>
+        /// <summary>
+        /// Base of the parameters: owner and hash of the name
+        /// </summary>
         public abstract class Parameter
         {
             protected readonly AnimatorManager _Owner;
@@ -118,7 +126,9 @@ namespace Skill.Framework
             public string Name { get; private set; }
             public int Layer { get; private set; }
             public bool IsRelevant { get; private set; }
-            /// <summary> Raised when the layer enters a state of this group </summary>
+            /// <summary>
+            /// Raised when the layer enters a state of this group
+            /// </summary>
             public event EventHandler BecameRelevant;
 
             public AnimatorStateGroup(string name, int layer)

@@ -15,7 +15,9 @@ namespace Skill.Framework
         private TimeWatch _IntervalTW;
         private bool _Visible = true;
 
-        /// <summary> Blink for the given seconds </summary>
+        /// <summary>
+        /// Blink for the given seconds
+        /// </summary>
         public void Blink(float time)
         {
             _Renderers = GetComponentsInChildren<Renderer>();

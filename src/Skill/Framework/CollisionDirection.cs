@@ -9,34 +9,46 @@ namespace Skill.Framework
     /// </summary>
     public static class CollisionDirection
     {
-        /// <summary> Smallest normal component (cos 45°) that counts as one direction </summary>
+        /// <summary>
+        /// Smallest normal component (cos 45°) that counts as one direction
+        /// </summary>
         public const float Threshold = 0.7f;
 
-        /// <summary> The other collider is above (a head hit) </summary>
+        /// <summary>
+        /// The other collider is above (a head hit)
+        /// </summary>
         public static bool IsUp(this ContactPoint contact)
         {
             return contact.normal.y < -Threshold;
         }
 
-        /// <summary> The other collider is below (standing on it) </summary>
+        /// <summary>
+        /// The other collider is below (standing on it)
+        /// </summary>
         public static bool IsDown(this ContactPoint contact)
         {
             return contact.normal.y > Threshold;
         }
 
-        /// <summary> The other collider is on the left </summary>
+        /// <summary>
+        /// The other collider is on the left
+        /// </summary>
         public static bool IsLeft(this ContactPoint contact)
         {
             return contact.normal.x > Threshold;
         }
 
-        /// <summary> The other collider is on the right </summary>
+        /// <summary>
+        /// The other collider is on the right
+        /// </summary>
         public static bool IsRight(this ContactPoint contact)
         {
             return contact.normal.x < -Threshold;
         }
 
-        /// <summary> The other collider is on the left or on the right </summary>
+        /// <summary>
+        /// The other collider is on the left or on the right
+        /// </summary>
         public static bool IsSide(this ContactPoint contact)
         {
             return IsLeft(contact) || IsRight(contact);

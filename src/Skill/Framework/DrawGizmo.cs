@@ -18,7 +18,9 @@ namespace Skill.Framework
 
         public Color Color = Color.white;
         public Mode DrawMode = Mode.Icon;
-        /// <summary> Icon file (in the editor's Gizmos folder) drawn in Icon mode </summary>
+        /// <summary>
+        /// Icon file (in the editor's Gizmos folder) drawn in Icon mode
+        /// </summary>
         public string Filename;
         public Vector3 Offset;
 

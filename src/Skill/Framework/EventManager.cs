@@ -8,9 +8,13 @@ namespace Skill.Framework
     /// </summary>
     public class EventManager : MonoBehaviour
     {
-        /// <summary> The object was hit </summary>
+        /// <summary>
+        /// The object was hit
+        /// </summary>
         public event EventHandler<HitEventArgs> Hit;
-        /// <summary> The object died </summary>
+        /// <summary>
+        /// The object died
+        /// </summary>
         public event EventHandler Die;
 
         public void RaiseHit(object sender, HitEventArgs e)

@@ -11,16 +11,26 @@ namespace Skill.Framework
     /// </summary>
     public class Fading : MonoBehaviour
     {
-        /// <summary> Seconds a full fade in (1 to 0) takes </summary>
+        /// <summary>
+        /// Seconds a full fade in (1 to 0) takes
+        /// </summary>
         public float FadeInTime = 1f;
-        /// <summary> Seconds a full fade out (0 to 1) takes </summary>
+        /// <summary>
+        /// Seconds a full fade out (0 to 1) takes
+        /// </summary>
         public float FadeOutTime = 1f;
-        /// <summary> Start covered (alpha 1) and fade in when the object awakes </summary>
+        /// <summary>
+        /// Start covered (alpha 1) and fade in when the object awakes
+        /// </summary>
         public bool FadeInOnAwake;
-        /// <summary> Optional graphic whose color alpha follows Alpha </summary>
+        /// <summary>
+        /// Optional graphic whose color alpha follows Alpha
+        /// </summary>
         public Graphic UIElement;
 
-        /// <summary> Raised when a fade in reaches alpha 0 </summary>
+        /// <summary>
+        /// Raised when a fade in reaches alpha 0
+        /// </summary>
         public event Action FadeInCompleted;
 
         private float _Alpha = 1f;
@@ -39,11 +49,17 @@ namespace Skill.Framework
             }
         }
 
-        /// <summary> True while fading toward 0 </summary>
+        /// <summary>
+        /// True while fading toward 0
+        /// </summary>
         public bool IsFadeIn { get { return _Direction < 0; } }
-        /// <summary> True while fading toward 1 </summary>
+        /// <summary>
+        /// True while fading toward 1
+        /// </summary>
         public bool IsFadeOut { get { return _Direction > 0; } }
-        /// <summary> True while any fade runs </summary>
+        /// <summary>
+        /// True while any fade runs
+        /// </summary>
         public bool IsFading { get { return _Direction != 0; } }
 
         protected virtual void Awake()
@@ -67,21 +83,27 @@ namespace Skill.Framework
             return color;
         }
 
-        /// <summary> Fade in (toward 0) over FadeInTime </summary>
+        /// <summary>
+        /// Fade in (toward 0) over FadeInTime
+        /// </summary>
         /// <param name="reset">Start from 1 instead of the current alpha</param>
         public void FadeIn(bool reset = true)
         {
             FadeToZero(reset);
         }
 
-        /// <summary> Fade out (toward 1) over FadeOutTime </summary>
+        /// <summary>
+        /// Fade out (toward 1) over FadeOutTime
+        /// </summary>
         /// <param name="reset">Start from 0 instead of the current alpha</param>
         public void FadeOut(bool reset = true)
         {
             FadeToOne(reset);
         }
 
-        /// <summary> Fade toward 0 over FadeInTime </summary>
+        /// <summary>
+        /// Fade toward 0 over FadeInTime
+        /// </summary>
         /// <param name="reset">Start from 1 instead of the current alpha</param>
         public void FadeToZero(bool reset = true)
         {
@@ -90,7 +112,9 @@ namespace Skill.Framework
             if (FadeInTime <= 0f) Step(1f);
         }
 
-        /// <summary> Fade toward 1 over FadeOutTime </summary>
+        /// <summary>
+        /// Fade toward 1 over FadeOutTime
+        /// </summary>
         /// <param name="reset">Start from 0 instead of the current alpha</param>
         public void FadeToOne(bool reset = true)
         {

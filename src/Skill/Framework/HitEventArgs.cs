@@ -8,13 +8,19 @@ namespace Skill.Framework
     /// </summary>
     public class HitEventArgs : EventArgs
     {
-        /// <summary> Object that made the hit </summary>
+        /// <summary>
+        /// Object that made the hit
+        /// </summary>
         public GameObject Shooter { get; private set; }
         public HitType Type { get; private set; }
         public HitSource Source { get; private set; }
-        /// <summary> Collider that made the hit </summary>
+        /// <summary>
+        /// Collider that made the hit
+        /// </summary>
         public Collider Collider { get; private set; }
-        /// <summary> Collider that was hit </summary>
+        /// <summary>
+        /// Collider that was hit
+        /// </summary>
         public Collider AffectedCollider { get; set; }
         public float Damage { get; set; }
         public Vector3 Point { get; set; }

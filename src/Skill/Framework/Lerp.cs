@@ -21,13 +21,17 @@ namespace Skill.Framework
             _TW.Begin(duration, realTime);
         }
 
-        /// <summary> Stop; Value stays where the time has brought it </summary>
+        /// <summary>
+        /// Stop; Value stays where the time has brought it
+        /// </summary>
         public void End() { _TW.End(); }
 
         public bool IsEnabled { get { return _TW.IsEnabled; } }
         public bool IsOver { get { return _TW.IsOver; } }
 
-        /// <summary> Current value </summary>
+        /// <summary>
+        /// Current value
+        /// </summary>
         public float Value { get { return Mathf.Lerp(_From, _To, _TW.Percent); } }
     }
 }

@@ -10,7 +10,9 @@ namespace Skill.Framework
         private float _Value;
         private float _Target;
 
-        /// <summary> Set value and target </summary>
+        /// <summary>
+        /// Set value and target
+        /// </summary>
         public void Reset(float value)
         {
             _Value = _Target = value;

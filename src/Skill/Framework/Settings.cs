@@ -17,17 +17,27 @@ namespace Skill.Framework
         /// </summary>
         public struct KeyMap
         {
-            /// <summary> Name of the action </summary>
+            /// <summary>
+            /// Name of the action
+            /// </summary>
             public string Name;
-            /// <summary> Keyboard key </summary>
+            /// <summary>
+            /// Keyboard key
+            /// </summary>
             public KeyCode PrimaryKey;
-            /// <summary> Gamepad key (the one the player can change) </summary>
+            /// <summary>
+            /// Gamepad key (the one the player can change)
+            /// </summary>
             public KeyCode GamepadKey;
 
-            /// <summary> Position of the map in the settings; GetKey(Index) returns it </summary>
+            /// <summary>
+            /// Position of the map in the settings; GetKey(Index) returns it
+            /// </summary>
             public int Index { get; internal set; }
 
-            /// <summary> False for a default KeyMap, one that no settings hold </summary>
+            /// <summary>
+            /// False for a default KeyMap, one that no settings hold
+            /// </summary>
             public bool IsValid { get { return !string.IsNullOrEmpty(Name); } }
         }
 
@@ -39,7 +49,9 @@ namespace Skill.Framework
         public float CinematicVolume = 1;
         public Localization.Language Language;
         public bool Vibration;
-        /// <summary> A free value the game may use as it needs </summary>
+        /// <summary>
+        /// A free value the game may use as it needs
+        /// </summary>
         public int ExtraInt1;
 
         private KeyMap[] _Keys = new KeyMap[0];

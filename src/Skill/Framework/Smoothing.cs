@@ -11,7 +11,9 @@ namespace Skill.Framework
         private float _Target;
         private float _Velocity;
 
-        /// <summary> Set current and target to the value and stop moving </summary>
+        /// <summary>
+        /// Set current and target to the value and stop moving
+        /// </summary>
         public void Reset(float value)
         {
             _Current = _Target = value;

@@ -8,9 +8,13 @@ namespace Skill.Framework
     [Serializable]
     public class SmoothingParameters
     {
-        /// <summary> Approximate time to reach the target </summary>
+        /// <summary>
+        /// Approximate time to reach the target
+        /// </summary>
         public float SmoothTime = 0.3f;
-        /// <summary> Maximum speed (units per second) </summary>
+        /// <summary>
+        /// Maximum speed (units per second)
+        /// </summary>
         public float MaxSpeed = float.PositiveInfinity;
     }
 }

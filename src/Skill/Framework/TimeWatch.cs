@@ -45,19 +45,33 @@ namespace Skill.Framework
             _IsEnabled = false;
         }
 
-        /// <summary> Begun and not ended </summary>
+        /// <summary>
+        /// Begun and not ended
+        /// </summary>
         public bool IsEnabled { get { return _IsEnabled; } }
-        /// <summary> The span has passed, or the watch was ended or never begun </summary>
+        /// <summary>
+        /// The span has passed, or the watch was ended or never begun
+        /// </summary>
         public bool IsOver { get { return !_IsEnabled || Now >= _EndTime; } }
-        /// <summary> Enabled and over </summary>
+        /// <summary>
+        /// Enabled and over
+        /// </summary>
         public bool IsEnabledAndOver { get { return _IsEnabled && IsOver; } }
-        /// <summary> Enabled and not over yet </summary>
+        /// <summary>
+        /// Enabled and not over yet
+        /// </summary>
         public bool IsEnabledButNotOver { get { return _IsEnabled && !IsOver; } }
-        /// <summary> Length of the span in seconds </summary>
+        /// <summary>
+        /// Length of the span in seconds
+        /// </summary>
         public float Length { get { return _EndTime - _StartTime; } }
-        /// <summary> Seconds left until the span is over (0 when over) </summary>
+        /// <summary>
+        /// Seconds left until the span is over (0 when over)
+        /// </summary>
         public float TimeLeft { get { return Mathf.Max(0, _EndTime - Now); } }
-        /// <summary> Elapsed part of the span, 0 to 1 (1 for a zero-length span) </summary>
+        /// <summary>
+        /// Elapsed part of the span, 0 to 1 (1 for a zero-length span)
+        /// </summary>
         public float Percent
         {
             get

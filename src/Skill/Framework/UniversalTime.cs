@@ -10,10 +10,14 @@ namespace Skill.Framework
     {
         public static UniversalTime Instance { get; private set; }
 
-        /// <summary> Whether Now has been synchronized with a server (never, in this game) </summary>
+        /// <summary>
+        /// Whether Now has been synchronized with a server (never, in this game)
+        /// </summary>
         public bool IsSynced { get; private set; }
 
-        /// <summary> Current time in UTC </summary>
+        /// <summary>
+        /// Current time in UTC
+        /// </summary>
         public System.DateTime Now { get { return System.DateTime.UtcNow; } }
 
         protected virtual void Awake()

@@ -19,7 +19,9 @@ namespace Skill.Piwik
             _BaseUrl = baseUrl != null ? baseUrl : string.Empty;
         }
 
-        /// <summary> Request that reports an event (category, action and optional name and value) </summary>
+        /// <summary>
+        /// Request that reports an event (category, action and optional name and value)
+        /// </summary>
         public string GetUrlTrackEvent(string category, string action, string name, string value)
         {
             string url = GetBaseUrl() + "&e_c=" + Escape(category) + "&e_a=" + Escape(action);
@@ -30,19 +32,25 @@ namespace Skill.Piwik
             return url;
         }
 
-        /// <summary> Request that reports a click on an outlink or a download of the given url </summary>
+        /// <summary>
+        /// Request that reports a click on an outlink or a download of the given url
+        /// </summary>
         public string GetUrlTrackAction(string url, ActionType actionType)
         {
             return GetBaseUrl() + (actionType == ActionType.Download ? "&download=" : "&link=") + Escape(url);
         }
 
-        /// <summary> Request that reports a reached goal with its revenue </summary>
+        /// <summary>
+        /// Request that reports a reached goal with its revenue
+        /// </summary>
         public string GetUrlTrackGoal(int goalId, float revenue)
         {
             return GetBaseUrl() + "&idgoal=" + goalId + "&revenue=" + revenue.ToString(CultureInfo.InvariantCulture);
         }
 
-        /// <summary> Request that reports a view of the page (screen) with the given title </summary>
+        /// <summary>
+        /// Request that reports a view of the page (screen) with the given title
+        /// </summary>
         public string GetUrlTrackPageView(string title)
         {
             return GetBaseUrl() + "&action_name=" + Escape(title != null ? title : string.Empty);

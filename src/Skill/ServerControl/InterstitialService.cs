@@ -8,18 +8,30 @@ namespace Skill.ServerControl
     /// </summary>
     public abstract class InterstitialService
     {
-        /// <summary> Weight of the service when InterstitialManager picks one; 0 or less leaves it out </summary>
+        /// <summary>
+        /// Weight of the service when InterstitialManager picks one; 0 or less leaves it out
+        /// </summary>
         public float Priority { get; set; }
-        /// <summary> True after Initialize </summary>
+        /// <summary>
+        /// True after Initialize
+        /// </summary>
         public bool IsInitialized { get; private set; }
-        /// <summary> Name of the zone the next ad is for </summary>
+        /// <summary>
+        /// Name of the zone the next ad is for
+        /// </summary>
         public string Zone { get; private set; }
 
-        /// <summary> Name of the service (as the zone config XML names it) </summary>
+        /// <summary>
+        /// Name of the service (as the zone config XML names it)
+        /// </summary>
         public abstract string Name { get; }
-        /// <summary> Whether a shown ad counts toward the zone's daily limit </summary>
+        /// <summary>
+        /// Whether a shown ad counts toward the zone's daily limit
+        /// </summary>
         public abstract bool DailyLimited { get; }
-        /// <summary> Whether an ad is loaded and ready to show </summary>
+        /// <summary>
+        /// Whether an ad is loaded and ready to show
+        /// </summary>
         public abstract bool IsVideoAvailable { get; }
 
         public event Action<InterstitialService> LoadSuccess;
@@ -33,21 +45,29 @@ namespace Skill.ServerControl
             Priority = priority;
         }
 
-        /// <summary> Prepares the service once, before its first load </summary>
+        /// <summary>
+        /// Prepares the service once, before its first load
+        /// </summary>
         public virtual void Initialize()
         {
             IsInitialized = true;
         }
 
-        /// <summary> Sets the zone the next ad is for </summary>
+        /// <summary>
+        /// Sets the zone the next ad is for
+        /// </summary>
         public virtual void SetZone(string zoneName)
         {
             Zone = zoneName;
         }
 
-        /// <summary> Loads an ad; answers through LoadSuccess or LoadFailed </summary>
+        /// <summary>
+        /// Loads an ad; answers through LoadSuccess or LoadFailed
+        /// </summary>
         public abstract void Load(bool isCached);
-        /// <summary> Shows the loaded ad; answers through ShowCompleted, ShowUncompleted or ShowFailed </summary>
+        /// <summary>
+        /// Shows the loaded ad; answers through ShowCompleted, ShowUncompleted or ShowFailed
+        /// </summary>
         public abstract void Show();
 
         protected void OnLoadSuccess()

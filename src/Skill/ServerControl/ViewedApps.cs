@@ -18,7 +18,9 @@ namespace Skill.ServerControl
         public class App : IStreamable
         {
             public string Name;
-            /// <summary> Views of the app; a new entry records the view that made it </summary>
+            /// <summary>
+            /// Views of the app; a new entry records the view that made it
+            /// </summary>
             public int Count = 1;
 
             public static App CreateApp() { return new App(); }

@@ -20,12 +20,18 @@ namespace Skill.ServerControl
         {
         }
 
-        /// <summary> The ad the network holds for the next load: null = none, true = watched to the end, false = skipped </summary>
+        /// <summary>
+        /// The ad the network holds for the next load: null = none, true = watched to the end, false = skipped
+        /// </summary>
         protected abstract bool? Offer { get; set; }
-        /// <summary> Seconds the offered ad takes to load </summary>
+        /// <summary>
+        /// Seconds the offered ad takes to load
+        /// </summary>
         protected abstract float LoadSeconds { get; }
 
-        /// <summary> Network ads count toward the zone's daily limit </summary>
+        /// <summary>
+        /// Network ads count toward the zone's daily limit
+        /// </summary>
         public override bool DailyLimited { get { return true; } }
 
         public override bool IsVideoAvailable { get { return _Loaded; } }

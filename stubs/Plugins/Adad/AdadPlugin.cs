@@ -20,7 +20,9 @@ public class AdadPlugin : MonoBehaviour
 {
     public static AdadPlugin Instance { get; private set; }
 
-    /// <summary> Last state asked: banner shown or not </summary>
+    /// <summary>
+    /// Last state asked: banner shown or not
+    /// </summary>
     public bool IsBannerEnabled { get; private set; }
     public BannerHorizontalPosition HorizontalPosition { get; private set; }
     public BannerVerticalPosition VerticalPosition { get; private set; }

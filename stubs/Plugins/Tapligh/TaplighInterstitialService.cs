@@ -25,7 +25,9 @@ namespace Skill.ServerControl
         /// </summary>
         public static void OfferAd(bool watchedToEnd, float loadSeconds = 0) { _Offer = watchedToEnd; _LoadSeconds = loadSeconds; }
 
-        /// <summary> The network has no ad again </summary>
+        /// <summary>
+        /// The network has no ad again
+        /// </summary>
         public static void ClearAds() { _Offer = null; _LoadSeconds = 0; }
     }
 }

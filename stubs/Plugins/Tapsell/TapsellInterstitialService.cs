@@ -11,7 +11,9 @@ namespace Skill.ServerControl
         private static bool? _Offer;
         private static float _LoadSeconds;
 
-        /// <summary> Orientation the ads are shown in </summary>
+        /// <summary>
+        /// Orientation the ads are shown in
+        /// </summary>
         public DeviceOrientation Orientation { get; private set; }
 
         public TapsellInterstitialService(int priority, DeviceOrientation orientation) : base(priority)
@@ -31,7 +33,9 @@ namespace Skill.ServerControl
         /// </summary>
         public static void OfferAd(bool watchedToEnd, float loadSeconds = 0) { _Offer = watchedToEnd; _LoadSeconds = loadSeconds; }
 
-        /// <summary> The network has no ad again </summary>
+        /// <summary>
+        /// The network has no ad again
+        /// </summary>
         public static void ClearAds() { _Offer = null; _LoadSeconds = 0; }
     }
 }

@@ -3,7 +3,9 @@ namespace UnityEngine
 {
     public static partial class Screen
     {
-        /// <summary>Screen dimming timeout in seconds, or a SleepTimeout constant; only stored.</summary>
+        /// <summary>
+        /// Screen dimming timeout in seconds, or a SleepTimeout constant; only stored.
+        /// </summary>
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
     }
 

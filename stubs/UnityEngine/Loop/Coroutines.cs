@@ -9,7 +9,9 @@ namespace UnityEngine
     {
     }
 
-    /// <summary>Waits the given seconds of scaled time.</summary>
+    /// <summary>
+    /// Waits the given seconds of scaled time.
+    /// </summary>
     public sealed partial class WaitForSeconds : YieldInstruction
     {
         internal readonly float _Seconds;
@@ -20,12 +22,16 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Waits until the end of the frame, after LateUpdate.</summary>
+    /// <summary>
+    /// Waits until the end of the frame, after LateUpdate.
+    /// </summary>
     public sealed partial class WaitForEndOfFrame : YieldInstruction
     {
     }
 
-    /// <summary>A yield instruction that waits while keepWaiting is true.</summary>
+    /// <summary>
+    /// A yield instruction that waits while keepWaiting is true.
+    /// </summary>
     public abstract partial class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
@@ -39,7 +45,9 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Waits the given seconds of unscaled (real) time.</summary>
+    /// <summary>
+    /// Waits the given seconds of unscaled (real) time.
+    /// </summary>
     public partial class WaitForSecondsRealtime : CustomYieldInstruction
     {
         private float _WaitUntil = -1f;
@@ -65,7 +73,9 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>A running coroutine; yielding it waits until it has finished.</summary>
+    /// <summary>
+    /// A running coroutine; yielding it waits until it has finished.
+    /// </summary>
     public sealed partial class Coroutine : YieldInstruction
     {
         internal enum WaitKind { Frame, Seconds, EndOfFrame, Child, Async }
@@ -113,7 +123,9 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Runs the coroutine to its next yield and records what it waits for.</summary>
+        /// <summary>
+        /// Runs the coroutine to its next yield and records what it waits for.
+        /// </summary>
         private static void Step(Coroutine co)
         {
             while (!co._Done)
@@ -190,7 +202,9 @@ namespace UnityEngine
             co._Waiters.Clear();
         }
 
-        /// <summary>Resumes the coroutines whose wait is over: after Update, or at the end of the frame.</summary>
+        /// <summary>
+        /// Resumes the coroutines whose wait is over: after Update, or at the end of the frame.
+        /// </summary>
         internal static void ResumeCoroutines(bool endOfFrame)
         {
             foreach (Coroutine co in _Coroutines.ToArray())

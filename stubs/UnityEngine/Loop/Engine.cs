@@ -6,19 +6,29 @@ using System.Runtime.ExceptionServices;
 
 namespace UnityEngine
 {
-    /// <summary>The inside of the engine: every live object, the messages it sends them, and what it destroys.</summary>
+    /// <summary>
+    /// The inside of the engine: every live object, the messages it sends them, and what it destroys.
+    /// </summary>
     internal static partial class Engine
     {
         private const BindingFlags DeclaredInstance = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-        /// <summary>Every GameObject (scene and prefab assets), in creation order.</summary>
+        /// <summary>
+        /// Every GameObject (scene and prefab assets), in creation order.
+        /// </summary>
         internal static readonly List<GameObject> _GameObjects = new List<GameObject>();
-        /// <summary>Every component, in creation order.</summary>
+        /// <summary>
+        /// Every component, in creation order.
+        /// </summary>
         internal static readonly List<Component> _Components = new List<Component>();
-        /// <summary>Every MonoBehaviour, in creation order (the order of Update calls).</summary>
+        /// <summary>
+        /// Every MonoBehaviour, in creation order (the order of Update calls).
+        /// </summary>
         internal static readonly List<MonoBehaviour> _Behaviours = new List<MonoBehaviour>();
         internal static readonly List<Exception> _Exceptions = new List<Exception>();
-        /// <summary>ScriptableObjects and assets loaded through Resources, destroyed by Reset with the scene.</summary>
+        /// <summary>
+        /// ScriptableObjects and assets loaded through Resources, destroyed by Reset with the scene.
+        /// </summary>
         internal static readonly List<Object> _Assets = new List<Object>();
         private static readonly List<KeyValuePair<Object, double>> _DestroyQueue = new List<KeyValuePair<Object, double>>();
         private static readonly Dictionary<(Type, string, Type), MethodInfo> _MessageCache = new Dictionary<(Type, string, Type), MethodInfo>();
@@ -74,7 +84,9 @@ namespace UnityEngine
                 || t == typeof(Collider) || t == typeof(Renderer);
         }
 
-        /// <summary>Replaces the plain Transform of a GameObject by a RectTransform, as Unity does for UI objects.</summary>
+        /// <summary>
+        /// Replaces the plain Transform of a GameObject by a RectTransform, as Unity does for UI objects.
+        /// </summary>
         private static RectTransform ToRectTransform(GameObject go)
         {
             Transform old = go._Transform;
@@ -103,7 +115,9 @@ namespace UnityEngine
 
         #region Messages
 
-        /// <summary>A method of that name and parameters on the type or any base class, private ones included (the most derived first).</summary>
+        /// <summary>
+        /// A method of that name and parameters on the type or any base class, private ones included (the most derived first).
+        /// </summary>
         internal static MethodInfo FindMethod(Type type, string name, Type[] parameters)
         {
             for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject) && t != typeof(Object); t = t.BaseType)
@@ -115,7 +129,9 @@ namespace UnityEngine
             return null;
         }
 
-        /// <summary>The engine message of that name (no parameters, or one of the given type), cached per type.</summary>
+        /// <summary>
+        /// The engine message of that name (no parameters, or one of the given type), cached per type.
+        /// </summary>
         internal static MethodInfo Message(Type type, string name, Type parameter = null)
         {
             var key = (type, name, parameter);
@@ -141,7 +157,9 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>An exception thrown by game code called from the engine is logged and the engine goes on, as Unity does.</summary>
+        /// <summary>
+        /// An exception thrown by game code called from the engine is logged and the engine goes on, as Unity does.
+        /// </summary>
         internal static void Report(Exception e)
         {
             _Exceptions.Add(e);
@@ -155,7 +173,9 @@ namespace UnityEngine
                 Call(m, target, null);
         }
 
-        /// <summary>Sends a message with one argument to every MonoBehaviour of the object that has it (disabled ones too).</summary>
+        /// <summary>
+        /// Sends a message with one argument to every MonoBehaviour of the object that has it (disabled ones too).
+        /// </summary>
         internal static void SendToAll(GameObject receiver, string name, object argument)
         {
             if (receiver == null || !receiver._IsLive)
@@ -180,7 +200,9 @@ namespace UnityEngine
 
         #region Activation
 
-        /// <summary>Runs Awake (once) and OnEnable for a component that is now on a live object.</summary>
+        /// <summary>
+        /// Runs Awake (once) and OnEnable for a component that is now on a live object.
+        /// </summary>
         internal static void Wake(Component c)
         {
             MonoBehaviour mb = c as MonoBehaviour;
@@ -201,7 +223,9 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Runs OnDisable for a component leaving the live scene and stops its coroutines.</summary>
+        /// <summary>
+        /// Runs OnDisable for a component leaving the live scene and stops its coroutines.
+        /// </summary>
         internal static void Sleep(Component c)
         {
             MonoBehaviour mb = c as MonoBehaviour;
@@ -232,7 +256,9 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Called after activeSelf, the parent or the asset state of an object changed.</summary>
+        /// <summary>
+        /// Called after activeSelf, the parent or the asset state of an object changed.
+        /// </summary>
         internal static void LiveChanged(GameObject go, bool wasLive)
         {
             bool isLive = go._IsLive;
@@ -274,7 +300,9 @@ namespace UnityEngine
 
         #region Find and destroy
 
-        /// <summary>Objects of the type on active GameObjects of the scene, in creation order.</summary>
+        /// <summary>
+        /// Objects of the type on active GameObjects of the scene, in creation order.
+        /// </summary>
         internal static List<Object> FindObjects(Type type)
         {
             List<Object> found = new List<Object>();
@@ -299,7 +327,9 @@ namespace UnityEngine
             _DestroyQueue.Add(new KeyValuePair<Object, double>(obj, Time._Time + Math.Max(0f, delay)));
         }
 
-        /// <summary>Destroys what was asked for and is due (run at the end of each frame).</summary>
+        /// <summary>
+        /// Destroys what was asked for and is due (run at the end of each frame).
+        /// </summary>
         internal static void ProcessDestroys()
         {
             for (int round = 0; round < 16; round++)
@@ -384,7 +414,9 @@ namespace UnityEngine
                 MarkDestroyed(child._GameObject);
         }
 
-        /// <summary>Drops destroyed objects from the registries.</summary>
+        /// <summary>
+        /// Drops destroyed objects from the registries.
+        /// </summary>
         internal static void Compact()
         {
             _GameObjects.RemoveAll(g => g._Destroyed);
@@ -393,7 +425,9 @@ namespace UnityEngine
             _Coroutines.RemoveAll(c => c._Done);
         }
 
-        /// <summary>Destroys every object at once (OnDisable and OnDestroy run), assets too, and forgets queued destroys.</summary>
+        /// <summary>
+        /// Destroys every object at once (OnDisable and OnDestroy run), assets too, and forgets queued destroys.
+        /// </summary>
         internal static void DestroyAll()
         {
             _DestroyQueue.Clear();

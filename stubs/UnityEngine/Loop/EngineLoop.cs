@@ -13,16 +13,22 @@ namespace UnityEngine
     {
         private static string _DataPath = DefaultDataPath();
 
-        /// <summary>Unscaled seconds of one frame (default 1/60).</summary>
+        /// <summary>
+        /// Unscaled seconds of one frame (default 1/60).
+        /// </summary>
         public static float FrameTime { get; set; } = 1f / 60f;
 
-        /// <summary>Runs one frame.</summary>
+        /// <summary>
+        /// Runs one frame.
+        /// </summary>
         public static void Frame()
         {
             Engine.RunFrame(FrameTime);
         }
 
-        /// <summary>Runs frames of FrameTime until that many unscaled seconds have passed.</summary>
+        /// <summary>
+        /// Runs frames of FrameTime until that many unscaled seconds have passed.
+        /// </summary>
         public static void Step(float seconds)
         {
             int frames = (int)Math.Ceiling(seconds / FrameTime - 1e-3);
@@ -56,7 +62,9 @@ namespace UnityEngine
             PlayerPrefs.Reload();
         }
 
-        /// <summary>The folder of Application.persistentDataPath (PlayerPrefs file, device id, saves).</summary>
+        /// <summary>
+        /// The folder of Application.persistentDataPath (PlayerPrefs file, device id, saves).
+        /// </summary>
         public static string DataPath
         {
             get { return _DataPath; }
@@ -83,7 +91,9 @@ namespace UnityEngine
 
         public static void SetAxis(string axisName, float value) { Input._Axes[axisName] = value; }
 
-        /// <summary>The touches of the next frame; Began becomes Stationary after one frame, Ended and Canceled touches go.</summary>
+        /// <summary>
+        /// The touches of the next frame; Began becomes Stationary after one frame, Ended and Canceled touches go.
+        /// </summary>
         public static void SetTouches(params Touch[] touches) { Input.QueueTouches(touches); }
 
         public static Vector3 MousePosition
@@ -98,14 +108,18 @@ namespace UnityEngine
 
         #region Physics events, which the stand-in never raises on its own
 
-        /// <summary>Delivers OnCollisionEnter/Stay/Exit(Collision) to every script of the receiver that has it.</summary>
+        /// <summary>
+        /// Delivers OnCollisionEnter/Stay/Exit(Collision) to every script of the receiver that has it.
+        /// </summary>
         public static void SendCollision(GameObject receiver, string message, Collider other, Vector3 point, Vector3 normal)
         {
             Collision collision = new Collision(other, new[] { new ContactPoint(point, normal, other) });
             Engine.SendToAll(receiver, message, collision);
         }
 
-        /// <summary>Delivers OnTriggerEnter/Stay/Exit(Collider) to every script of the receiver that has it.</summary>
+        /// <summary>
+        /// Delivers OnTriggerEnter/Stay/Exit(Collider) to every script of the receiver that has it.
+        /// </summary>
         public static void SendTrigger(GameObject receiver, string message, Collider other)
         {
             Engine.SendToAll(receiver, message, other);
@@ -115,22 +129,34 @@ namespace UnityEngine
 
         #region Assets, scenes and records
 
-        /// <summary>The asset Resources.Load answers for that path. A GameObject handed here becomes a prefab asset (out of the scene).</summary>
+        /// <summary>
+        /// The asset Resources.Load answers for that path. A GameObject handed here becomes a prefab asset (out of the scene).
+        /// </summary>
         public static void SetResource(string path, Object asset) { Resources.SetOverride(path, asset); }
 
-        /// <summary>Scene names in build order (their index is the build index); a loaded name not in it is appended.</summary>
+        /// <summary>
+        /// Scene names in build order (their index is the build index); a loaded name not in it is appended.
+        /// </summary>
         public static List<string> BuildScenes { get; } = new List<string>();
 
-        /// <summary>URLs passed to Application.OpenURL.</summary>
+        /// <summary>
+        /// URLs passed to Application.OpenURL.
+        /// </summary>
         public static List<string> OpenedUrls { get; } = new List<string>();
 
-        /// <summary>Whether Application.Quit was called.</summary>
+        /// <summary>
+        /// Whether Application.Quit was called.
+        /// </summary>
         public static bool QuitCalled { get; internal set; }
 
-        /// <summary>Paths passed to Handheld.PlayFullScreenMovie.</summary>
+        /// <summary>
+        /// Paths passed to Handheld.PlayFullScreenMovie.
+        /// </summary>
         public static List<string> PlayedMovies { get; } = new List<string>();
 
-        /// <summary>Exceptions thrown by game code the engine called (messages, coroutines); each was also logged.</summary>
+        /// <summary>
+        /// Exceptions thrown by game code the engine called (messages, coroutines); each was also logged.
+        /// </summary>
         public static IReadOnlyList<Exception> Exceptions { get { return Engine._Exceptions; } }
 
         #endregion

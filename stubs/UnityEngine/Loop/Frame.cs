@@ -72,7 +72,9 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Start, once, for every enabled behaviour on a live object that has not had it yet.</summary>
+        /// <summary>
+        /// Start, once, for every enabled behaviour on a live object that has not had it yet.
+        /// </summary>
         private static void RunStarts()
         {
             foreach (MonoBehaviour mb in _Behaviours.ToArray())
@@ -89,7 +91,9 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Sends a per-frame message to every started, enabled behaviour on a live object.</summary>
+        /// <summary>
+        /// Sends a per-frame message to every started, enabled behaviour on a live object.
+        /// </summary>
         private static void Broadcast(string message)
         {
             foreach (MonoBehaviour mb in _Behaviours.ToArray())

@@ -96,7 +96,9 @@ namespace UnityEngine
             return go;
         }
 
-        /// <summary>The instance fields of the type and its bases, down to the engine's own base classes.</summary>
+        /// <summary>
+        /// The instance fields of the type and its bases, down to the engine's own base classes.
+        /// </summary>
         private static FieldInfo[] Fields(Type type)
         {
             FieldInfo[] fields;
@@ -129,7 +131,9 @@ namespace UnityEngine
                 f.SetValue(to, CloneValue(f.GetValue(from), map, depth));
         }
 
-        /// <summary>A field value for the clone: references into the cloned hierarchy re-pointed, arrays, lists, dictionaries and serializable classes copied.</summary>
+        /// <summary>
+        /// A field value for the clone: references into the cloned hierarchy re-pointed, arrays, lists, dictionaries and serializable classes copied.
+        /// </summary>
         private static object CloneValue(object value, Dictionary<object, object> map, int depth)
         {
             if (value == null)
@@ -183,7 +187,9 @@ namespace UnityEngine
             return value;
         }
 
-        /// <summary>A new instance through the parameterless constructor (field initializers run), or an uninitialized one.</summary>
+        /// <summary>
+        /// A new instance through the parameterless constructor (field initializers run), or an uninitialized one.
+        /// </summary>
         internal static object New(Type t)
         {
             if (t.IsValueType || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)

@@ -15,10 +15,14 @@ namespace UnityEngine
         internal static bool _InFixedStep;
         private static float _TimeScale = 1f;
 
-        /// <summary>Scaled time at the start of this frame (the fixed step's time inside FixedUpdate).</summary>
+        /// <summary>
+        /// Scaled time at the start of this frame (the fixed step's time inside FixedUpdate).
+        /// </summary>
         public static float time { get { return (float)(_InFixedStep ? _FixedTime : _Time); } }
 
-        /// <summary>Scaled seconds of this frame (fixedDeltaTime inside FixedUpdate).</summary>
+        /// <summary>
+        /// Scaled seconds of this frame (fixedDeltaTime inside FixedUpdate).
+        /// </summary>
         public static float deltaTime { get { return _InFixedStep ? fixedDeltaTime : _DeltaTime; } }
 
         public static float unscaledTime { get { return (float)_UnscaledTime; } }

@@ -21,7 +21,9 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>A curve through keys, evaluated linearly between them and clamped beyond the ends.</summary>
+    /// <summary>
+    /// A curve through keys, evaluated linearly between them and clamped beyond the ends.
+    /// </summary>
     [Serializable]
     public partial class AnimationCurve
     {
@@ -95,7 +97,9 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Colours and alphas at times in [0, 1], blended linearly (white when no key is set).</summary>
+    /// <summary>
+    /// Colours and alphas at times in [0, 1], blended linearly (white when no key is set).
+    /// </summary>
     [Serializable]
     public partial class Gradient
     {
@@ -112,7 +116,9 @@ namespace UnityEngine
             return c;
         }
 
-        /// <summary>The key at that time, blended linearly between its neighbours (clamped at the ends).</summary>
+        /// <summary>
+        /// The key at that time, blended linearly between its neighbours (clamped at the ends).
+        /// </summary>
         private static T Blend<T>(T[] keys, Func<T, float> timeOf, Func<T, T, float, T> lerp, float time)
         {
             T[] sorted = (T[])keys.Clone();

@@ -104,7 +104,9 @@ namespace UnityEngine
             _Distance = -Vector3.Dot(_Normal, inPoint);
         }
 
-        /// <summary>Where the ray meets the plane; false when parallel or behind the origin (enter then holds the signed distance, or 0).</summary>
+        /// <summary>
+        /// Where the ray meets the plane; false when parallel or behind the origin (enter then holds the signed distance, or 0).
+        /// </summary>
         public bool Raycast(Ray ray, out float enter)
         {
             float along = Vector3.Dot(ray.direction, _Normal);

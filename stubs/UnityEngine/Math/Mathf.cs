@@ -24,7 +24,9 @@ namespace UnityEngine
         public static int FloorToInt(float f) { return (int)Math.Floor(f); }
         public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
 
-        /// <summary>1 for zero and positive values, -1 for negative ones.</summary>
+        /// <summary>
+        /// 1 for zero and positive values, -1 for negative ones.
+        /// </summary>
         public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
 
         public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
@@ -63,7 +65,9 @@ namespace UnityEngine
             return Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
         }
 
-        /// <summary>Unity's critically damped spring towards target.</summary>
+        /// <summary>
+        /// Unity's critically damped spring towards target.
+        /// </summary>
         public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
         {
             smoothTime = Max(0.0001f, smoothTime);

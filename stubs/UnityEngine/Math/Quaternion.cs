@@ -22,7 +22,9 @@ namespace UnityEngine
 
         public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
 
-        /// <summary>Rotation by z degrees around z, then x around x, then y around y.</summary>
+        /// <summary>
+        /// Rotation by z degrees around z, then x around x, then y around y.
+        /// </summary>
         public static Quaternion Euler(float x, float y, float z)
         {
             return AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
@@ -42,7 +44,9 @@ namespace UnityEngine
 
         public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
 
-        /// <summary>A rotation whose forward (z) axis looks along forward, with its up axis towards upwards.</summary>
+        /// <summary>
+        /// A rotation whose forward (z) axis looks along forward, with its up axis towards upwards.
+        /// </summary>
         public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
         {
             Vector3 f = forward.normalized;
@@ -100,7 +104,9 @@ namespace UnityEngine
             return n < 1e-12f ? identity : new Quaternion(q.x / n, q.y / n, q.z / n, q.w / n);
         }
 
-        /// <summary>Euler angles in degrees (0..360), in Unity's order: z, then x, then y.</summary>
+        /// <summary>
+        /// Euler angles in degrees (0..360), in Unity's order: z, then x, then y.
+        /// </summary>
         public Vector3 eulerAngles
         {
             get

@@ -80,7 +80,9 @@ namespace UnityEngine
             return current + delta / dist * maxDistanceDelta;
         }
 
-        /// <summary>Turns current towards target by at most maxRadiansDelta, moving its length by at most maxMagnitudeDelta.</summary>
+        /// <summary>
+        /// Turns current towards target by at most maxRadiansDelta, moving its length by at most maxMagnitudeDelta.
+        /// </summary>
         public static Vector3 RotateTowards(Vector3 current, Vector3 target, float maxRadiansDelta, float maxMagnitudeDelta)
         {
             float currentMag = current.magnitude;
@@ -110,7 +112,9 @@ namespace UnityEngine
         public static Vector3 operator *(float d, Vector3 a) { return new Vector3(a.x * d, a.y * d, a.z * d); }
         public static Vector3 operator /(Vector3 a, float d) { return new Vector3(a.x / d, a.y / d, a.z / d); }
 
-        /// <summary>Approximate equality, as Unity's.</summary>
+        /// <summary>
+        /// Approximate equality, as Unity's.
+        /// </summary>
         public static bool operator ==(Vector3 a, Vector3 b) { return (a - b).sqrMagnitude < kEpsilon * kEpsilon; }
         public static bool operator !=(Vector3 a, Vector3 b) { return !(a == b); }
 

@@ -47,7 +47,9 @@ namespace UnityEngine
 
         public override bool keepWaiting { get { return !_Done; } }
 
-        /// <summary>Null on success; the status ("404 Not Found") or the failure otherwise.</summary>
+        /// <summary>
+        /// Null on success; the status ("404 Not Found") or the failure otherwise.
+        /// </summary>
         public string error { get { return _Done ? _Error : null; } }
 
         public byte[] bytes { get { return _Done ? _Bytes : new byte[0]; } }
@@ -64,7 +66,9 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>A new texture from the downloaded image.</summary>
+        /// <summary>
+        /// A new texture from the downloaded image.
+        /// </summary>
         public Texture2D texture
         {
             get
@@ -142,7 +146,9 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Form fields, posted as application/x-www-form-urlencoded.</summary>
+    /// <summary>
+    /// Form fields, posted as application/x-www-form-urlencoded.
+    /// </summary>
     public partial class WWWForm
     {
         private readonly List<KeyValuePair<string, string>> _Fields = new List<KeyValuePair<string, string>>();
@@ -151,7 +157,9 @@ namespace UnityEngine
 
         public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
 
-        /// <summary>A new dictionary on each call, as in Unity (adding to it changes nothing).</summary>
+        /// <summary>
+        /// A new dictionary on each call, as in Unity (adding to it changes nothing).
+        /// </summary>
         public Dictionary<string, string> headers
         {
             get { return new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } }; }
@@ -176,7 +184,9 @@ namespace UnityEngine
 
 namespace UnityEngine.Networking
 {
-    /// <summary>Only makes the namespace exist (the scripts import it and use nothing from it).</summary>
+    /// <summary>
+    /// Only makes the namespace exist (the scripts import it and use nothing from it).
+    /// </summary>
     internal static partial class NamespaceMarker
     {
     }

@@ -13,7 +13,9 @@ namespace UnityEngine.Events
     {
     }
 
-    /// <summary>Runtime listeners, called in the order they were added (a clone of its owner does not inherit them).</summary>
+    /// <summary>
+    /// Runtime listeners, called in the order they were added (a clone of its owner does not inherit them).
+    /// </summary>
     [Serializable]
     public partial class UnityEvent : UnityEventBase
     {

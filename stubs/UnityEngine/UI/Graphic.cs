@@ -3,7 +3,9 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.EventSystems
 {
-    /// <summary>Base of the UI components; adding one gives the object a RectTransform, as a UI object has in Unity.</summary>
+    /// <summary>
+    /// Base of the UI components; adding one gives the object a RectTransform, as a UI object has in Unity.
+    /// </summary>
     [RequireComponent(typeof(RectTransform))]
     public partial class UIBehaviour : MonoBehaviour
     {
@@ -44,10 +46,14 @@ namespace UnityEngine.UI
 
         public Sprite sprite { get; set; }
 
-        /// <summary>Where a fill starts (for a horizontal fill 0 is left, 1 is right).</summary>
+        /// <summary>
+        /// Where a fill starts (for a horizontal fill 0 is left, 1 is right).
+        /// </summary>
         public int fillOrigin { get; set; }
 
-        /// <summary>Clamped to [0, 1].</summary>
+        /// <summary>
+        /// Clamped to [0, 1].
+        /// </summary>
         public float fillAmount { get { return _FillAmount; } set { _FillAmount = Mathf.Clamp01(value); } }
     }
 }

@@ -40,7 +40,9 @@ namespace UnityEngine.UI
 
     public partial class ScrollRect : UIBehaviour
     {
-        /// <summary>0 at the bottom, 1 at the top.</summary>
+        /// <summary>
+        /// 0 at the bottom, 1 at the top.
+        /// </summary>
         public float verticalNormalizedPosition { get; set; } = 1f;
     }
 

@@ -13,10 +13,14 @@ namespace Skill.Framework.AI
         private string _NextState;
         private bool _IsDone;
 
-        /// <summary> Name of the state the tree starts in </summary>
+        /// <summary>
+        /// Name of the state the tree starts in
+        /// </summary>
         public abstract string DefaultState { get; }
 
-        /// <summary> Every state of the tree (every state a ChangeState names) </summary>
+        /// <summary>
+        /// Every state of the tree (every state a ChangeState names)
+        /// </summary>
         protected abstract BehaviorTreeState[] CreateTree();
 
         /// <summary>

@@ -9,7 +9,9 @@ namespace Skill.Framework.Audio
     public class DynamicSoundVolume : SoundVolume
     {
         public bool FadingEnable;
-        /// <summary> Change of the factor per second while fading </summary>
+        /// <summary>
+        /// Change of the factor per second while fading
+        /// </summary>
         public float FadeSpeed = 1;
 
         private float _Factor;

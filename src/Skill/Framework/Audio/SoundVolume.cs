@@ -10,7 +10,9 @@ namespace Skill.Framework.Audio
     public class SoundVolume : MonoBehaviour
     {
         public SoundCategory Category = SoundCategory.FX;
-        /// <summary> Part of the category volume this source plays at (0 to 1) </summary>
+        /// <summary>
+        /// Part of the category volume this source plays at (0 to 1)
+        /// </summary>
         public float VolumeFactor = 1;
 
         private AudioSource _Audio;
@@ -25,7 +27,9 @@ namespace Skill.Framework.Audio
             }
         }
 
-        /// <summary> Volume of the category from the settings (1 without settings) </summary>
+        /// <summary>
+        /// Volume of the category from the settings (1 without settings)
+        /// </summary>
         protected float CategoryVolume
         {
             get

@@ -10,9 +10,13 @@ namespace Skill.Framework.Dynamics
     /// </summary>
     public class ThrowUp : DynamicBehaviour
     {
-        /// <summary> Upward speed at the start of a throw </summary>
+        /// <summary>
+        /// Upward speed at the start of a throw
+        /// </summary>
         public float Force = 12;
-        /// <summary> Downward acceleration (positive) </summary>
+        /// <summary>
+        /// Downward acceleration (positive)
+        /// </summary>
         public float Gravity = 9.81f;
 
         private Vector3 _RestPosition;

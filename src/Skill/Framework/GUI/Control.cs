@@ -11,7 +11,9 @@ namespace Skill.Framework.GUI
         public int Row { get; set; }
         public int Column { get; set; }
 
-        /// <summary> Draw the control in the given screen rectangle (inside OnGUI) </summary>
+        /// <summary>
+        /// Draw the control in the given screen rectangle (inside OnGUI)
+        /// </summary>
         public abstract void OnGUI(Rect rect);
     }
 

@@ -7,9 +7,13 @@ namespace Skill.Framework.IO
     /// </summary>
     public class JoyButton : JoyElement
     {
-        /// <summary> A touch is on the button </summary>
+        /// <summary>
+        /// A touch is on the button
+        /// </summary>
         public bool IsDown { get; private set; }
-        /// <summary> The button went down this frame </summary>
+        /// <summary>
+        /// The button went down this frame
+        /// </summary>
         public bool IsPressed { get; private set; }
 
         protected override void Update()

@@ -9,21 +9,31 @@ namespace Skill.Framework.IO
     /// </summary>
     public class JoyStick : JoyElement
     {
-        /// <summary> Offset of full deflection, as a fraction of the screen height </summary>
+        /// <summary>
+        /// Offset of full deflection, as a fraction of the screen height
+        /// </summary>
         public float Radius = 0.1f;
-        /// <summary> Axis values smaller than this round to 0 </summary>
+        /// <summary>
+        /// Axis values smaller than this round to 0
+        /// </summary>
         public float DeadZone = 0.2f;
 
         private int _FingerId = -1;
 
         public bool IsDetecting { get { return _FingerId >= 0; } }
-        /// <summary> Where the finger began (screen pixels) </summary>
+        /// <summary>
+        /// Where the finger began (screen pixels)
+        /// </summary>
         public Vector2 StartPosition { get; private set; }
         public float HorizontalAxis { get; private set; }
         public float VerticalAxis { get; private set; }
-        /// <summary> -1, 0 or 1 </summary>
+        /// <summary>
+        /// -1, 0 or 1
+        /// </summary>
         public float RoundedHorizontalAxis { get { return Round(HorizontalAxis); } }
-        /// <summary> -1, 0 or 1 </summary>
+        /// <summary>
+        /// -1, 0 or 1
+        /// </summary>
         public float RoundedVerticalAxis { get { return Round(VerticalAxis); } }
 
         protected override void Update()

@@ -10,11 +10,17 @@ namespace Skill.Framework.UI
     [RequireComponent(typeof(Text))]
     public class LocalizedText : MonoBehaviour
     {
-        /// <summary> Key of the text in the dictionary </summary>
+        /// <summary>
+        /// Key of the text in the dictionary
+        /// </summary>
         public string Key;
-        /// <summary> Index of the dictionary the key is in </summary>
+        /// <summary>
+        /// Index of the dictionary the key is in
+        /// </summary>
         public int DictionaryIndex;
-        /// <summary> Index of the selected language's font; negative keeps the Text's font </summary>
+        /// <summary>
+        /// Index of the selected language's font; negative keeps the Text's font
+        /// </summary>
         public int FontIndex;
 
         private Text _Text;

@@ -17,16 +17,24 @@ namespace Skill.Framework.UI
 
         private List<StackItem> _Stack = new List<StackItem>();
 
-        /// <summary> When true, Back never takes the last page off the stack </summary>
+        /// <summary>
+        /// When true, Back never takes the last page off the stack
+        /// </summary>
         public bool NeverEmpty { get; set; }
 
-        /// <summary> Number of pages and dialogs in the stack </summary>
+        /// <summary>
+        /// Number of pages and dialogs in the stack
+        /// </summary>
         public int PageStackCount { get { return _Stack.Count; } }
 
-        /// <summary> True while the stack holds a page or a dialog </summary>
+        /// <summary>
+        /// True while the stack holds a page or a dialog
+        /// </summary>
         public bool IsVisible { get { return _Stack.Count > 0; } }
 
-        /// <summary> Topmost page that is not shown as a dialog (null when none) </summary>
+        /// <summary>
+        /// Topmost page that is not shown as a dialog (null when none)
+        /// </summary>
         public MenuPage TopPage
         {
             get
@@ -39,7 +47,9 @@ namespace Skill.Framework.UI
             }
         }
 
-        /// <summary> The dialog on top of the stack (null when the top is a page) </summary>
+        /// <summary>
+        /// The dialog on top of the stack (null when the top is a page)
+        /// </summary>
         public Dialog TopDialog
         {
             get

@@ -28,7 +28,9 @@ namespace Skill.Framework.UI
             set { _Menu = value; }
         }
 
-        /// <summary> CanvasGroup of this page (null when it has none) </summary>
+        /// <summary>
+        /// CanvasGroup of this page (null when it has none)
+        /// </summary>
         public CanvasGroup Group
         {
             get
@@ -41,7 +43,9 @@ namespace Skill.Framework.UI
             }
         }
 
-        /// <summary> True between Show and Hide </summary>
+        /// <summary>
+        /// True between Show and Hide
+        /// </summary>
         public bool IsVisible { get; private set; }
 
         protected virtual void Awake() { }

@@ -9,12 +9,16 @@ namespace Skill.Framework.UI
     public class OptionBox : MonoBehaviour
     {
         public string[] Options;
-        /// <summary> Shows the selected option (optional) </summary>
+        /// <summary>
+        /// Shows the selected option (optional)
+        /// </summary>
         public UnityEngine.UI.Text Label;
 
         private int _SelectedIndex;
 
-        /// <summary> Raised when the user or code changes the selected index </summary>
+        /// <summary>
+        /// Raised when the user or code changes the selected index
+        /// </summary>
         public event EventHandler SelectedIndexChanged;
 
         /// <summary>
@@ -26,19 +30,25 @@ namespace Skill.Framework.UI
             set { Select(value, true); }
         }
 
-        /// <summary> The selected option (null when there are no options) </summary>
+        /// <summary>
+        /// The selected option (null when there are no options)
+        /// </summary>
         public string SelectedOption
         {
             get { return (Options != null && Options.Length > 0) ? Options[_SelectedIndex] : null; }
         }
 
-        /// <summary> Select the next option (button) </summary>
+        /// <summary>
+        /// Select the next option (button)
+        /// </summary>
         public void Next()
         {
             SelectedIndex = _SelectedIndex + 1;
         }
 
-        /// <summary> Select the previous option (button) </summary>
+        /// <summary>
+        /// Select the previous option (button)
+        /// </summary>
         public void Previous()
         {
             SelectedIndex = _SelectedIndex - 1;

@@ -8,9 +8,13 @@ namespace Skill.Framework.UI
     /// </summary>
     public class RectMask : MonoBehaviour
     {
-        /// <summary> The open rectangle, in screen pixels </summary>
+        /// <summary>
+        /// The open rectangle, in screen pixels
+        /// </summary>
         public Rect Rect { get; private set; }
-        /// <summary> True between Mask and Unmask </summary>
+        /// <summary>
+        /// True between Mask and Unmask
+        /// </summary>
         public bool IsMasked { get; private set; }
 
         public void Mask(Rect rect)

@@ -10,7 +10,9 @@ namespace Skill.Framework.UI
     {
         private static int _ShowingCount;
 
-        /// <summary> True while a tutorial overlay is active </summary>
+        /// <summary>
+        /// True while a tutorial overlay is active
+        /// </summary>
         public static bool IsShowing { get { return _ShowingCount > 0; } }
 
         protected virtual void OnEnable()

@@ -7,18 +7,24 @@ namespace Skill.Framework.Weapons
     /// </summary>
     public class Bullet : DynamicBehaviour
     {
-        /// <summary> Moves on real time, unaffected by Time.timeScale </summary>
+        /// <summary>
+        /// Moves on real time, unaffected by Time.timeScale
+        /// </summary>
         public bool RealTime;
         public float Damage = 10;
         public HitType Type = HitType.Collision;
         public HitSource Source = HitSource.None;
 
         public GameObject Shooter { get; set; }
-        /// <summary> The bullet's own collider, if it has one </summary>
+        /// <summary>
+        /// The bullet's own collider, if it has one
+        /// </summary>
         public Collider Collider { get; private set; }
         public bool IsDead { get; private set; }
 
-        /// <summary> Seconds of this frame on the bullet's clock </summary>
+        /// <summary>
+        /// Seconds of this frame on the bullet's clock
+        /// </summary>
         protected float DeltaTime
         {
             get { return RealTime ? Time.unscaledDeltaTime : Time.deltaTime; }

@@ -9,19 +9,25 @@ namespace Skill.Framework.Weapons
     {
         public float Speed = 50;
         public float Range = 100;
-        /// <summary> Layers the bullet can hit </summary>
+        /// <summary>
+        /// Layers the bullet can hit
+        /// </summary>
         public int LayerMask = ~0;
 
         private Vector3 _Direction = Vector3.forward;
 
-        /// <summary> Direction of flight (kept normalized) </summary>
+        /// <summary>
+        /// Direction of flight (kept normalized)
+        /// </summary>
         public Vector3 Direction
         {
             get { return _Direction; }
             set { _Direction = value.normalized; }
         }
 
-        /// <summary> Distance flown since the bullet was enabled </summary>
+        /// <summary>
+        /// Distance flown since the bullet was enabled
+        /// </summary>
         public float TravelledDistance { get; private set; }
 
         protected override void OnEnable()

@@ -8,12 +8,18 @@ namespace Skill.Framework.Weapons
     /// </summary>
     public class Weapon : DynamicBehaviour
     {
-        /// <summary> Runs on real time, unaffected by Time.timeScale </summary>
+        /// <summary>
+        /// Runs on real time, unaffected by Time.timeScale
+        /// </summary>
         public bool IgnoreTimeScale;
-        /// <summary> Index of the projectile type fired </summary>
+        /// <summary>
+        /// Index of the projectile type fired
+        /// </summary>
         public int SelectedProjectileIndex;
 
-        /// <summary> Raised when the weapon starts firing </summary>
+        /// <summary>
+        /// Raised when the weapon starts firing
+        /// </summary>
         public event Action FireStarted;
     }
 }
