@@ -36,15 +36,15 @@ namespace Game.Tests
             Assert.True(coins2.Off.activeSelf);
             Assert.Equal(Format.ConvertMoney(2000), coins2.Price.text);
             Assert.Equal(Format.ConvertMoney(4000), coins2.PrePrice.text);
-            Assert.Equal(Format.Convert(20) + "%", coins2.OffPercent.text);
+            Assert.Equal(Format.Convert(20) + "٪ تخفیف", coins2.OffPercent.text);
             Assert.False(coins3.Off.activeSelf);
-            Assert.Equal("+" + Format.Convert(50), coins3.PlusText.text);
+            Assert.Equal("+" + Format.Convert(50) + " جایزه", coins3.PlusText.text);
 
             InAppBilling.PayNextPurchase("token");
             coins1.Buy();
             Run(1.5f);
 
-            Assert.Equal("Not genuine", Menu.GetComponent<Skill.Framework.UI.InfoDialog>().MediumDialog.Message.text);
+            Assert.Equal(Localization.GetText("NotGenuineMsg"), Menu.GetComponent<Skill.Framework.UI.InfoDialog>().MediumDialog.Message.text);
             Assert.Empty(InAppBilling.Paid);
             Assert.Equal(0, SaveGame.Coins);
         }
@@ -141,9 +141,9 @@ namespace Game.Tests
             Assert.Equal("Big sale", description.text);
             Assert.True(coins3.Off.activeSelf);
             Assert.Equal(Format.ConvertMoney(5000), coins3.Price.text);
-            Assert.Equal(Format.Convert(30) + "%", coins3.OffPercent.text);
+            Assert.Equal(Format.Convert(30) + "٪ تخفیف", coins3.OffPercent.text);
             Assert.False(Package(MarketCoinPackage.Coins1).Off.activeSelf);
-            Assert.Equal("2h 30m", CoinStore.OffTitle.text);
+            Assert.Equal("2 ساعت و 30 دقیقه تا پایان تخفیف", CoinStore.OffTitle.text);
         }
 
         [Fact]
@@ -156,7 +156,7 @@ namespace Game.Tests
             Run(3.5f);
             GameObject badge = Badge();
             Open(SharedMenu.Instance.BuyCoin);
-            Assert.Matches("^[0-9۰-۹]s$", CoinStore.OffTitle.text);
+            Assert.Matches("^[0-9] ثانیه تا پایان تخفیف$", CoinStore.OffTitle.text);
             Assert.True(badge.activeSelf);
 
             System.Threading.Thread.Sleep(end - DateTime.UtcNow + TimeSpan.FromSeconds(0.2));

@@ -28,7 +28,7 @@ namespace Game.Tests
             Assert.Equal(Format.Convert(200), pack.Price.text);
 
             pack.Buy();
-            Assert.Equal("200", SharedMenu.Instance.CostDialog.Message.text);
+            Assert.Equal("خرید با 200 سکه؟", SharedMenu.Instance.CostDialog.Message.text);
             Confirm(DialogResult.Yes);
 
             Assert.Equal(50, SaveGame.Coins);
@@ -110,7 +110,7 @@ namespace Game.Tests
             Assert.True(Row<BuyPackageItem>("Mushroom0").BuyButton.interactable);
             Assert.All(SharedMenu.Instance.Store.GetComponentsInChildren<BuyAccountItem>(), a => Assert.False(a.BuyButton.interactable));
             Assert.True(lifeAccount.Remain.enabled);
-            Assert.Equal(string.Format("{0} days", 3.Convert()), lifeAccount.Remain.text);
+            Assert.Equal(3.Convert() + " روز مانده", lifeAccount.Remain.text);
             Assert.False(lifeAccount.Price.enabled);
 
             // A second account while one is active: no dialog, no coins taken.
@@ -313,13 +313,6 @@ namespace Game.Tests
         /// </summary>
         protected void Start(int coins)
         {
-            Skill.Framework.Dictionary texts = ScriptableObject.CreateInstance<Skill.Framework.Dictionary>();
-            string[] pairs = { "CostMsgFormat", "{0}", "PlusTextFormat", "+{0}", "OffFormat", "{0}%", "DayRemain", "{0} days",
-                "CoinStoreOffFormat", "{0}h {1}m", "CoinStoreOffFormat3", "{0}s", "NotGenuineMsg", "Not genuine" };
-            texts.Keys = new Skill.Framework.Dictionary.TextKey[pairs.Length / 2];
-            for (int i = 0; i < texts.Keys.Length; i++)
-                texts.Keys[i] = new Skill.Framework.Dictionary.TextKey() { Key = pairs[2 * i], Value = pairs[2 * i + 1] };
-            EngineLoop.SetResource("Localization/Persian", texts);
             Program.BuildFirstScene(_Server != null && _Server.IsRunning ? _Server : null);
             Run(0.5f);
             SaveGame.AddCoin(coins, false);
