@@ -264,8 +264,8 @@ namespace Game.Tests
     }
 
     /// <summary>
-    /// The first scene as the start builds it, with the texts of the store's formats handed as the
-    /// language's dictionary, and, for the server-driven jobs, the server stand-in on 127.0.0.1.
+    /// The first scene as the start builds it (in Persian, the first run's language), and, for the
+    /// server-driven jobs, the server stand-in on 127.0.0.1.
     /// </summary>
     public abstract class StoreTest : GameTest
     {
