@@ -380,7 +380,7 @@ public static class Program
     /// <summary>
     /// An inactive object, child of parent when given
     /// </summary>
-    private static GameObject Inactive(string name, GameObject parent)
+    internal static GameObject Inactive(string name, GameObject parent)
     {
         GameObject go = new GameObject(name);
         go.SetActive(false);
@@ -392,7 +392,7 @@ public static class Program
     /// <summary>
     /// A child of parent (active, so it follows the parent)
     /// </summary>
-    private static GameObject Child(string name, GameObject parent)
+    internal static GameObject Child(string name, GameObject parent)
     {
         GameObject go = new GameObject(name);
         go.transform.SetParent(parent.transform);

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using static Program;
 
 namespace Game.Tests
 {
@@ -192,27 +193,5 @@ namespace Game.Tests
         }
 
         #endregion
-
-        /// <summary>
-        /// An inactive object, child of parent when given
-        /// </summary>
-        private static GameObject Inactive(string name, GameObject parent)
-        {
-            GameObject go = new GameObject(name);
-            go.SetActive(false);
-            if (parent != null)
-                go.transform.SetParent(parent.transform);
-            return go;
-        }
-
-        /// <summary>
-        /// A child of parent (active, so it follows the parent)
-        /// </summary>
-        private static GameObject Child(string name, GameObject parent)
-        {
-            GameObject go = new GameObject(name);
-            go.transform.SetParent(parent.transform);
-            return go;
-        }
     }
 }
