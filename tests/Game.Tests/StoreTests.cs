@@ -87,6 +87,7 @@ namespace Game.Tests
             Assert.True(luigi.CheckMark.activeSelf);
             Assert.False(luigi.BuyButton.activeSelf);
             Assert.True(toad.BuyButton.activeSelf);
+            Assert.Equal("اول تود را باز کنید", Row<BuyCharacterItem>("BuyPrincess").Info.GetComponent<UnityEngine.UI.Text>().text);
             Restart();
             Start(0);
             Assert.Equal(1, Profile.CompleteCount);
