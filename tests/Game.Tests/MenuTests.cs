@@ -203,6 +203,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void DialogShownAgainWhileItsHideIsPendingStaysShown()
+        {
+            BuildFirstScene();
+            Run(1.5f);
+            Dialog ask = SharedMenu.Instance.AskDialog;
+            ask.ShowDialog("First", "?", null);
+            Run(0.1f);
+
+            ask.Close(DialogResult.Yes);
+            ask.ShowDialog("Second", "?", null);
+            Run(1.5f);
+
+            Assert.Same(ask, Menu.TopDialog);
+            Assert.True(ask.gameObject.activeSelf);
+        }
+
+        [Fact]
         public void BackOnTheStartPageDoesNotQuitWhenPressedTooSlowlyOrDuringATutorial()
         {
             BuildFirstScene();

@@ -158,6 +158,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void LoggerThatCannotSaveItsQueueStillPostsTheErrorAndQueuesNotItsOwnReport()
+        {
+            BuildScene();
+            Run(0.1f);
+            Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "PostExp.txt"));
+
+            Debug.LogError("first error");
+            Run(1.5f);
+
+            Assert.Contains(Server.State.Logs, l => l["condition"] == "first error");
+            Assert.DoesNotContain(Server.State.Logs, l => l["type"] == "Exception");
+        }
+
+        [Fact]
         public void AnalyticsSendsWhatTheCallersTrackAndQueuesItWhileTheServerIsAway()
         {
             BuildScene();

@@ -91,5 +91,19 @@ namespace Game.Tests
             Assert.Equal(Localization.Language.Persian, Localization.SelectedLanguage);
             Assert.Empty(EngineLoop.Exceptions);
         }
+
+        [Fact]
+        public void SavedSelectionTheSceneDoesNotOfferLeavesNoLanguageAndAnswersTheSavedOne()
+        {
+            PlayerPrefs.SetString(Global.DefaultSettingsKey, "Language=" + (int)Localization.Language.French + "\n");
+            PlayerPrefs.SetInt("SAVEDLNG", (int)Localization.Language.French);
+
+            BuildFirstScene();
+            Run(0.1f);
+
+            Assert.Equal(Localization.Language.French, Localization.SelectedLanguage);
+            Assert.Equal("Coins", Localization.GetText("Coins"));
+            Assert.Empty(EngineLoop.Exceptions);
+        }
     }
 }

@@ -125,7 +125,8 @@ namespace Skill.Framework
         {
             get
             {
-                if (_Instance != null) { return _Instance._SelectedLanguage.Language; }
+                // With no language selected (one the list lacks was asked for), the saved one answers.
+                if (_Instance != null) { return _Instance._SelectedLanguage != null ? _Instance._SelectedLanguage.Language : SavedLanguage; }
                 else { throw new InvalidOperationException("Can not find instance of Localization"); }
             }
             set

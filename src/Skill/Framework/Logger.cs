@@ -138,7 +138,10 @@ namespace Skill.Framework
 			}
 			catch (Exception e)
 			{
+				// A failed save is reported without being queued, which would save again.
+				_IgnoreMyLog = true;
 				Debug.LogException(e);
+				_IgnoreMyLog = false;
 			}
 		}
 
@@ -383,14 +386,13 @@ namespace Skill.Framework
 			{
 				string file = GetFileName();
 				
-				StreamWriter sw = File.AppendText(file);
-				
-				foreach (string log in logs)
+				using (StreamWriter sw = File.AppendText(file))
 				{
-					if (log != null) sw.WriteLine(log);
+					foreach (string log in logs)
+					{
+						if (log != null) sw.WriteLine(log);
+					}
 				}
-
-				sw.Close();
 			}
 			catch (Exception e)
 			{

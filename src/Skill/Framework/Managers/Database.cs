@@ -497,6 +497,11 @@ namespace Skill.Framework.Managers
                     throw new InvalidOperationException("Task is not reducible");
 
                 factor = Mathf.Clamp01(factor);
+                if (factor == 1)
+                {
+                    FinishNow();
+                    return;
+                }
                 // Scales the interval by 1 - factor, so 10 s with factor 0.25 becomes 7.5 s. The
                 // start time is kept, so Counter can jump ahead at once.
                 _Data.Interval = _Data.Interval - _Data.Interval * factor;
@@ -581,7 +586,7 @@ namespace Skill.Framework.Managers
             }
             public float TimeLeftToNextRepeat
             {
-                get { return NextRepeatTime - ElapsedTime; }
+                get { return NextRepeatTime - Time.time; }
             }
             public float NextRepeatTime
             {
@@ -1352,14 +1357,15 @@ namespace Skill.Framework.Managers
         }
         public bool AddEntity(int entityId, Price unitPrice, int count)
         {
-            // Currency is charged or refunded only when the count change was applied. A negative
-            // count refunds |count| units.
+            // Currency is charged before the count is raised, and a purchase the balance cannot pay
+            // adds nothing. A negative count refunds only the units actually removed.
+            if (count > 0 && !Buy(unitPrice, count))
+                return false;
+            int oldCount = GetEntityCount(entityId);
             if (AddEntity(entityId, count))
             {
-                if (count > 0)
-                    Buy(unitPrice, count);
-                else
-                    Sell(unitPrice, Mathf.Abs(count));
+                if (count < 0 && oldCount > GetEntityCount(entityId))
+                    Sell(unitPrice, oldCount - GetEntityCount(entityId));
                 return true;
             }
             return false;
@@ -1429,7 +1435,7 @@ namespace Skill.Framework.Managers
         /// <param name="interval">repeat interval</param>
         /// <param name="repeatCount">remove count of entity after count</param>
         /// <param name="tag">custom string data</param>
-        public void CreateTask(string name, int itemId, float interval, int repeatCount, TaskAction action, int actionValue, TaskPriceMode priceMode, Price price, string tag = null, bool reducible = false)
+        public bool CreateTask(string name, int itemId, float interval, int repeatCount, TaskAction action, int actionValue, TaskPriceMode priceMode, Price price, string tag = null, bool reducible = false)
         {
             SaveDatabase.TaskData taskData = new SaveDatabase.TaskData() 
                 { Name=name, 
@@ -1447,11 +1453,14 @@ namespace Skill.Framework.Managers
                     ExecuteCount = 0
                 };
             Task newTask = CreateTask(taskData);
+            // Charges the prepaid total for BuyAtBegin tasks, e.g. 5 repeats × 40 = 200 at Counter
+            // 0, and a task the balance cannot pay is not listed. For BuyAtFinish the count is zero
+            // and no currency changes.
+            if (!Buy(newTask.TotalPriceLeft, 1))
+                return false;
             _Tasks.Add(newTask);
             IsChanged = true;
-            // Charges the prepaid total for BuyAtBegin tasks, e.g. 5 repeats × 40 = 200 at Counter
-            // 0. For BuyAtFinish the count is zero and no currency changes.
-            Buy(newTask.TotalPriceLeft, 1);
+            return true;
         }
         public void CancelTask(Task task)
         {

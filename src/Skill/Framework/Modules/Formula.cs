@@ -39,8 +39,8 @@ namespace Skill.Framework.Modules
                         if (Ranges[i].Level < 1)
                             Ranges[i].Level = 1;
 
-                        // Every step size except the last range's is kept at 1 or more.
-                        if (Ranges[i].Multiplier < 1 && i < Ranges.Length - 1)
+                        // Every step size is kept at 1 or more, since the methods below divide by it.
+                        if (Ranges[i].Multiplier < 1)
                             Ranges[i].Multiplier = 1;
 
                         // This is the label shown for each element in the inspector.

@@ -65,6 +65,7 @@ namespace Skill.Framework.UI
         public override void Show(bool wasInStack)
         {
             _WasInStack = wasInStack;
+            _OutTW.End(); // a dialog shown again before its hide delay ends stays shown
             // The object is activated now so Update can tick the In timer. The base Show runs only
             // after the delay.
             gameObject.SetActive(true);
