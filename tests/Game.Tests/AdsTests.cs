@@ -178,6 +178,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void OwnVideoListIsDownloadedWithAMediaIdAndNoAppSetting()
+        {
+            GameObject go = new GameObject("Ads");
+            go.SetActive(false);
+            GameCustomInterstitialManager videos = go.AddComponent<GameCustomInterstitialManager>();
+            videos.GetUrl = Server.Url(Routes.Lists + "custominterstitial.xml");
+            videos.MediaId = "platformer";
+            videos.BannerView = Child("BannerView", go).AddComponent<CustomInterstitialBannerView>();
+            go.SetActive(true);
+            Run(3.5f);
+
+            Assert.Equal(1, Requests(Routes.Lists + "custominterstitial.xml"));
+        }
+
+        [Fact]
         public void GameOverGivesALifeOnlyForAWatchedAd()
         {
             NetworkAdsOnly();

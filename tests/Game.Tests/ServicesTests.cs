@@ -116,6 +116,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void InboxAndPromotionWithAMediaIdAndNoAppSettingDownloadTheirLists()
+        {
+            GameObject go = new GameObject("ServerControl");
+            go.SetActive(false);
+            NotificationManager inbox = go.AddComponent<NotificationManager>();
+            inbox.Url = Server.Url(Routes.Lists + "NotificationList.xml");
+            inbox.MediaId = "platformer";
+            go.SetActive(true);
+            Promotion("platformerBazaar");
+            Run(1.5f);
+
+            Assert.Equal(1, Requests(Routes.Lists + "NotificationList.xml"));
+            Assert.Equal(1, Requests(Routes.Lists + "GameList.xml"));
+        }
+
+        [Fact]
         public void CrossPromotionShowsTheNextAppByPriorityAndViewsAndPostsTheViews()
         {
             BuildScene();
@@ -201,6 +217,20 @@ namespace Game.Tests
             StopServer();
             Run(0.1f);
             Assert.Contains("com.example.cheattool", CheatApps.Apps);
+        }
+
+        /// <summary>
+        /// The cross-promotion manager as a scene holds it with its MediaId set in the inspector
+        /// </summary>
+        private AdvertisementManager Promotion(string mediaId)
+        {
+            GameObject go = new GameObject("Promotion");
+            go.SetActive(false);
+            AdvertisementManager promotion = go.AddComponent<AdvertisementManager>();
+            promotion.Url = Server.Url(Routes.Lists + "GameList.xml");
+            promotion.MediaId = mediaId;
+            go.SetActive(true);
+            return promotion;
         }
 
         /// <summary>

@@ -379,7 +379,7 @@ namespace Skill.ServerControl
 			{
 				Debug.LogError("MediaId is invalid");
 			}
-			else
+			else if (AppSetting.Instance != null)
 			{
 				_MarketMediaId = AppSetting.Instance.CreateMarketId(MediaId);
 			}

@@ -211,7 +211,7 @@ namespace Skill.ServerControl
 			{
 				UnityEngine.Debug.LogError("MediaId is invalid");
 			}
-			else
+			else if (AppSetting.Instance != null)
 			{
 				_MarketMediaId = AppSetting.Instance.CreateMarketId(MediaId);
 			}
