@@ -116,6 +116,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void InboxKeepsMessagesListedWithoutMarkets()
+        {
+            string list = Path.Combine(DataFolder, "lists", "NotificationList.xml");
+            File.WriteAllText(list, System.Text.RegularExpressions.Regex.Replace(File.ReadAllText(list), @"<Markets>\s*<Item>1</Item>\s*</Markets>", ""));
+            BuildScene();
+            Run(1.5f);
+
+            RestartScene();
+            StopServer();
+            Run(0.1f);
+            Assert.Equal(2, NotificationManager.Instance.GetNotifications().Length);
+        }
+
+        [Fact]
         public void InboxAndPromotionWithAMediaIdAndNoAppSettingDownloadTheirLists()
         {
             GameObject go = new GameObject("ServerControl");

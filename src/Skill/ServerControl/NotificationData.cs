@@ -141,7 +141,7 @@ namespace Skill.ServerControl
             {
                 Skill.Framework.IO.XmlElement Ide = stream.Create("Id", _Id); e.AppendChild(Ide);
 Skill.Framework.IO.XmlElement AppIde = stream.Create("AppId", _AppId); e.AppendChild(AppIde);
-Skill.Framework.IO.XmlElement Marketse = stream.Create("Markets", Array.ConvertAll(_Markets, (value) => (int)value)); e.AppendChild(Marketse);
+Skill.Framework.IO.XmlElement Marketse = stream.Create("Markets", Array.ConvertAll(_Markets != null ? _Markets : new MarketType[0], (value) => (int)value)); e.AppendChild(Marketse);
 Skill.Framework.IO.XmlElement Titlee = stream.Create("Title", _Title); e.AppendChild(Titlee);
 Skill.Framework.IO.XmlElement Texte = stream.Create("Text", _Text); e.AppendChild(Texte);
 Skill.Framework.IO.XmlElement Linke = stream.Create("Link", _Link); e.AppendChild(Linke);
@@ -163,7 +163,7 @@ Skill.Framework.IO.XmlElement Languagee = stream.Create("Language", (int)_Langua
 
                 stream.Write(_AppId);
 
-                stream.Write(Array.ConvertAll(_Markets, (value) => (int)value));
+                stream.Write(Array.ConvertAll(_Markets != null ? _Markets : new MarketType[0], (value) => (int)value));
 
                 stream.Write(_Title);
 
