@@ -168,6 +168,29 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void CrossPromotionOpensTheProductsPageForAnAppWithNoIdentifierOrNoMedia()
+        {
+            string list = Path.Combine(DataFolder, "lists", "GameList.xml");
+            File.WriteAllText(list, System.Text.RegularExpressions.Regex.Replace(File.ReadAllText(list), @"<Item>\s*<Id>com.example.thirdgame</Id>\s*<Market>1</Market>\s*</Item>", ""));
+            BuildScene();
+            Run(2.5f);
+            AdvertisementManager manager = Object.FindObjectOfType<AdvertisementManager>();
+            manager.Next();
+            manager.Next();
+            Assert.Equal("ThirdGame", manager.GetAppName());
+            manager.OpenPage();
+            Assert.EndsWith("products?lang=fa", EngineLoop.OpenedUrls.Last());
+
+            File.WriteAllText(list, File.ReadAllText(list).Replace("<AppId>platformerBazaar</AppId>", "<AppId>othermedia</AppId>"));
+            RestartScene();
+            Run(1.5f);
+            manager = Object.FindObjectOfType<AdvertisementManager>();
+            Assert.Equal("ThirdGame", manager.GetAppName());
+            manager.OpenPage();
+            Assert.EndsWith("products?lang=fa", EngineLoop.OpenedUrls.Single());
+        }
+
+        [Fact]
         public void LoggerPostsErrorsAndKeepsThemWhileTheServerIsAway()
         {
             BuildScene();

@@ -1116,11 +1116,12 @@ namespace Skill.ServerControl
 		
 		/// <summary>
 		/// The identifier is chosen in this order: one for the media's market, then the app's first
-		/// identifier, then Bazaar. The page opened depends on the description's LinkType.
+		/// identifier, then Bazaar. The page opened depends on the description's LinkType. With no
+		/// identifier, or no media (an app restored before one matched), the products page opens.
 		/// </summary>
 		public void OpenPage()
 		{
-			if (_ShowingApp != null)
+			if (_ShowingApp != null && _Media != null)
 			{
 				var gameIdentifier = FindIdentifier(_Media.Market);
 				if (gameIdentifier == null && _ShowingApp.Identifiers.Length > 0)
@@ -1164,7 +1165,7 @@ namespace Skill.ServerControl
 				}
 				else
 				{
-					MarketUtility.OpenPageGlobal(gameIdentifier.Id);
+					ShowProductsPage();
 				}
 			}
 			else
