@@ -191,6 +191,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void CrossPromotionListOfAMediaSetInTheInspectorIsReadBackFromTheLastDownload()
+        {
+            Promotion("platformerBazaar");
+            Run(1.5f);
+            string list = Path.Combine(DataFolder, "lists", "GameList.xml");
+            File.WriteAllText(list, File.ReadAllText(list).Replace("products?lang=fa", "news?lang=fa"));
+            Restart();
+            Promotion("platformerBazaar");
+            Run(1.5f);
+
+            Restart();
+            Promotion("platformerBazaar").ShowProductsPage();
+            Assert.EndsWith("news?lang=fa", EngineLoop.OpenedUrls.Last());
+        }
+
+        [Fact]
         public void LoggerPostsErrorsAndKeepsThemWhileTheServerIsAway()
         {
             BuildScene();

@@ -440,7 +440,8 @@ namespace Skill.ServerControl
 						{
 							try
 							{
-								string filename = AppListSaveFilePath;
+								// Saved to the file Awake reads, where no media is known yet.
+								string filename = Utility.GetFilePath("AppList.xml");
 								AdvertisementData gl = new AdvertisementData();
 								SaveUtil.LoadFromXmlContent(gl, gamelistWWW.text);
 
