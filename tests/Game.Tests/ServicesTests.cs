@@ -168,6 +168,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void CrossPromotionSkipsAnAppViewedItsMaxViewCountTimes()
+        {
+            BuildScene();
+            Run(2.5f);
+            AdvertisementManager manager = Object.FindObjectOfType<AdvertisementManager>();
+            manager.Next();
+            Assert.Equal("OtherGame", manager.GetAppName());
+            for (int i = 0; i < 3; i++)
+                manager.OpenPage();
+
+            manager.Next();
+            manager.Next();
+            Assert.Equal("ThirdGame", manager.GetAppName());
+        }
+
+        [Fact]
         public void CrossPromotionOpensTheProductsPageForAnAppWithNoIdentifierOrNoMedia()
         {
             string list = Path.Combine(DataFolder, "lists", "GameList.xml");

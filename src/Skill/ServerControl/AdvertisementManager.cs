@@ -743,8 +743,9 @@ namespace Skill.ServerControl
 
 		/// <summary>
 		/// An app is ignored when one of its identifiers equals this application's own identifier,
-		/// or when the current UTC time falls outside [StartDate, EndDate]. UniversalTime is
-		/// preferred over the device clock when present.
+		/// when the current UTC time falls outside [StartDate, EndDate], or once it was viewed
+		/// MaxViewCount times (0 = no limit). UniversalTime is preferred over the device clock when
+		/// present.
 		/// </summary>
 		private bool IsAppIgnored(string gameName)
 		{
@@ -763,8 +764,8 @@ namespace Skill.ServerControl
 					if (current < app.StartDate.ToSystem() || current > app.EndDate.ToSystem())
 						return true;
 
-					if (app.MaxViewCount == 0 || app.MaxViewCount < GetAppViewCount(gameName))
-						return false;
+					if (app.MaxViewCount > 0 && app.MaxViewCount <= GetAppViewCount(gameName))
+						return true;
 				}
 			}
 			return false;
