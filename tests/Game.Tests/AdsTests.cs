@@ -178,6 +178,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void OwnVideoNotPlayedLongEnoughTurnsTheBannerBackOnAlsoWithNoCallback()
+        {
+            string list = Path.Combine(DataFolder, "lists", "custominterstitial.xml");
+            File.WriteAllText(list, File.ReadAllText(list).Replace("<Duration>1</Duration>", "<Duration>30</Duration>"));
+            BuildScene();
+            Run(3.5f);
+            Assert.True(AdadPlugin.Instance.IsBannerEnabled);
+
+            Ads.GetComponent<CustomInterstitialManager>().ShowVideo(null);
+            Run(0.2f);
+
+            Assert.Single(EngineLoop.PlayedMovies);
+            Assert.True(AdadPlugin.Instance.IsBannerEnabled);
+        }
+
+        [Fact]
         public void OwnVideoListIsDownloadedWithAMediaIdAndNoAppSetting()
         {
             GameObject go = new GameObject("Ads");

@@ -557,9 +557,10 @@ namespace Skill.ServerControl
 						throw new MissingReferenceException("BannerView is not valid");
 					}
 				}
-				else if (result != null)
+				else
 				{
-					result.Invoke(false);
+					if (result != null)
+						result.Invoke(false);
 
 					if (bannerEnable)
 					{
