@@ -96,7 +96,7 @@ namespace Skill.Plugins
             string text;
             _Data.TryGetValue(name, out text);
 
-            if(Convert.ToBoolean(text) != value)
+            if(text == null || Convert.ToBoolean(text) != value)
             {
                 _Data[name] = value.ToString();
                 EditorDirty();
@@ -120,7 +120,7 @@ namespace Skill.Plugins
             string text;
             _Data.TryGetValue(name, out text);
 
-            if (Convert.ToInt32(text) != value)
+            if (text == null || Convert.ToInt32(text) != value)
             {
                 _Data[name] = value.ToString();
                 EditorDirty();
@@ -132,7 +132,7 @@ namespace Skill.Plugins
             string text;
             _Data.TryGetValue(name, out text);
 
-            if (Convert.ToSingle(text) != value)
+            if (text == null || Convert.ToSingle(text) != value)
             {
                 _Data[name] = value.ToString();
                 EditorDirty();
