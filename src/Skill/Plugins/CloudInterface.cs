@@ -397,6 +397,10 @@ namespace Skill.Plugins
                         this.OnSendVerificationResult(false);
                     }
                 }
+                else
+                {
+                    this.OnSendVerificationResult(false);
+                }
             }
             IsVerifing = false;
         }
@@ -490,7 +494,12 @@ namespace Skill.Plugins
                     else
                     {
                         Debug.Log(www.text);
+                        this.OnVerifyCodeResult(false);
                     }
+                }
+                else
+                {
+                    this.OnVerifyCodeResult(false);
                 }
             }
             IsVerifing = false;
@@ -592,7 +601,7 @@ namespace Skill.Plugins
                 }
                 else if (!string.IsNullOrEmpty(www.text))
                 {
-                    if (www.text.StartsWith("success"))
+                    if (www.text.StartsWith("success") && UserIdToFree == userId)
                     {
                         UserIdToFree = string.Empty;
                     }

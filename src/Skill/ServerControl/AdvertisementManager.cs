@@ -470,6 +470,7 @@ namespace Skill.ServerControl
 							{
 								Debug.Log(e.Message);
 								_NewAdData = null;
+								_IsDownloadCompleted = false;
 							}
 						}
 						else

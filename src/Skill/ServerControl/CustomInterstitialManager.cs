@@ -269,6 +269,7 @@ namespace Skill.ServerControl
 					catch (Exception e)
 					{
 						Debug.Log(e.Message);
+						_IsDownloadCompleted = false;
 					}
 				}
 				else

@@ -231,7 +231,7 @@ namespace Skill.ServerControl
 
 				}
 			}
-			else
+			if (_Data != null)
 			{
 				if (isDownloadCompleted && Debug.isDebugBuild)
 				{

@@ -225,7 +225,7 @@ namespace Skill.ServerControl
 
                             SaveNotificationList();
                         }
-                        catch (System.Exception ex) { UnityEngine.Debug.Log(ex.Message); }
+                        catch (System.Exception ex) { UnityEngine.Debug.Log(ex.Message); _IsDownloadCompleted = false; }
                     }
                     else
                     {
@@ -259,6 +259,7 @@ namespace Skill.ServerControl
                                             {
                                                 _IsDownloadCompleted = false;
                                             }
+                                            Destroy(tx);
                                         }
                                         else
                                         {
