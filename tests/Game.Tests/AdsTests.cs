@@ -178,6 +178,37 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void OwnVideoNotPlayedLongEnoughTurnsTheBannerBackOnAlsoWithNoCallback()
+        {
+            string list = Path.Combine(DataFolder, "lists", "custominterstitial.xml");
+            File.WriteAllText(list, File.ReadAllText(list).Replace("<Duration>1</Duration>", "<Duration>30</Duration>"));
+            BuildScene();
+            Run(3.5f);
+            Assert.True(AdadPlugin.Instance.IsBannerEnabled);
+
+            Ads.GetComponent<CustomInterstitialManager>().ShowVideo(null);
+            Run(0.2f);
+
+            Assert.Single(EngineLoop.PlayedMovies);
+            Assert.True(AdadPlugin.Instance.IsBannerEnabled);
+        }
+
+        [Fact]
+        public void OwnVideoListIsDownloadedWithAMediaIdAndNoAppSetting()
+        {
+            GameObject go = new GameObject("Ads");
+            go.SetActive(false);
+            GameCustomInterstitialManager videos = go.AddComponent<GameCustomInterstitialManager>();
+            videos.GetUrl = Server.Url(Routes.Lists + "custominterstitial.xml");
+            videos.MediaId = "platformer";
+            videos.BannerView = Child("BannerView", go).AddComponent<CustomInterstitialBannerView>();
+            go.SetActive(true);
+            Run(3.5f);
+
+            Assert.Equal(1, Requests(Routes.Lists + "custominterstitial.xml"));
+        }
+
+        [Fact]
         public void GameOverGivesALifeOnlyForAWatchedAd()
         {
             NetworkAdsOnly();

@@ -116,6 +116,36 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void InboxKeepsMessagesListedWithoutMarkets()
+        {
+            string list = Path.Combine(DataFolder, "lists", "NotificationList.xml");
+            File.WriteAllText(list, System.Text.RegularExpressions.Regex.Replace(File.ReadAllText(list), @"<Markets>\s*<Item>1</Item>\s*</Markets>", ""));
+            BuildScene();
+            Run(1.5f);
+
+            RestartScene();
+            StopServer();
+            Run(0.1f);
+            Assert.Equal(2, NotificationManager.Instance.GetNotifications().Length);
+        }
+
+        [Fact]
+        public void InboxAndPromotionWithAMediaIdAndNoAppSettingDownloadTheirLists()
+        {
+            GameObject go = new GameObject("ServerControl");
+            go.SetActive(false);
+            NotificationManager inbox = go.AddComponent<NotificationManager>();
+            inbox.Url = Server.Url(Routes.Lists + "NotificationList.xml");
+            inbox.MediaId = "platformer";
+            go.SetActive(true);
+            Promotion("platformerBazaar");
+            Run(1.5f);
+
+            Assert.Equal(1, Requests(Routes.Lists + "NotificationList.xml"));
+            Assert.Equal(1, Requests(Routes.Lists + "GameList.xml"));
+        }
+
+        [Fact]
         public void CrossPromotionShowsTheNextAppByPriorityAndViewsAndPostsTheViews()
         {
             BuildScene();
@@ -135,6 +165,61 @@ namespace Game.Tests
             Run(0.1f);
             Assert.Equal(new string[] { "OtherGame", "1" }, ArrayUtil.Deserialize(Server.State.AdViews.Last()["result"]));
             Assert.Equal("platformerBazaar", Server.State.AdViews.Last()["media"]);
+        }
+
+        [Fact]
+        public void CrossPromotionSkipsAnAppViewedItsMaxViewCountTimes()
+        {
+            BuildScene();
+            Run(2.5f);
+            AdvertisementManager manager = Object.FindObjectOfType<AdvertisementManager>();
+            manager.Next();
+            Assert.Equal("OtherGame", manager.GetAppName());
+            for (int i = 0; i < 3; i++)
+                manager.OpenPage();
+
+            manager.Next();
+            manager.Next();
+            Assert.Equal("ThirdGame", manager.GetAppName());
+        }
+
+        [Fact]
+        public void CrossPromotionOpensTheProductsPageForAnAppWithNoIdentifierOrNoMedia()
+        {
+            string list = Path.Combine(DataFolder, "lists", "GameList.xml");
+            File.WriteAllText(list, System.Text.RegularExpressions.Regex.Replace(File.ReadAllText(list), @"<Item>\s*<Id>com.example.thirdgame</Id>\s*<Market>1</Market>\s*</Item>", ""));
+            BuildScene();
+            Run(2.5f);
+            AdvertisementManager manager = Object.FindObjectOfType<AdvertisementManager>();
+            manager.Next();
+            manager.Next();
+            Assert.Equal("ThirdGame", manager.GetAppName());
+            manager.OpenPage();
+            Assert.EndsWith("products?lang=fa", EngineLoop.OpenedUrls.Last());
+
+            File.WriteAllText(list, File.ReadAllText(list).Replace("<AppId>platformerBazaar</AppId>", "<AppId>othermedia</AppId>"));
+            RestartScene();
+            Run(1.5f);
+            manager = Object.FindObjectOfType<AdvertisementManager>();
+            Assert.Equal("ThirdGame", manager.GetAppName());
+            manager.OpenPage();
+            Assert.EndsWith("products?lang=fa", EngineLoop.OpenedUrls.Single());
+        }
+
+        [Fact]
+        public void CrossPromotionListOfAMediaSetInTheInspectorIsReadBackFromTheLastDownload()
+        {
+            Promotion("platformerBazaar");
+            Run(1.5f);
+            string list = Path.Combine(DataFolder, "lists", "GameList.xml");
+            File.WriteAllText(list, File.ReadAllText(list).Replace("products?lang=fa", "news?lang=fa"));
+            Restart();
+            Promotion("platformerBazaar");
+            Run(1.5f);
+
+            Restart();
+            Promotion("platformerBazaar").ShowProductsPage();
+            Assert.EndsWith("news?lang=fa", EngineLoop.OpenedUrls.Last());
         }
 
         [Fact]
@@ -215,6 +300,20 @@ namespace Game.Tests
             StopServer();
             Run(0.1f);
             Assert.Contains("com.example.cheattool", CheatApps.Apps);
+        }
+
+        /// <summary>
+        /// The cross-promotion manager as a scene holds it with its MediaId set in the inspector
+        /// </summary>
+        private AdvertisementManager Promotion(string mediaId)
+        {
+            GameObject go = new GameObject("Promotion");
+            go.SetActive(false);
+            AdvertisementManager promotion = go.AddComponent<AdvertisementManager>();
+            promotion.Url = Server.Url(Routes.Lists + "GameList.xml");
+            promotion.MediaId = mediaId;
+            go.SetActive(true);
+            return promotion;
         }
 
         /// <summary>

@@ -379,7 +379,7 @@ namespace Skill.ServerControl
 			{
 				Debug.LogError("MediaId is invalid");
 			}
-			else
+			else if (AppSetting.Instance != null)
 			{
 				_MarketMediaId = AppSetting.Instance.CreateMarketId(MediaId);
 			}
@@ -440,7 +440,8 @@ namespace Skill.ServerControl
 						{
 							try
 							{
-								string filename = AppListSaveFilePath;
+								// Saved to the file Awake reads, where no media is known yet.
+								string filename = Utility.GetFilePath("AppList.xml");
 								AdvertisementData gl = new AdvertisementData();
 								SaveUtil.LoadFromXmlContent(gl, gamelistWWW.text);
 
@@ -469,6 +470,7 @@ namespace Skill.ServerControl
 							{
 								Debug.Log(e.Message);
 								_NewAdData = null;
+								_IsDownloadCompleted = false;
 							}
 						}
 						else
@@ -742,8 +744,9 @@ namespace Skill.ServerControl
 
 		/// <summary>
 		/// An app is ignored when one of its identifiers equals this application's own identifier,
-		/// or when the current UTC time falls outside [StartDate, EndDate]. UniversalTime is
-		/// preferred over the device clock when present.
+		/// when the current UTC time falls outside [StartDate, EndDate], or once it was viewed
+		/// MaxViewCount times (0 = no limit). UniversalTime is preferred over the device clock when
+		/// present.
 		/// </summary>
 		private bool IsAppIgnored(string gameName)
 		{
@@ -762,8 +765,8 @@ namespace Skill.ServerControl
 					if (current < app.StartDate.ToSystem() || current > app.EndDate.ToSystem())
 						return true;
 
-					if (app.MaxViewCount == 0 || app.MaxViewCount < GetAppViewCount(gameName))
-						return false;
+					if (app.MaxViewCount > 0 && app.MaxViewCount <= GetAppViewCount(gameName))
+						return true;
 				}
 			}
 			return false;
@@ -1116,11 +1119,12 @@ namespace Skill.ServerControl
 		
 		/// <summary>
 		/// The identifier is chosen in this order: one for the media's market, then the app's first
-		/// identifier, then Bazaar. The page opened depends on the description's LinkType.
+		/// identifier, then Bazaar. The page opened depends on the description's LinkType. With no
+		/// identifier, or no media (an app restored before one matched), the products page opens.
 		/// </summary>
 		public void OpenPage()
 		{
-			if (_ShowingApp != null)
+			if (_ShowingApp != null && _Media != null)
 			{
 				var gameIdentifier = FindIdentifier(_Media.Market);
 				if (gameIdentifier == null && _ShowingApp.Identifiers.Length > 0)
@@ -1164,7 +1168,7 @@ namespace Skill.ServerControl
 				}
 				else
 				{
-					MarketUtility.OpenPageGlobal(gameIdentifier.Id);
+					ShowProductsPage();
 				}
 			}
 			else

@@ -211,7 +211,7 @@ namespace Skill.ServerControl
 			{
 				UnityEngine.Debug.LogError("MediaId is invalid");
 			}
-			else
+			else if (AppSetting.Instance != null)
 			{
 				_MarketMediaId = AppSetting.Instance.CreateMarketId(MediaId);
 			}
@@ -269,6 +269,7 @@ namespace Skill.ServerControl
 					catch (Exception e)
 					{
 						Debug.Log(e.Message);
+						_IsDownloadCompleted = false;
 					}
 				}
 				else
@@ -557,9 +558,10 @@ namespace Skill.ServerControl
 						throw new MissingReferenceException("BannerView is not valid");
 					}
 				}
-				else if (result != null)
+				else
 				{
-					result.Invoke(false);
+					if (result != null)
+						result.Invoke(false);
 
 					if (bannerEnable)
 					{
