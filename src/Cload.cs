@@ -109,9 +109,9 @@ public class Cload : Enemy
 			if (Flagpole.Instance != null)
 			{
 				Vector3 pos = transform.position;
-				// It respawns only if not going away and more than 20 units left of the flagpole.
+				// It respawns only if more than 20 units left of the flagpole.
 				// Otherwise the timer is re-armed for 1000 s.
-				if (_GoAway || pos.x > Flagpole.Instance.transform.position.x - 20)
+				if (pos.x > Flagpole.Instance.transform.position.x - 20)
 				{
 					_RevivalTW.Begin(1000);
 					GoAway();

@@ -542,6 +542,14 @@ namespace Game.Tests
             Play(1.1f);
             Jugem next = cloud.GetComponentInChildren<Jugem>();
             Assert.False(next == null || next == jugem || next.IsDead);
+
+            // far from the level's flagpole it comes back as well
+            new GameObject("Flagpole").AddComponent<Flagpole>().transform.position = new Vector3(100, 0, 0);
+            Play(1);
+            level.Stomp(C(next));
+            Play(2.1f);
+            Jugem third = cloud.GetComponentInChildren<Jugem>();
+            Assert.False(third == null || third == next || third.IsDead);
         }
 
         [Fact]
