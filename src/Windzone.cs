@@ -176,7 +176,16 @@ public class Windzone : MonoBehaviour
                 }
                 else
                 {
-                    // The overlay and _Enable are not touched here and keep their last values.
+                    // Moved back before the lead-in from inside the wind (as by a respawn), the push
+                    // stops and the overlay hides. Otherwise they keep their last values.
+                    if (_Enable)
+                    {
+                        _Enable = false;
+                        if (Overlay != null)
+                        {
+                            Overlay.SetFactor(0f);
+                        }
+                    }
                     if (Audio.isPlaying)
                     {
                         Audio.Stop();

@@ -370,6 +370,15 @@ namespace Game.Tests
             Assert.Equal(10 * x / 5, wind.Particle.emission.rateOverTime.constant, 1);
             Assert.Equal(x - 5, wind.Particle.transform.position.x, 2);
 
+            // Brought back before the lead-in from inside the wind (as a respawn does): no push, no overlay.
+            WalkTo(level, 10);
+            level.Player.transform.position = new Vector3(-2, level.Player.transform.position.y, 0);
+            Run(0.1f);
+            x = level.Player.transform.position.x;
+            Run(0.5f);
+            Assert.Equal(x, level.Player.transform.position.x);
+            Assert.False(wind.Overlay.Image.gameObject.activeSelf);
+
             // Past its end and tail (25 to 30): still, silent, no particles.
             WalkTo(level, 31);
             x = level.Player.transform.position.x;
