@@ -18,6 +18,14 @@ public class LiftStepDown : LiftStep
 
     #region PROCESSING
 
+    protected override void OnEnable()
+    {
+        base.OnEnable();
+        // Spawned, or taken from the pool and moved to the entry end: no previous height yet, so
+        // the first physics step pulls nothing.
+        _PreY = float.NaN;
+    }
+
     void FixedUpdate()
     {
         if (Global.IsGamePaused)
@@ -38,7 +46,7 @@ public class LiftStepDown : LiftStep
                 float playerTop = playerPos.y + Player.Instance.Height;
                 // For example, with the step at y 10 and player Height 1.8, the player's y must
                 // lie between 7.7 and 10.2, exclusive.
-                if (playerTop < pos.y + 2f && playerPos.y > pos.y - Player.Instance.Height - 0.5f)
+                if (!float.IsNaN(_PreY) && playerTop < pos.y + 2f && playerPos.y > pos.y - Player.Instance.Height - 0.5f)
                 {
                     // Добавляем игроку вертикальную составляющую для плавного движения
                     Player.Instance.PullDown += new Vector3(0f, transform.position.y - _PreY, 0f);

@@ -325,6 +325,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void StepDownSpawnedBesideASwimmingPlayerPullsItOnlyByItsOwnMove()
+        {
+            LevelScene level = BuildLevel();
+            level.Settings.Swim = true;
+            level.Player.transform.position = new Vector3(0, 10, 0);
+            Run(0.1f);
+            float y = level.Player.transform.position.y;
+            // Its one step appears at the player's height + 0.5.
+            Lift lift = Inactive("Lift", new Vector3(0, y - 7.5f, 0)).AddComponent<Lift>();
+            lift.StepPrefab = Prefab("Step", typeof(BoxCollider), typeof(LiftStepDown));
+            lift.Speed = -4;
+            lift.Height = 24;
+            lift.StepDifference = 20;
+            lift.RandomizeOnStart = false;
+            lift.gameObject.SetActive(true);
+            Run(0.1f);
+            Assert.InRange(level.Player.transform.position.y, y - 0.5f, y);
+        }
+
+        [Fact]
         public void SpringLocksInputWhileItThrowsAndIgnoresAJumpingPlayer()
         {
             LevelScene level = Level();
