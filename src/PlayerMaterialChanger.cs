@@ -104,10 +104,10 @@ public class PlayerMaterialChanger : DynamicBehaviour
                 }
             }
 
-            // Destinations of 0 and 1 are hit exactly by the clamps above. A zero-length timer
-            // finishes on the first frame it is over.
+            // It finishes within one frame's step of the destination (0 and 1 are hit exactly by the
+            // clamps above). A zero-length timer finishes on the first frame it is over.
             if (_TimerTW.IsOver && 
-                (Mathf.Approximately(_MatDestinationLerp, _MatLerpValue) || Mathf.Approximately(_TimerTW.Length, 0)))
+                (Mathf.Abs(_MatDestinationLerp - _MatLerpValue) <= delta * LerpSpeed * _Speed || Mathf.Approximately(_TimerTW.Length, 0)))
                 Finish();
             else
                 SetLerpValue(_MatLerpValue);

@@ -114,6 +114,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void MaterialEffectToAMiddleValueEndsAndGivesFrozenTimeBack()
+        {
+            LevelScene level = Play();
+            PlayerMaterialChanger changer = level.Player.Bodies[0].gameObject.AddComponent<PlayerMaterialChanger>();
+            changer.Material = new Material((Shader)null);
+            changer.ChangeMaterial(0.5f, 1, true, 0.7f);
+            Assert.Equal(0, Time.timeScale);
+            Run(3);
+            Assert.Equal(1, Time.timeScale);
+            Assert.False(changer.enabled);
+        }
+
+        [Fact]
         public void HitShrinksBigPlayerAndKillsSmallOne()
         {
             LevelScene level = Play();
