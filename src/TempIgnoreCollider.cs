@@ -1,3 +1,4 @@
+using System.Linq;
 using Skill.Framework;
 using UnityEngine;
 
@@ -58,13 +59,14 @@ public class TempIgnoreCollider : MonoBehaviour
         if (_Collider != null)
         {
             enabled = true;
-            _OtherColliders = colliders;
+            // A call within a window adds its colliders to it, and all are restored when it ends.
+            _OtherColliders = _OtherColliders == null ? colliders : _OtherColliders.Concat(colliders).ToArray();
 
             _TW.Begin(duration);
 
-            for (int i = 0; i < _OtherColliders.Length; i++)
+            for (int i = 0; i < colliders.Length; i++)
             {
-                Physics.IgnoreCollision(_Collider, _OtherColliders[i], true);
+                Physics.IgnoreCollision(_Collider, colliders[i], true);
             }
         }
     }

@@ -345,6 +345,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TempIgnoreColliderGivesBackEveryColliderOfOverlappingWindows()
+        {
+            LevelScene level = Level();
+            TempIgnoreCollider ignore = level.Player.gameObject.AddComponent<TempIgnoreCollider>();
+            Collider player = level.Player.GetComponent<Collider>();
+            Collider first = Inactive("First", new Vector3(2, 0.5f, 0)).AddComponent<BoxCollider>();
+            Collider second = Inactive("Second", new Vector3(3, 0.5f, 0)).AddComponent<BoxCollider>();
+            Run(0.1f);
+            ignore.Disable(0.5f, first);
+            Run(0.2f);
+            ignore.Disable(0.5f, second);
+            Assert.True(Physics.GetIgnoreCollision(player, first) && Physics.GetIgnoreCollision(player, second));
+            Run(0.6f);
+            Assert.False(Physics.GetIgnoreCollision(player, first) || Physics.GetIgnoreCollision(player, second));
+        }
+
+        [Fact]
         public void SpringLocksInputWhileItThrowsAndIgnoresAJumpingPlayer()
         {
             LevelScene level = Level();
