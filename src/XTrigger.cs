@@ -22,9 +22,13 @@ public abstract class XTrigger : MonoBehaviour
             if (playerPos.x > triggerPos.x && playerPos.x < triggerPos.x + 1f &&
                 playerPos.y > triggerPos.y - 0.5f && playerPos.y < triggerPos.y + Height)
             {
+                // Once per entry: while the player stays inside, it does not enter again.
+                if (_IsTriggered) return;
                 _IsTriggered = true;
                 OnEnter();
             }
+            else
+                _IsTriggered = false;
         }
     }
 

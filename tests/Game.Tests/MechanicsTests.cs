@@ -268,6 +268,33 @@ namespace Game.Tests
             Assert.False(waypoint.IsTriggerd);
         }
 
+        /// <summary>
+        /// A zone of a level that counts the player's entries (what XTrigger's subclasses do on
+        /// enter is their own)
+        /// </summary>
+        private sealed class EntryZone : XTrigger
+        {
+            public int Entries;
+
+            protected override void OnEnter() { Entries++; }
+        }
+
+        [Fact]
+        public void PolledZoneEntersOncePerVisitOfThePlayer()
+        {
+            LevelScene level = Level();
+            GameObject go = Inactive("Zone", new Vector3(-0.5f, 0, 0));
+            EntryZone zone = go.AddComponent<EntryZone>();
+            go.SetActive(true);
+            Run(0.5f);
+            Assert.Equal(1, zone.Entries);
+            level.Player.transform.position = new Vector3(3, 0, 0);
+            Run(0.1f);
+            level.Player.transform.position = new Vector3(0, 0, 0);
+            Run(0.5f);
+            Assert.Equal(2, zone.Entries);
+        }
+
         [Fact]
         public void DownwardLiftFillsFromTheBottomAndWrapsItsStepsToTheTop()
         {
