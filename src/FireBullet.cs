@@ -48,7 +48,7 @@ public class FireBullet : DynamicBehaviour
 
         // Explode destroys the bullet, but the move below still runs this frame.
         if (_LifeTimeTW.IsEnabledAndOver)
-            Explode();
+            Explode(true);
 
         // Direction is not normalized here, so its length scales the speed.
         transform.position += (_Direction * (Time.deltaTime * _Speed));
@@ -56,9 +56,10 @@ public class FireBullet : DynamicBehaviour
         base.Update();
     }
 
-    private void Explode()
+    private void Explode(bool expired)
     {
-        if (ExplosionPrefab != null && this.ExplodeOnExpire)
+        // ExplodeOnExpire gates the effect on expiry only; a collision (if ExplodeOnCollision) shows it.
+        if (ExplosionPrefab != null && (this.ExplodeOnExpire || !expired))
             CacheManager.Spawn(ExplosionPrefab, transform.position, Quaternion.identity, true);
         _LifeTimeTW.End();
         // A collision that arrives after this no longer explodes the bullet a second time.
@@ -73,7 +74,7 @@ public class FireBullet : DynamicBehaviour
 
         if (ExplodeOnCollision && (collision.collider.tag == "Ground" || collision.collider.tag == "Wall" || collision.collider.tag == "QBox"))
         {
-            Explode();
+            Explode(false);
         }
     }
 }

@@ -971,6 +971,21 @@ namespace Game.Tests
             Assert.Equal(score, SaveGame.Score);
         }
 
+        [Fact]
+        public void BowserFireThatGoesOutQuietlyOnExpiryStillExplodesOnAWall()
+        {
+            Level();
+            Bowser bowser = MakeBowser(10, 300, Bowser.BowserState.Fire);
+            bowser.FirePrefab.GetComponent<FireBullet>().ExplodeOnExpire = false;
+            Play(0.1f);
+            AnimationEvent(bowser, "Fire", 2);
+            Play(0.02f);
+            FireBullet bullet = Assert.Single(All<FireBullet>());
+            Touch(bullet, Wall(bullet.transform.position.x - 0.5f), Vector3.right);
+            Assert.True(bullet.IsExploded);
+            Assert.Contains(All<Transform>(), t => t.name == "Explosion(Clone)");
+        }
+
         /// <summary>
         /// The castle's end: lava, the bridge (pieces from x 10 to 15, its trigger at 9), the boss
         /// on it, the key at 17, the cutscene and its ending
