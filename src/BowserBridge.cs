@@ -138,6 +138,12 @@ public class BowserBridge : Skill.Framework.DynamicBehaviour
                     IsBroken = true;
                 }
             }
+            // A piece destroyed before its turn is passed over.
+            else if (++_FallIndex >= _Childs.Length)
+            {
+                _IsFalling = false;
+                IsBroken = true;
+            }
         }
 
         base.Update();

@@ -93,6 +93,8 @@ public class HeartPoundingTransform : MonoBehaviour
             if (_Timer > _Duration)
             {
                 enabled = false;
+                // OnDisable has restored the default scale; the curve must not overwrite it.
+                return;
             }
         }
 

@@ -197,7 +197,7 @@ public class Octopus : Enemy
             Rigidbody.MovePosition(transform.position + vel);
 
             // 修复水平漂浮位置
-            if (Player.Instance.Swim)
+            if (Player.Instance != null && Player.Instance.Swim)
             {
                 // While the player swims, the octopus is held at or below height 13.
                 Vector3 position = transform.position;
