@@ -320,7 +320,7 @@ public class Bowser : Enemy
 		}
 
 		// scoreFactor only decides whether score is given; the amount is Score times the level's
-		// stored score value.
+		// world number (GetLevelInfo gives the world and the part of the level's name).
 		if (scoreFactor > 0)
 		{
 			int score;
