@@ -134,7 +134,7 @@ public class Cload : Enemy
 
 	protected override void FixedUpdate()
 	{
-		if (!_GoAway && !IsDead && !Player.Instance.IsDead)
+		if (!_GoAway && !IsDead && Player.Instance != null && !Player.Instance.IsDead)
 		{
 			Vector3 pPos = Player.Instance.transform.position;
 			Vector3 selfPos = transform.position;

@@ -198,7 +198,7 @@ public class Windzone : MonoBehaviour
 
     void FixedUpdate()
     {
-        if (_Enable)
+        if (_Enable && Player.Instance != null)
         {
             // The push is always toward +x. At 2 units per second with a 0.02 step, that is 0.04
             // per step.

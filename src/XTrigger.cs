@@ -14,7 +14,7 @@ public abstract class XTrigger : MonoBehaviour
 
     void Update()
     {
-        if (!_IsTriggered || Unlimit)
+        if ((!_IsTriggered || Unlimit) && Player.Instance != null)
         {
             Vector3 playerPos = Player.Instance.transform.position;
             Vector3 triggerPos = transform.position;
