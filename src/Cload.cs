@@ -109,9 +109,9 @@ public class Cload : Enemy
 			if (Flagpole.Instance != null)
 			{
 				Vector3 pos = transform.position;
-				// It respawns only if not going away and more than 20 units left of the flagpole.
+				// It respawns only if more than 20 units left of the flagpole.
 				// Otherwise the timer is re-armed for 1000 s.
-				if (_GoAway || pos.x > Flagpole.Instance.transform.position.x - 20)
+				if (pos.x > Flagpole.Instance.transform.position.x - 20)
 				{
 					_RevivalTW.Begin(1000);
 					GoAway();
@@ -134,7 +134,7 @@ public class Cload : Enemy
 
 	protected override void FixedUpdate()
 	{
-		if (!_GoAway && !IsDead && !Player.Instance.IsDead)
+		if (!_GoAway && !IsDead && Player.Instance != null && !Player.Instance.IsDead)
 		{
 			Vector3 pPos = Player.Instance.transform.position;
 			Vector3 selfPos = transform.position;

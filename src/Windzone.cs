@@ -176,7 +176,16 @@ public class Windzone : MonoBehaviour
                 }
                 else
                 {
-                    // The overlay and _Enable are not touched here and keep their last values.
+                    // Moved back before the lead-in from inside the wind (as by a respawn), the push
+                    // stops and the overlay hides. Otherwise they keep their last values.
+                    if (_Enable)
+                    {
+                        _Enable = false;
+                        if (Overlay != null)
+                        {
+                            Overlay.SetFactor(0f);
+                        }
+                    }
                     if (Audio.isPlaying)
                     {
                         Audio.Stop();
@@ -189,7 +198,7 @@ public class Windzone : MonoBehaviour
 
     void FixedUpdate()
     {
-        if (_Enable)
+        if (_Enable && Player.Instance != null)
         {
             // The push is always toward +x. At 2 units per second with a 0.02 step, that is 0.04
             // per step.

@@ -542,6 +542,14 @@ namespace Game.Tests
             Play(1.1f);
             Jugem next = cloud.GetComponentInChildren<Jugem>();
             Assert.False(next == null || next == jugem || next.IsDead);
+
+            // far from the level's flagpole it comes back as well
+            new GameObject("Flagpole").AddComponent<Flagpole>().transform.position = new Vector3(100, 0, 0);
+            Play(1);
+            level.Stomp(C(next));
+            Play(2.1f);
+            Jugem third = cloud.GetComponentInChildren<Jugem>();
+            Assert.False(third == null || third == next || third.IsDead);
         }
 
         [Fact]
@@ -961,6 +969,21 @@ namespace Game.Tests
             Fireball(bowser);
             Assert.True(bowser.IsDead);
             Assert.Equal(score, SaveGame.Score);
+        }
+
+        [Fact]
+        public void BowserFireThatGoesOutQuietlyOnExpiryStillExplodesOnAWall()
+        {
+            Level();
+            Bowser bowser = MakeBowser(10, 300, Bowser.BowserState.Fire);
+            bowser.FirePrefab.GetComponent<FireBullet>().ExplodeOnExpire = false;
+            Play(0.1f);
+            AnimationEvent(bowser, "Fire", 2);
+            Play(0.02f);
+            FireBullet bullet = Assert.Single(All<FireBullet>());
+            Touch(bullet, Wall(bullet.transform.position.x - 0.5f), Vector3.right);
+            Assert.True(bullet.IsExploded);
+            Assert.Contains(All<Transform>(), t => t.name == "Explosion(Clone)");
         }
 
         /// <summary>

@@ -268,6 +268,33 @@ namespace Game.Tests
             Assert.False(waypoint.IsTriggerd);
         }
 
+        /// <summary>
+        /// A zone of a level that counts the player's entries (what XTrigger's subclasses do on
+        /// enter is their own)
+        /// </summary>
+        private sealed class EntryZone : XTrigger
+        {
+            public int Entries;
+
+            protected override void OnEnter() { Entries++; }
+        }
+
+        [Fact]
+        public void PolledZoneEntersOncePerVisitOfThePlayer()
+        {
+            LevelScene level = Level();
+            GameObject go = Inactive("Zone", new Vector3(-0.5f, 0, 0));
+            EntryZone zone = go.AddComponent<EntryZone>();
+            go.SetActive(true);
+            Run(0.5f);
+            Assert.Equal(1, zone.Entries);
+            level.Player.transform.position = new Vector3(3, 0, 0);
+            Run(0.1f);
+            level.Player.transform.position = new Vector3(0, 0, 0);
+            Run(0.5f);
+            Assert.Equal(2, zone.Entries);
+        }
+
         [Fact]
         public void DownwardLiftFillsFromTheBottomAndWrapsItsStepsToTheTop()
         {
@@ -325,6 +352,43 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void StepDownSpawnedBesideASwimmingPlayerPullsItOnlyByItsOwnMove()
+        {
+            LevelScene level = BuildLevel();
+            level.Settings.Swim = true;
+            level.Player.transform.position = new Vector3(0, 10, 0);
+            Run(0.1f);
+            float y = level.Player.transform.position.y;
+            // Its one step appears at the player's height + 0.5.
+            Lift lift = Inactive("Lift", new Vector3(0, y - 7.5f, 0)).AddComponent<Lift>();
+            lift.StepPrefab = Prefab("Step", typeof(BoxCollider), typeof(LiftStepDown));
+            lift.Speed = -4;
+            lift.Height = 24;
+            lift.StepDifference = 20;
+            lift.RandomizeOnStart = false;
+            lift.gameObject.SetActive(true);
+            Run(0.1f);
+            Assert.InRange(level.Player.transform.position.y, y - 0.5f, y);
+        }
+
+        [Fact]
+        public void TempIgnoreColliderGivesBackEveryColliderOfOverlappingWindows()
+        {
+            LevelScene level = Level();
+            TempIgnoreCollider ignore = level.Player.gameObject.AddComponent<TempIgnoreCollider>();
+            Collider player = level.Player.GetComponent<Collider>();
+            Collider first = Inactive("First", new Vector3(2, 0.5f, 0)).AddComponent<BoxCollider>();
+            Collider second = Inactive("Second", new Vector3(3, 0.5f, 0)).AddComponent<BoxCollider>();
+            Run(0.1f);
+            ignore.Disable(0.5f, first);
+            Run(0.2f);
+            ignore.Disable(0.5f, second);
+            Assert.True(Physics.GetIgnoreCollision(player, first) && Physics.GetIgnoreCollision(player, second));
+            Run(0.6f);
+            Assert.False(Physics.GetIgnoreCollision(player, first) || Physics.GetIgnoreCollision(player, second));
+        }
+
+        [Fact]
         public void SpringLocksInputWhileItThrowsAndIgnoresAJumpingPlayer()
         {
             LevelScene level = Level();
@@ -369,6 +433,15 @@ namespace Game.Tests
             Assert.Equal(0.3f * x / 5, wind.Overlay.Image.color.a, 2);
             Assert.Equal(10 * x / 5, wind.Particle.emission.rateOverTime.constant, 1);
             Assert.Equal(x - 5, wind.Particle.transform.position.x, 2);
+
+            // Brought back before the lead-in from inside the wind (as a respawn does): no push, no overlay.
+            WalkTo(level, 10);
+            level.Player.transform.position = new Vector3(-2, level.Player.transform.position.y, 0);
+            Run(0.1f);
+            x = level.Player.transform.position.x;
+            Run(0.5f);
+            Assert.Equal(x, level.Player.transform.position.x);
+            Assert.False(wind.Overlay.Image.gameObject.activeSelf);
 
             // Past its end and tail (25 to 30): still, silent, no particles.
             WalkTo(level, 31);
