@@ -319,19 +319,28 @@ namespace Game.Tests
             Assert.Equal(-2, lowest.GetComponent<LiftStep>().Speed);
         }
 
-        [Fact]
-        public void StepDownPullsASwimmingPlayerBesideItAlong()
+        /// <summary>
+        /// A downward lift of one step-down step at a time (the step starts 8 above the lift)
+        /// </summary>
+        private static Lift StepDownLift(Vector3 position)
         {
-            LevelScene level = BuildLevel();
-            level.Settings.Swim = true;
-            level.Settings.DeadHeight = -30;
-            Lift lift = Inactive("Lift", Vector3.zero).AddComponent<Lift>();
+            Lift lift = Inactive("Lift", position).AddComponent<Lift>();
             lift.StepPrefab = Prefab("Step", typeof(BoxCollider), typeof(LiftStepDown));
             lift.Speed = -4;
             lift.Height = 24;
             lift.StepDifference = 20;
             lift.RandomizeOnStart = false;
             lift.gameObject.SetActive(true);
+            return lift;
+        }
+
+        [Fact]
+        public void StepDownPullsASwimmingPlayerBesideItAlong()
+        {
+            LevelScene level = BuildLevel();
+            level.Settings.Swim = true;
+            level.Settings.DeadHeight = -30;
+            Lift lift = StepDownLift(Vector3.zero);
             Run(0.1f);
             Player player = level.Player;
             Transform step = lift.transform.GetChild(0);
@@ -360,13 +369,7 @@ namespace Game.Tests
             Run(0.1f);
             float y = level.Player.transform.position.y;
             // Its one step appears at the player's height + 0.5.
-            Lift lift = Inactive("Lift", new Vector3(0, y - 7.5f, 0)).AddComponent<Lift>();
-            lift.StepPrefab = Prefab("Step", typeof(BoxCollider), typeof(LiftStepDown));
-            lift.Speed = -4;
-            lift.Height = 24;
-            lift.StepDifference = 20;
-            lift.RandomizeOnStart = false;
-            lift.gameObject.SetActive(true);
+            StepDownLift(new Vector3(0, y - 7.5f, 0));
             Run(0.1f);
             Assert.InRange(level.Player.transform.position.y, y - 0.5f, y);
         }
