@@ -32,37 +32,37 @@ public static class GameInput
             {
                 return 0f;
             }
-            float num = 0f;
+            float horizontal = 0f;
             // DisableMove is checked before ForceRight, so disabling movement wins even during
             // forced rightward movement.
             if (DisableMove)
             {
-                num = 0f;
+                horizontal = 0f;
             }
             else if (ForceRight)
             {
-                num = 1f;
+                horizontal = 1f;
             }
             else
             {
                 if (GamePad.Instance != null)
                 {
-                    num = GamePad.Instance.Interface.Horizontal;
+                    horizontal = GamePad.Instance.Interface.Horizontal;
                 }
-                if (num == 0f)
+                if (horizontal == 0f)
                 {
                     // Keyboard is only a fallback when the gamepad reports exactly zero, and only
                     // when horizontal dominates. For example, an axis of (0.4, 0.7) yields 0, so
                     // diagonal keyboard input counts as vertical only.
-                    float axis = Input.GetAxis("Horizontal");
-                    float axis2 = Input.GetAxis("Vertical");
-                    if (Mathf.Abs(axis) > Mathf.Abs(axis2))
+                    float keyboardHorizontal = Input.GetAxis("Horizontal");
+                    float keyboardVertical = Input.GetAxis("Vertical");
+                    if (Mathf.Abs(keyboardHorizontal) > Mathf.Abs(keyboardVertical))
                     {
-                        num = axis;
+                        horizontal = keyboardHorizontal;
                     }
                 }
             }
-            return num;
+            return horizontal;
         }
     }
 
@@ -80,18 +80,18 @@ public static class GameInput
             {
                 return 0f;
             }
-            float num = 0f;
+            float vertical = 0f;
             if (GamePad.Instance != null)
             {
-                num = GamePad.Instance.Interface.Vertical;
+                vertical = GamePad.Instance.Interface.Vertical;
             }
-            if (num == 0f)
+            if (vertical == 0f)
             {
                 // Unlike Horizontal, the keyboard vertical axis is used whenever the gamepad gives
                 // zero, with no dominance test.
-                num = Input.GetAxis("Vertical");
+                vertical = Input.GetAxis("Vertical");
             }
-            return num;
+            return vertical;
         }
     }
 
