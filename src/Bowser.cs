@@ -274,7 +274,7 @@ public class Bowser : Enemy
 			MaxX = position.x + LimitRight - 0.5f;
 			_FaceDirectionX = -1;
 			// Lerp clamps t, so health of 200 or less gives 1.6, 600 or more gives 2.2.
-			_BowserAnimator.JumpSpeed.Value = Mathf.Lerp(1.6f, 2.2f, (Health - 200) / (400));
+			_BowserAnimator.JumpSpeed.Value = Mathf.Lerp(1.6f, 2.2f, (Health - 200) / 400);
 		}
 	}
 
@@ -323,10 +323,10 @@ public class Bowser : Enemy
 		// world number (GetLevelInfo gives the world and the part of the level's name).
 		if (scoreFactor > 0)
 		{
-			int score;
-			int counter;
-			SaveGame.GetLevelInfo(SceneManager.GetActiveScene().name,out score,out counter);
-			SaveGame.AddScore(Score * score);
+			int world;
+			int part;
+			SaveGame.GetLevelInfo(SceneManager.GetActiveScene().name,out world,out part);
+			SaveGame.AddScore(Score * world);
 		}
 
 		SaveGame.AddEnemy(Type);
@@ -682,18 +682,18 @@ public class Bowser : Enemy
 			{
 				if (Health >= 350f)
 				{
-					Vector3 temp = Vector3.RotateTowards(direction, Vector3.up, (17.5f / 180f) * Mathf.PI, 1);
-					SpawnFireBullet(temp, spawnPos, 0);
+					Vector3 extraDirection = Vector3.RotateTowards(direction, Vector3.up, (17.5f / 180f) * Mathf.PI, 1);
+					SpawnFireBullet(extraDirection, spawnPos, 0);
 
 					if (Health >= 450f)
 					{
-						temp = Vector3.RotateTowards(direction, Vector3.down, (17.5f / 180f) * Mathf.PI, 1);
-						SpawnFireBullet(temp, spawnPos, 0);
+						extraDirection = Vector3.RotateTowards(direction, Vector3.down, (17.5f / 180f) * Mathf.PI, 1);
+						SpawnFireBullet(extraDirection, spawnPos, 0);
 
 						if (Health >= 550f)
 						{
-							temp = Vector3.RotateTowards(direction, Vector3.up, (35 / 180f) * Mathf.PI, 1);
-							SpawnFireBullet(temp, spawnPos, 0);
+							extraDirection = Vector3.RotateTowards(direction, Vector3.up, (35 / 180f) * Mathf.PI, 1);
+							SpawnFireBullet(extraDirection, spawnPos, 0);
 						}
 					}
 				}
