@@ -59,9 +59,9 @@ public class BowserBridge : Skill.Framework.DynamicBehaviour
         _Collider = GetComponent<Collider>();
         _Audio = GetComponent<AudioSource>();
         _Childs = GetComponentsInChildren<FallDown>();
-        // TComparer sorts by descending x, so index 0 is the rightmost piece and the collapse runs
+        // The comparer sorts by descending x, so index 0 is the rightmost piece and the collapse runs
         // right to left.
-        _Childs.QuickSort(new TComparer());
+        _Childs.QuickSort(new DescendingXComparer());
 
 		BoxCollider box = GetComponent<BoxCollider>();
 		if (box != null)
@@ -166,7 +166,7 @@ public class BowserBridge : Skill.Framework.DynamicBehaviour
 
     #region CompateComparer
 
-    private class TComparer : IComparer<FallDown>
+    private class DescendingXComparer : IComparer<FallDown>
     {
         public int Compare(FallDown x, FallDown y)
         {

@@ -27,10 +27,10 @@ public class BrickBox : QBox
             {
                 CheckAbove();
                 var go = CacheManager.Spawn(BreakPrefab, SpawnPosition.position, BreakPrefab.transform.rotation);
-                var gms = go.GetComponentsInChildren<GravityMover>();
-                foreach (var item in gms)
+                var movers = go.GetComponentsInChildren<GravityMover>();
+                foreach (var mover in movers)
                 {
-                    item.Move();
+                    mover.Move();
                 }
                 SaveGame.AddScore(ScoreValues.BrickBox);
                 DestroySelf();

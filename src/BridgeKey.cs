@@ -78,9 +78,9 @@ public class BridgeKey : DynamicBehaviour
 		o.y += 0.5f;
 
 		Vector3 p1 = o;
-		p1.x -= this.Size;
+		p1.x -= Size;
 		Vector3 p2 = o;
-		p2.x += this.Size;
+		p2.x += Size;
 		Gizmos.DrawLine(p1, p2);
 
 		Gizmos.DrawLine(p1, p1 + new Vector3(0, 0.5f, 0));

@@ -309,7 +309,7 @@ public class Bros : Enemy
 		_JumpSpeedTW.Begin(0.5f);
 
 		DetectLevel();
-		float c = Levels[SelectedLevelIndex];
+		float floorY = Levels[SelectedLevelIndex];
 
 		if (level > 0)
 		{
@@ -320,7 +320,7 @@ public class Bros : Enemy
 		else
 		{
 			LevelDown();
-			_EndJumpY = c + 1;
+			_EndJumpY = floorY + 1;
 			_SetThrowTW.Begin(1f);
 		}
 

@@ -16,7 +16,7 @@ public class BrosBehavior : BehaviorTree
     int _ThrowCounter;
     TimeWatch _StartJumpTW;
     TimeWatch _GroundTW;
-    TimeWatch _FoceJumpTW;
+    TimeWatch _ForceJumpTW;
 
     BehaviorTreeState _Default;
     Decorator _ForceGo;
@@ -27,7 +27,7 @@ public class BrosBehavior : BehaviorTree
     ChangeState _GoToWalkBack;
     BehaviorTreeState _WalkBack;
     Decorator _ReachBackLimit;
-    SequenceSelector _WalbBSq;
+    SequenceSelector _WalkBSq;
     Skill.Framework.AI.Action _SetSpeed;
     Skill.Framework.AI.Action _Wait;
     Skill.Framework.AI.Action _Throw;
@@ -151,19 +151,19 @@ public class BrosBehavior : BehaviorTree
             && !Controller.IsDead
             && Controller.SelectedLevelIndex == Controller.Other.SelectedLevelIndex)
         {
-            if (_FoceJumpTW.IsEnabled)
+            if (_ForceJumpTW.IsEnabled)
             {
-                if (_FoceJumpTW.IsOver)
+                if (_ForceJumpTW.IsOver)
                 {
-                    _FoceJumpTW.End();
+                    _ForceJumpTW.End();
                     return true;
                 }
             }
             else
-                _FoceJumpTW.Begin(1.0f, false);
+                _ForceJumpTW.Begin(1.0f, false);
         }
         else
-            _FoceJumpTW.End();
+            _ForceJumpTW.End();
 
         return false;
     }
@@ -369,22 +369,22 @@ public class BrosBehavior : BehaviorTree
         _ReachBackLimit = new Decorator("ReachBackLimit", ReachBackLimit_Decoration);
         _ReachBackLimit.NeverFail = false;
 
-        _WalbBSq = new SequenceSelector("WalbBSq");
+        _WalkBSq = new SequenceSelector("WalbBSq");
         _SetSpeed = new Skill.Framework.AI.Action("SetSpeed", SetSpeed_Action);
         _Wait = new Skill.Framework.AI.Action("Wait", Wait_Action);
         _Throw = new Skill.Framework.AI.Action("Throw", Throw_Action);
         _GoToDefault = new ChangeState("GoToDefault", StateNames._Default);
 
         _WalkBack.Add(_ReachBackLimit);
-        _WalkBack.Add(_WalbBSq);
+        _WalkBack.Add(_WalkBSq);
         _ReachBackLimit.SetChild(_GoToWalkFront);
 
         // Walking back: move against the facing, wait 0.5 to 1.0 seconds, throw, then return to
         // Default.
-        _WalbBSq.Add(_SetSpeed, new BehaviorParameterCollection(new BehaviorParameter("Front", false)));
-        _WalbBSq.Add(_Wait, new BehaviorParameterCollection(new BehaviorParameter("MinTime", 0.5f), new BehaviorParameter("MaxTime", 1.0f)));
-        _WalbBSq.Add(_Throw);
-        _WalbBSq.Add(_GoToDefault);
+        _WalkBSq.Add(_SetSpeed, new BehaviorParameterCollection(new BehaviorParameter("Front", false)));
+        _WalkBSq.Add(_Wait, new BehaviorParameterCollection(new BehaviorParameter("MinTime", 0.5f), new BehaviorParameter("MaxTime", 1.0f)));
+        _WalkBSq.Add(_Throw);
+        _WalkBSq.Add(_GoToDefault);
 
         #endregion
 
