@@ -43,8 +43,8 @@ public class CheckPoint : StaticBehaviour
 
     void Pass()
     {
-        float x1 = Player.Instance.transform.position.x;
-        float x2 = this.transform.position.x; 
+        float playerX = Player.Instance.transform.position.x;
+        float checkpointX = this.transform.position.x; 
         
 
 
@@ -53,7 +53,7 @@ public class CheckPoint : StaticBehaviour
 
         // Sound
         if(Sound != null)
-        if (x1 < x2 + 10)
+        if (playerX < checkpointX + 10)
         {
             // Plays only when Sound is set and the player's x is below the checkpoint's x + 10.
             // For example, with the checkpoint at 50, a player at 62 hears nothing.

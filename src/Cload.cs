@@ -141,20 +141,20 @@ public class Cload : Enemy
 			Vector3 camPos = Camera.main.transform.position;
 			float targetX;
 			// Targets sit 60% of the half view width either side of the camera. For example,
-			// camera x 50 and half width 10 give l 44 and r 56.
-			float f = PlayerCamera.Instance.FrustumHalfWidth * 0.6f;
-			float l = camPos.x - f;
-			float r = camPos.x + f;
+			// camera x 50 and half width 10 give leftX 44 and rightX 56.
+			float offset = PlayerCamera.Instance.FrustumHalfWidth * 0.6f;
+			float leftX = camPos.x - offset;
+			float rightX = camPos.x + offset;
 
 			// The cloud heads for the left point only while the player is nearly still. Otherwise
 			// it heads right.
 			if (this._Left && Player.Instance.DeltaMove < 0.1f)
 			{
-				targetX = l;
+				targetX = leftX;
 			}
 			else
 			{
-				targetX = r;
+				targetX = rightX;
 			}
 			if (Player.Instance.DeltaMove > 0)
 			{
@@ -179,11 +179,11 @@ public class Cload : Enemy
 			transform.position = selfPos;
 
 			// The side flips once the cloud is within 0.5 of the current edge.
-			if (_Left && selfPos.x < l + 0.5f)
+			if (_Left && selfPos.x < leftX + 0.5f)
 			{
 				_Left = false;
 			}
-			else if (!_Left && selfPos.x > r - 0.5f)
+			else if (!_Left && selfPos.x > rightX - 0.5f)
 			{
 				_Left = true;
 			}
@@ -230,7 +230,7 @@ public class Cload : Enemy
 	{
 		if (JugemPrefab != null)
 		{
-			GameObject go = (GameObject)Instantiate(JugemPrefab, this.JugemPosition.position, this.JugemPosition.rotation);
+			GameObject go = Instantiate(JugemPrefab, this.JugemPosition.position, this.JugemPosition.rotation);
 			go.transform.parent = this.transform;
 			_Jugem = go.GetComponent<Jugem>();
 		}

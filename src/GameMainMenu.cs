@@ -50,11 +50,11 @@ public class GameMainMenu : MainMenu
         // Players with lives or an active account get MenuMusic1, others get MenuMusic2.
         if (SaveGame.Lifes > 0 || SaveGame.MyInstance.Profile.ActiveAccount != null)
         {
-            GameObject go = (GameObject)Instantiate(Resources.Load<GameObject>("Audio/MenuMusic1"));
+            GameObject go = Instantiate(Resources.Load<GameObject>("Audio/MenuMusic1"));
         }
         else
         {
-            GameObject go = (GameObject)Instantiate(Resources.Load<GameObject>("Audio/MenuMusic2"));
+            GameObject go = Instantiate(Resources.Load<GameObject>("Audio/MenuMusic2"));
         }
     }
 
