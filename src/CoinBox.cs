@@ -37,9 +37,9 @@ public class CoinBox : QBox
         {
             CointCount = 0;
             _TimerTW.End();
-            var r = GetComponentInChildren<Renderer>();
-            if (r != null)
-                r.material = DeactiveMat;
+            var boxRenderer = GetComponentInChildren<Renderer>();
+            if (boxRenderer != null)
+                boxRenderer.material = DeactiveMat;
         }
 
         CheckAbove();

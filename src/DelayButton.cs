@@ -17,7 +17,7 @@ public class DelayButton : MonoBehaviour
     /// <summary>
     /// Gets delay time watch.
     /// </summary>
-    private TimeWatch _TW;
+    private TimeWatch _DelayTW;
     /// <summary>
     /// Gets button component.
     /// </summary>
@@ -38,13 +38,13 @@ public class DelayButton : MonoBehaviour
     private void GetClicked()
     {
         // Taps during a pending delay are ignored.
-        if (_TW.IsEnabled)
+        if (_DelayTW.IsEnabled)
             return;
 
         _HeartPounding.enabled = true;
-        base.enabled = true;
+        enabled = true;
         // Click fires after one HeartPounding Duration.
-        _TW.Begin(_HeartPounding.Duration, RealTime);
+        _DelayTW.Begin(_HeartPounding.Duration, RealTime);
     }
 
     /// <summary>
@@ -52,9 +52,9 @@ public class DelayButton : MonoBehaviour
     /// </summary>
     void Update()
     {
-        if (_TW.IsEnabledAndOver)
+        if (_DelayTW.IsEnabledAndOver)
         {
-            _TW.End();
+            _DelayTW.End();
 
             // The pulse stops only after Click has been invoked.
             if (Click != null)

@@ -96,13 +96,13 @@ public class DynamicCheckPointSaver : MonoBehaviour
             _Button.interactable = false;
         }
 
-        float p = _SafeTW.Percent;
+        float progress = _SafeTW.Percent;
         // Hidden at 1% or below.
-        _Image.enabled = p > 0.01f;
-        _Image.fillAmount = p;
+        _Image.enabled = progress > 0.01f;
+        _Image.fillAmount = progress;
 
         // Pounds once per full charge. ReSchedule clears the flag.
-        if (!_Pound && p == 1)
+        if (!_Pound && progress == 1)
         {
             _HeartPounding.Pound();
             _Pound = true;
@@ -144,11 +144,11 @@ public class DynamicCheckPointSaver : MonoBehaviour
 
             // Only one dynamic checkpoint is kept. The old one is destroyed before the new one
             // spawns.
-            DynamicCheckPoint d = FindObjectOfType<DynamicCheckPoint>();
+            DynamicCheckPoint oldCheckPoint = FindObjectOfType<DynamicCheckPoint>();
 
-            if (d != null)
+            if (oldCheckPoint != null)
             {
-                Destroy(d.gameObject);
+                Destroy(oldCheckPoint.gameObject);
             }
 
 

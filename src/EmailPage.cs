@@ -97,8 +97,7 @@ public class EmailPage : BaseNotificationPage
     /// </summary>
     private void CreateNote(Notification n)
     {
-        GameObject noteObject = null;
-        noteObject = Instantiate(ItemPrefab);
+        GameObject noteObject = Instantiate(ItemPrefab);
 
         EmailItem item = noteObject.GetComponent<EmailItem>();
         if (item != null)
