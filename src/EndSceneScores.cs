@@ -146,16 +146,16 @@ public class EndSceneScores : MonoBehaviour
     /// </summary>
     private void CreateItem(int i, EnemyIcon icon, Transform parent)
     {
-        GameObject output = Instantiate(EnemyPrefab);
-        EnemyCountItem item = output.GetComponent<EnemyCountItem>();
+        GameObject itemObject = Instantiate(EnemyPrefab);
+        EnemyCountItem item = itemObject.GetComponent<EnemyCountItem>();
         item.Icon.sprite = icon.Icon;
         item.Count.text = Format.Convert(icon.Count);
         item.transform.SetParent(parent, false);
-        RectTransform transform = item.GetComponent<RectTransform>();
-        transform.anchorMin = new Vector2(i / 5f, 0f);
-        transform.anchorMax = new Vector2((i + 1f) / 5f, 1f);
-        transform.offsetMin = new Vector2(Mathf.Min(i, 1) * 4, 0);
-        transform.offsetMax = new Vector2(0, 0);
+        RectTransform rect = item.GetComponent<RectTransform>();
+        rect.anchorMin = new Vector2(i / 5f, 0f);
+        rect.anchorMax = new Vector2((i + 1f) / 5f, 1f);
+        rect.offsetMin = new Vector2(Mathf.Min(i, 1) * 4, 0);
+        rect.offsetMax = new Vector2(0, 0);
     }
 
     private EnemyIcon GetIcon(EnemyType type)

@@ -256,22 +256,22 @@ public abstract class Enemy : DynamicBehaviour
         // Casts down from half height above the pivot for half height + 0.1, reaching 0.1 below
         // the pivot. It tries the centre, then 0.1 inside the right edge, then the left edge; any
         // hit counts as grounded.
-        bool r;
-        var dis = _HalfHeight + .1F;
+        bool hit;
+        var distance = _HalfHeight + .1F;
         var pos = this.transform.position + new Vector3(0, _HalfHeight, 0);
         _GroundRay.origin = pos;
-        r = Physics.Raycast(_GroundRay, dis, Layers.WallAndGround);
-        if (!r)
+        hit = Physics.Raycast(_GroundRay, distance, Layers.WallAndGround);
+        if (!hit)
         {
             _GroundRay.origin = pos + new Vector3(_HalfWidth - .1F, 0, 0);
-            r = Physics.Raycast(_GroundRay, dis, Layers.WallAndGround);
+            hit = Physics.Raycast(_GroundRay, distance, Layers.WallAndGround);
         }
-        if (!r)
+        if (!hit)
         {
             _GroundRay.origin = pos + new Vector3(-_HalfWidth + .1F, 0, 0);
-            r = Physics.Raycast(_GroundRay, dis, Layers.WallAndGround);
+            hit = Physics.Raycast(_GroundRay, distance, Layers.WallAndGround);
         }
-        return r;
+        return hit;
     }
 
     protected override void OnEnable()
