@@ -120,10 +120,10 @@ public class FlyFishSpawner : DynamicBehaviour
     private void OnDrawGizmos()
     {
         Gizmos.color = Color.red;
-        var a = transform.position;
-        var b = transform.position;
-        a.x -= Range;
-        b.x += Range;
-        GizmosHelper.DrawArrow(b, a, .5f, 10);
+        var left = transform.position;
+        var right = transform.position;
+        left.x -= Range;
+        right.x += Range;
+        GizmosHelper.DrawArrow(right, left, .5f, 10);
     }
 }

@@ -84,10 +84,10 @@ public class GPadConfig : MonoBehaviour
         // Mouse buttons are UnityEngine.KeyCode values too, so a click counts as a key here.
         if (_WaitForKey && Input.anyKeyDown)
         {
-            UnityEngine.KeyCode ukey = GetKeyDown();
+            UnityEngine.KeyCode pressedKey = GetKeyDown();
 
             // Escape and Menu can never be bound. They always cancel.
-            if (ukey == UnityEngine.KeyCode.Escape || ukey == UnityEngine.KeyCode.Menu)
+            if (pressedKey == UnityEngine.KeyCode.Escape || pressedKey == UnityEngine.KeyCode.Menu)
             {
                 CanceChange();
                 return;
@@ -100,7 +100,7 @@ public class GPadConfig : MonoBehaviour
             {
                 // The binding changes and is saved before KeyChanged is raised, so listeners read
                 // the new key. The wait clears only after they run.
-                Global.Instance.Settings.ChangeGamepadKey(map.Name, ukey, false);
+                Global.Instance.Settings.ChangeGamepadKey(map.Name, pressedKey, false);
                 GlobalSettings.MyInstance.SaveSettings();
                 OnKeyChanged(_ChangingKeyCode);
                 _WaitForKey = false;
@@ -188,6 +188,6 @@ public class GPadConfig : MonoBehaviour
         }
 
         // KeyCode.None, returned when no enum value reports a press.
-        return (UnityEngine.KeyCode)0;
+        return UnityEngine.KeyCode.None;
     }
 }
