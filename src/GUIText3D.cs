@@ -17,12 +17,12 @@ public class GUIText3D : MonoBehaviour
         {
             // GUIText positions use viewport units, so pixel coordinates are divided by screen
             // size.
-            Vector3 ScreenPos = Camera.main.WorldToScreenPoint(transform.position);
-            ScreenPos.z = 0;
-            ScreenPos.x = ScreenPos.x / Screen.width;
-            ScreenPos.y = ScreenPos.y / Screen.height;
+            Vector3 screenPos = Camera.main.WorldToScreenPoint(transform.position);
+            screenPos.z = 0;
+            screenPos.x = screenPos.x / Screen.width;
+            screenPos.y = screenPos.y / Screen.height;
 
-            Text.transform.position = ScreenPos;
+            Text.transform.position = screenPos;
         }
     }
 }

@@ -18,7 +18,7 @@ public class GameMainMenu : MainMenu
 
     public GameObject QuitOverlay;
     private bool _DisableSaveOnQuit;
-    private bool _Quiting;
+    private bool _Quitting;
     private TimeWatch _ContinueQuit;
 
     protected override void Awake()
@@ -50,11 +50,11 @@ public class GameMainMenu : MainMenu
         // Players with lives or an active account get MenuMusic1, others get MenuMusic2.
         if (SaveGame.Lifes > 0 || SaveGame.MyInstance.Profile.ActiveAccount != null)
         {
-            GameObject go = Instantiate(Resources.Load<GameObject>("Audio/MenuMusic1"));
+            Instantiate(Resources.Load<GameObject>("Audio/MenuMusic1"));
         }
         else
         {
-            GameObject go = Instantiate(Resources.Load<GameObject>("Audio/MenuMusic2"));
+            Instantiate(Resources.Load<GameObject>("Audio/MenuMusic2"));
         }
     }
 
@@ -79,11 +79,11 @@ public class GameMainMenu : MainMenu
     }
 
     /// <summary>
-    /// _Quiting blocks repeated quit requests while SaveAndQuit runs.
+    /// _Quitting blocks repeated quit requests while SaveAndQuit runs.
     /// </summary>
     public override void QuitGame()
     {
-        if (_Quiting)
+        if (_Quitting)
             return;
         // Without a loaded game, or with save-on-quit disabled, only a local save happens before
         // quitting.
@@ -94,7 +94,7 @@ public class GameMainMenu : MainMenu
         }
         else
         {
-            _Quiting = true;
+            _Quitting = true;
             StartCoroutine(SaveAndQuit());
         }
     }
