@@ -83,12 +83,12 @@ public class BowserBridge : Skill.Framework.DynamicBehaviour
 	{
 		base.Start();
 
-		BridgeTrigger t = GetComponentInChildren<BridgeTrigger>();
-		if (t != null)
+		BridgeTrigger trigger = GetComponentInChildren<BridgeTrigger>();
+		if (trigger != null)
 		{
 			// Example: trigger at x 100, 10 pieces, half-width 8 gives MaxX = 100 + 10 + 3 - 16 =
 			// 97.
-			t.MaxX = t.transform.position.x + _Childs.Length + 3 - PlayerCamera.Instance.FrustumHalfWidth * 2;
+			trigger.MaxX = trigger.transform.position.x + _Childs.Length + 3 - PlayerCamera.Instance.FrustumHalfWidth * 2;
 		}
 	}
 

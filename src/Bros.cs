@@ -262,20 +262,20 @@ public class Bros : Enemy
 
 	private void Hammer()
 	{
-		Vector3 p = HammerSpawnPosition.position;
-		p.z = -1;
-		GameObject go = CacheManager.Spawn(HammerPrefab, p, HammerPrefab.transform.rotation, true);
+		Vector3 spawnPos = HammerSpawnPosition.position;
+		spawnPos.z = -1;
+		GameObject go = CacheManager.Spawn(HammerPrefab, spawnPos, HammerPrefab.transform.rotation, true);
 
-		GravityMover m = go.GetComponent<GravityMover>();
-		m.MoveDirection = new Vector3(this._FaceDirectionX, 0, 0);
-		m.Speed = UnityEngine.Random.Range(MinHammerSpeed, MaxHammerSpeed);
+		GravityMover mover = go.GetComponent<GravityMover>();
+		mover.MoveDirection = new Vector3(this._FaceDirectionX, 0, 0);
+		mover.Speed = UnityEngine.Random.Range(MinHammerSpeed, MaxHammerSpeed);
 
-		Rotator r = go.GetComponent<Rotator>();
+		Rotator rotator = go.GetComponent<Rotator>();
 		// The spin sign is opposite to the facing sign, whatever sign the prefab had.
-		r.Speed = Mathf.Abs(r.Speed) * -this._FaceDirectionX;
+		rotator.Speed = Mathf.Abs(rotator.Speed) * -this._FaceDirectionX;
 
 		// Move must come after direction and speed are set.
-		m.Move();
+		mover.Move();
 	}
 
 	public void Throw()
@@ -394,13 +394,13 @@ public class Bros : Enemy
 	{
 		if (collision.collider.tag == "Enemy")
 		{
-			TurtleShell s = collision.collider.GetComponent<TurtleShell>();
-			if (s != null && s.IsMoving)
+			TurtleShell turtleShell = collision.collider.GetComponent<TurtleShell>();
+			if (turtleShell != null && turtleShell.IsMoving)
 			{
 				return;
 			}
-			MetShell m = collision.collider.GetComponent<MetShell>();
-			if (m != null && m.IsMoving)
+			MetShell metShell = collision.collider.GetComponent<MetShell>();
+			if (metShell != null && metShell.IsMoving)
 			{
 				return;
 			}
