@@ -1,8 +1,5 @@
 public class BrosAnimator : Skill.Framework.AnimatorManager
 {
-    public BrosAnimator()
-    {
-    }
     public Skill.Framework.AnimatorManager.IntegerParameter Jump { get; private set; }
     public Skill.Framework.AnimatorManager.TriggerParameter Dead { get; private set; }
     public Skill.Framework.AnimatorManager.TriggerParameter Throw { get; private set; }
