@@ -108,7 +108,7 @@ public class Lift : DynamicBehaviour
         Vector3 pos = transform.position;
         pos.y = y;
 
-        GameObject go = (GameObject)GameObject.Instantiate(StepPrefab, pos, StepPrefab.transform.rotation);
+        GameObject go = GameObject.Instantiate(StepPrefab, pos, StepPrefab.transform.rotation);
         LiftStep step = go.GetComponent<LiftStep>();
         if (step != null)
         {

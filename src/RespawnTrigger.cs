@@ -36,7 +36,7 @@ public class RespawnTrigger : Trigger
         {
             if (Instance == null || Instance.IsDestroyed)
             {
-                Instance = (Instantiate(Prefab, _SpawnPosition, Prefab.transform.rotation) as GameObject).GetComponent<Enemy>();
+                Instance = Instantiate(Prefab, _SpawnPosition, Prefab.transform.rotation).GetComponent<Enemy>();
                 Initialize(Instance);
             }
         }
