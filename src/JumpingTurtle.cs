@@ -81,7 +81,7 @@ public class JumpingTurtle : Enemy
             DisableColliders();
             // A stomp swaps in a Turtle facing the other way. Score is awarded only when the
             // prefab is set, but this object is destroyed either way.
-            var go = CacheManager.Spawn(TurtlePrefab, this.transform.position, this.transform.rotation);
+            var go = CacheManager.Spawn(TurtlePrefab, transform.position, transform.rotation);
 
             Turtle turtle = go.GetComponent<Turtle>();
             turtle.SetFaceDirection(-_FaceDirectionX, true);

@@ -21,7 +21,6 @@ public class KillerSkyLauncher : BaseSkyLauncher
         var offsetHeight = Mathf.FloorToInt(offsetHeightf);
         // The integer Random.Range excludes its max, so this picks offsetHeight-1 or offsetHeight,
         // clamped to Buttom..Top; a player 3.7 above yields 2 or 3.
-        var height = startpos.y + UnityEngine.Random.Range(Mathf.Max(Buttom, offsetHeight -1), Mathf.Min(Top + 1, offsetHeight + 1));
-        return height;
+        return startpos.y + UnityEngine.Random.Range(Mathf.Max(Buttom, offsetHeight -1), Mathf.Min(Top + 1, offsetHeight + 1));
     }
 }
