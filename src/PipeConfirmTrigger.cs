@@ -32,11 +32,11 @@ public class PipeConfirmTrigger : Trigger
         if (_TW.IsEnabled)
             return;
 
-        bool val = Player.Instance != null && !Player.Instance.IsDead &&
+        bool canGoToPipe = Player.Instance != null && !Player.Instance.IsDead &&
                Player.Instance.CanGoToPipe(Pipe, InDirection);
         
 
-        if (val)
+        if (canGoToPipe)
         {
             if (Dialog != null)
             {

@@ -261,31 +261,31 @@ public class PipeFlower : Enemy
         {
             // One full turn about Y over TurnTime, played backwards when going in. The Z of 180
             // keeps an inverted flower upside down.
-            float angleP = _RotateTW.Percent;
+            float percent = _RotateTW.Percent;
             if (_RotateTW.IsOver)
             {
                 _RotateTW.End();
-                angleP = 1f;
+                percent = 1f;
             }
             if (!_Out)
             {
-                angleP = 1f - angleP;
+                percent = 1f - percent;
             }
-            transform.rotation = Quaternion.Euler(0, angleP * 360, !Inverse ? 0 : 180);
+            transform.rotation = Quaternion.Euler(0, percent * 360, !Inverse ? 0 : 180);
 
             if (!_Out)
             {
-                angleP = 1f - _ColliderSizeTW.Percent;
+                percent = 1f - _ColliderSizeTW.Percent;
             }
             else
             {
-                angleP = _ColliderSizeTW.Percent;
+                percent = _ColliderSizeTW.Percent;
             }
 
             Vector3 size = _BoxCollider.size;
             // Height never drops below 0.1. Upright boxes sit 0.2 lower. For example, height 1 at
             // 50% gives size 0.5 and centre 0.05.
-            size.y = Mathf.Max(0.1f, angleP * _ColliderHeight);
+            size.y = Mathf.Max(0.1f, percent * _ColliderHeight);
             Vector3 center = new Vector3(0f, (size.y * 0.5f) + (!Inverse ? -0.2f : 0f), 0f);
             _BoxCollider.size = size;
             _BoxCollider.center = center;

@@ -94,31 +94,31 @@ public class PlayerSaveDummy : MonoBehaviour
         float max = Camera.main.transform.position.y + PlayerCamera.Instance.FrustumHalfHeight - 0.25f;
         p.y = max - 2;
 
-        bool h = false;
-        int gc = 0;
-        var p2 = p + new Vector3(0, 0, -10);
-        p2.y = Camera.main.transform.position.y - PlayerCamera.Instance.FrustumHalfHeight - 0.25f;
+        bool hitSolid = false;
+        int missCount = 0;
+        var rayOrigin = p + new Vector3(0, 0, -10);
+        rayOrigin.y = Camera.main.transform.position.y - PlayerCamera.Instance.FrustumHalfHeight - 0.25f;
         // Rays start at z minus 10 and run 20 units toward +z.
         var ray = new Ray { direction = Vector3.forward };
 
         for (int i = 0; i < 50; i++)
         {
-            ray.origin = p2;
+            ray.origin = rayOrigin;
             if (Physics.Raycast(ray, 20, Layers.WallAndGround))
             {
-                h = true;
+                hitSolid = true;
             }
-            else if (h)
+            else if (hitSolid)
             {
-                gc++;
+                missCount++;
             }
-            if (gc >= 2)
+            if (missCount >= 2)
             {
-                p.y = p2.y - .5f;
+                p.y = rayOrigin.y - .5f;
                 break;
             }
-            p2.y += 0.5f;
-            if (p2.y >= max)
+            rayOrigin.y += 0.5f;
+            if (rayOrigin.y >= max)
                 break;
         }
         return p.y;

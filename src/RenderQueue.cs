@@ -32,11 +32,11 @@ public class RenderQueue : MonoBehaviour
         _Renderer = GetComponent<Renderer>();
         if (_Renderer != null)
         {
-            foreach (Material s in _Renderer.sharedMaterials)
+            foreach (Material material in _Renderer.sharedMaterials)
             {
                 // sharedMaterials are the material assets themselves, so every renderer using them
                 // gets this queue.
-                s.renderQueue = (int)Queue;
+                material.renderQueue = (int)Queue;
             }
         }
     }

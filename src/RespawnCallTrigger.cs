@@ -26,12 +26,12 @@ public class RespawnCallTrigger : Trigger
             {
                 for (int i = 0; i < Triggers.Length; i++)
                 {
-                    RespawnTrigger[] g = Triggers[i].GetComponents<RespawnTrigger>();
-                    if (g != null)
+                    RespawnTrigger[] respawnTriggers = Triggers[i].GetComponents<RespawnTrigger>();
+                    if (respawnTriggers != null)
                     {
-                        for (int k = 0; k < g.Length; k++)
+                        for (int k = 0; k < respawnTriggers.Length; k++)
                         {
-                            g[k].Respawn();
+                            respawnTriggers[k].Respawn();
                         }
                     }
                 }
