@@ -166,14 +166,14 @@ public class SaveGame : Skill.Framework.IO.SaveGame
         }
         set
         {
-            string lv = value.Replace('_', '-').ToLower();
+            string level = value.Replace('_', '-').ToLower();
             if (MyInstance.Profile.World == WorldVersion.SuperMario1)
             {
-                MyInstance.Profile.CurrentLevel1 = lv;
+                MyInstance.Profile.CurrentLevel1 = level;
             }
             else
             {
-                MyInstance.Profile.CurrentLevel2 = lv;
+                MyInstance.Profile.CurrentLevel2 = level;
             }
             SaveGame.Instance.Save();
         }
@@ -185,12 +185,12 @@ public class SaveGame : Skill.Framework.IO.SaveGame
         if (levelName.StartsWith("world"))
         {
             levelName = levelName.Substring(5);
-            int si = levelName.IndexOf('-');
-            if (si > 0)
+            int dashIndex = levelName.IndexOf('-');
+            if (dashIndex > 0)
             {
-                string wid = levelName.Substring(0, si);
-                string part = levelName.Substring(si + 1);
-                if (int.TryParse(wid, out worldId) && worldId >= 1 && worldId <= 12 && int.TryParse(part, out worldPartId) && worldPartId >= 1 && worldPartId <= 4)
+                string worldText = levelName.Substring(0, dashIndex);
+                string part = levelName.Substring(dashIndex + 1);
+                if (int.TryParse(worldText, out worldId) && worldId >= 1 && worldId <= 12 && int.TryParse(part, out worldPartId) && worldPartId >= 1 && worldPartId <= 4)
                 {
                     return true;
                 }
@@ -402,9 +402,9 @@ public class SaveGame : Skill.Framework.IO.SaveGame
         {
             GetLevelInfo(this.Profile.CurrentLevel2, out w, out p);
         }
-        float sec = ((w - 1) * 10 + p + 1) * 60;
-        this.Profile.NextFreeLifeTime = new Skill.Framework.IO.DateTime(System.DateTime.Now.AddSeconds(sec), false, false);
-        Assets.SimpleAndroidNotifications.NotificationManager.SendWithAppIcon(System.TimeSpan.FromSeconds(sec), Skill.Framework.Localization.GetText("FreeLifeNoteTitle"), Skill.Framework.Localization.GetText("FreeLifeNote"), new Color(1, 1, 1), NotificationIcon.Message);
+        float seconds = ((w - 1) * 10 + p + 1) * 60;
+        this.Profile.NextFreeLifeTime = new Skill.Framework.IO.DateTime(System.DateTime.Now.AddSeconds(seconds), false, false);
+        Assets.SimpleAndroidNotifications.NotificationManager.SendWithAppIcon(System.TimeSpan.FromSeconds(seconds), Skill.Framework.Localization.GetText("FreeLifeNoteTitle"), Skill.Framework.Localization.GetText("FreeLifeNote"), new Color(1, 1, 1), NotificationIcon.Message);
         Save();
     }
     static internal void ResetCheckPoint()
@@ -496,9 +496,9 @@ public class SaveGame : Skill.Framework.IO.SaveGame
             if (!string.IsNullOrEmpty(Profile.UserId) && _CloudSave)
             {
                 _CloudSave = false;
-                var ccontent = SaveUtil.SaveToXmlContent(this.ActiveProfile);
-                var scontent = SecurePlayerPrefs.Encrypt(ccontent, SaveSecretKey);
-                StartCoroutine(SaveCloudCoroutine(Profile.UserId, scontent));
+                var content = SaveUtil.SaveToXmlContent(this.ActiveProfile);
+                var encryptedContent = SecurePlayerPrefs.Encrypt(content, SaveSecretKey);
+                StartCoroutine(SaveCloudCoroutine(Profile.UserId, encryptedContent));
             }
             else if (_NotifyCloudSave != null) _NotifyCloudSave(false);
         }
@@ -512,8 +512,8 @@ public class SaveGame : Skill.Framework.IO.SaveGame
         WWWForm form = new WWWForm();
         form.AddField("userid", userId);
         form.AddField("content", content);
-        string str = string.Format("{0}{1}", userId, GameSettings.Instance.MD5);
-        var hash = Utility.GenerateMD5(str).ToLower();
+        string hashSource = string.Format("{0}{1}", userId, GameSettings.Instance.MD5);
+        var hash = Utility.GenerateMD5(hashSource).ToLower();
         form.AddField("hash", hash);
         using (WWW www = new WWW(GameSettings.Instance.SaveUrl, form))
         {
@@ -545,18 +545,18 @@ public class SaveGame : Skill.Framework.IO.SaveGame
     }
     public static void SeeHidden(int id)
     {
-        var hs = MyInstance.Profile.Hiddens;
-        if (!ArrayUtil.Contains(hs, id))
+        var hiddens = MyInstance.Profile.Hiddens;
+        if (!ArrayUtil.Contains(hiddens, id))
         {
-            ArrayUtil.Add(ref hs, id);
-            MyInstance.Profile.Hiddens = hs;
+            ArrayUtil.Add(ref hiddens, id);
+            MyInstance.Profile.Hiddens = hiddens;
             MyInstance.Save();
         }
     }
     public static bool IsHiddenSeen(int id)
     {
-        var hs = MyInstance.Profile.Hiddens;
-        return ArrayUtil.Contains(hs, id);
+        var hiddens = MyInstance.Profile.Hiddens;
+        return ArrayUtil.Contains(hiddens, id);
     }
     public void SaveDynamicCheckPoint()
     {
@@ -566,21 +566,21 @@ public class SaveGame : Skill.Framework.IO.SaveGame
         cp.PlayerPosition = Player.Instance.transform.position;
         cp.PlayerSize = Player.Instance.Size;
         cp.Time = GameTimer.Instance.TimeLeft / 2;
-        var objs = Activation.SaveObjects;
-        var state = new List<Profile.SaveObjectState>();
-        for (int i = 0; i < objs.Length; i++)
+        var saveObjects = Activation.SaveObjects;
+        var states = new List<Profile.SaveObjectState>();
+        for (int i = 0; i < saveObjects.Length; i++)
         {
-            if (!objs[i].IsDestroyed)
+            if (!saveObjects[i].IsDestroyed)
             {
-                Profile.SaveObjectState os = new Profile.SaveObjectState();
-                os.Id = objs[i].Id;
-                os.Active = objs[i].gameObject.activeSelf && !objs[i].IsDeactive;
-                var x = objs[i].transform.position;
-                os.Position = new Vector2(x.x, objs[i].transform.position.y);
-                state.Add(os);
+                Profile.SaveObjectState objectState = new Profile.SaveObjectState();
+                objectState.Id = saveObjects[i].Id;
+                objectState.Active = saveObjects[i].gameObject.activeSelf && !saveObjects[i].IsDeactive;
+                var position = saveObjects[i].transform.position;
+                objectState.Position = new Vector2(position.x, saveObjects[i].transform.position.y);
+                states.Add(objectState);
             }
         }
-        cp.ObjectStates = state.ToArray();
+        cp.ObjectStates = states.ToArray();
         cp.KilledEnemies = (int[])_Enemies.Clone();
         cp.LevelScore = _LevelScore;
         cp.LevelCoins = _LevelCoins;
