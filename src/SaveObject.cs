@@ -12,9 +12,9 @@ public class SaveObject : StaticBehaviour
         this.IsApplied = true;
         if (this.gameObject.activeSelf)
         {
-            var ca = this.GetComponent<ChangeAudio>();
-            if (ca != null)
-                ca.Change();
+            var changeAudio = this.GetComponent<ChangeAudio>();
+            if (changeAudio != null)
+                changeAudio.Change();
         }
     }
 

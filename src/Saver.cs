@@ -33,8 +33,8 @@ public class Saver : MonoBehaviour
 		GameInput.ForceRight = false;
 		
 		// Loads "Characters/<character>Dummy" from Resources. The instance is not kept.
-		string loadPlayerPrefab = string.Format ("Characters/{0}Dummy", SaveGame.MyInstance.Profile.SelectedCharacter);
-		GameObject playerPrefab = Resources.Load<GameObject> (loadPlayerPrefab);
+		string playerPrefabPath = string.Format ("Characters/{0}Dummy", SaveGame.MyInstance.Profile.SelectedCharacter);
+		GameObject playerPrefab = Resources.Load<GameObject> (playerPrefabPath);
 		if (playerPrefab != null) {
 			Object.Instantiate<GameObject> (playerPrefab);
 		} else {
@@ -53,13 +53,13 @@ public class Saver : MonoBehaviour
 
 		// Always spawn player as small size
 		SaveGame.SmallSize();
-		string loadPlayerPrefab = string.Format ("Characters/{0}", SaveGame.MyInstance.Profile.SelectedCharacter);
+		string playerPrefabPath = string.Format ("Characters/{0}", SaveGame.MyInstance.Profile.SelectedCharacter);
 		if (Player.Instance != null) {
 			Destroy(Player.Instance.gameObject);
 		}
 		// Z is forced to 0 so the player starts on the gameplay plane.
 		position.z = 0;
-		GameObject playerPrefab = Resources.Load<GameObject> (loadPlayerPrefab);
+		GameObject playerPrefab = Resources.Load<GameObject> (playerPrefabPath);
 		if (playerPrefab != null) {
 			Object.Instantiate<GameObject> (playerPrefab, position, playerPrefab.transform.rotation);
 			Player.Instance.DisableCheckPoint ();
