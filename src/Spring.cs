@@ -150,12 +150,12 @@ public class Spring : DynamicBehaviour
         // launch.
         if (Player.Instance != null && !Player.Instance.IsJumping)
         {
-            float w = 0.75f;
-            float h = 0.2f;
-            var p = Player.Instance.transform.position;
-            var p2 = Top.position;
+            float halfWidth = 0.75f;
+            float halfHeight = 0.2f;
+            var playerPos = Player.Instance.transform.position;
+            var topPos = Top.position;
             // The trigger box is 1.5 wide and 0.4 tall, centered on the top.
-            if (p.x > p2.x - w && p.x < p2.x + w && p.y > p2.y - h && p.y < p2.y + h)
+            if (playerPos.x > topPos.x - halfWidth && playerPos.x < topPos.x + halfWidth && playerPos.y > topPos.y - halfHeight && playerPos.y < topPos.y + halfHeight)
                 return true;
         }
         return false;
@@ -178,26 +178,26 @@ public class Spring : DynamicBehaviour
     {
         if (Player.Instance != null)
         {
-            float h = 0.05f;
-            var p = Player.Instance.transform.position;
-            var p2 = Top.position;
+            float offset = 0.05f;
+            var playerPos = Player.Instance.transform.position;
+            var topPos = Top.position;
             // Only pushes the player up, never pulls them down.
-            if (p.y < p2.y + h)
-                SetY(Player.Instance.transform, p2.y + h);
+            if (playerPos.y < topPos.y + offset)
+                SetY(Player.Instance.transform, topPos.y + offset);
         }
     }
     void MakePlayerOnSide()
     {
         if (Player.Instance != null)
         {
-            float w = 0.6f;
+            float halfWidth = 0.6f;
 
-            var p = Player.Instance.transform.position;
-            var p2 = Top.position;
-            if (p.x < p2.x - w)
-                SetX(Player.Instance.transform, p2.x - w);
-            else if (p.x > p2.x + w)
-                SetX(Player.Instance.transform, p2.x + w);
+            var playerPos = Player.Instance.transform.position;
+            var topPos = Top.position;
+            if (playerPos.x < topPos.x - halfWidth)
+                SetX(Player.Instance.transform, topPos.x - halfWidth);
+            else if (playerPos.x > topPos.x + halfWidth)
+                SetX(Player.Instance.transform, topPos.x + halfWidth);
         }
     }
 

@@ -29,8 +29,8 @@ public class TextFontScale : MonoBehaviour
         {
             // Average of the screen sides. For example, 1920x1080 gives 1500, and with 0.1 that is
             // size 150. It is recomputed every frame, so it follows resizes.
-            float screenPower = (Screen.width + Screen.height) * 0.5f;
-            _Text.fontSize = Mathf.FloorToInt(screenPower * ScaleFactor);
+            float meanScreenSide = (Screen.width + Screen.height) * 0.5f;
+            _Text.fontSize = Mathf.FloorToInt(meanScreenSide * ScaleFactor);
         }
     }
 

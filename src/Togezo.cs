@@ -40,17 +40,17 @@ public class Togezo : Enemy
 
         if (!IsDead)
         {
-            Vector3 move = transform.position;
-            move.x += _FaceDirectionX * Time.deltaTime * Speed;
+            Vector3 nextPosition = transform.position;
+            nextPosition.x += _FaceDirectionX * Time.deltaTime * Speed;
 
             //最大沿着水平地面弹起的高度
-            if (move.y > _MinY + 0.3f)
+            if (nextPosition.y > _MinY + 0.3f)
             {
-                move.y = _MinY + 0.3f;
+                nextPosition.y = _MinY + 0.3f;
             }
 
-            move.z = 0f;
-            Rigidbody.MovePosition(move);
+            nextPosition.z = 0f;
+            Rigidbody.MovePosition(nextPosition);
             // The lowest height is read after MovePosition is queued, from the current position.
             _MinY = Mathf.Min(_MinY, transform.position.y);
         }
