@@ -79,7 +79,7 @@ public class Star : DynamicBehaviour
 	private void ResetMove(float startAngle, float speed)
 	{
 		// This constant converts degrees to radians (pi/180).
-		float angle = startAngle * 0.017453292f; //(startAngle * Mathf.PI/180);
+		float angle = startAngle * Mathf.Deg2Rad; //(startAngle * Mathf.PI/180);
 		// These are the launch velocity components. For example, 45 degrees at speed 1.5 gives
 		// about 1.06 for each.
 		_V0SinAlpha = speed * Mathf.Sin(angle);
@@ -105,9 +105,9 @@ public class Star : DynamicBehaviour
 			else if (IsMoving) 
 			{
 				// The horizontal step is v0cos * dt along _Direction.
-				float deltaTime = _V0CosAlpha * Time.deltaTime;
+				float movement = _V0CosAlpha * Time.deltaTime;
 				_Time += Time.deltaTime;
-				Vector3 pos = transform.position + _Direction * deltaTime;
+				Vector3 pos = transform.position + _Direction * movement;
 				// y = y0 + v0sin*t + 0.5*g*t^2. For example, with 1.06, g -10 and t 0.2, this
 				// gives y0 + 0.012.
 				pos.y = _StartY + (0.5f * Gravity * _Time + _V0SinAlpha) * _Time;
