@@ -30,7 +30,7 @@ public class Turtle : Enemy
 	/// <summary>
 	/// 敌人停留时自动猫腰等处理
 	/// </summary>
-	private EnemyStayRedirect _ESR;
+	private EnemyStayRedirect _EnemyStayRedirect;
     /// <summary>
     /// 是否回到地上
     /// </summary>
@@ -54,7 +54,7 @@ public class Turtle : Enemy
     {
         base.Awake();
         _TurtleAnimator = GetComponent<TurtleAnimator>();
-        _ESR = GetComponent<EnemyStayRedirect>();
+        _EnemyStayRedirect = GetComponent<EnemyStayRedirect>();
     }
     /// <summary>
     /// 开始时
@@ -165,12 +165,12 @@ public class Turtle : Enemy
             // It moves, and EnemyStayRedirect is active, only while the Walk state is playing.
             if (_TurtleAnimator.WalkState.IsRelevant)
             {
-                _ESR.enabled = true;
+                _EnemyStayRedirect.enabled = true;
                 Rigidbody.MovePosition(transform.position + new Vector3(_FaceDirectionX * Time.deltaTime * Speed, 0f, 0f));
             }
             else
             {
-                _ESR.enabled = false;
+                _EnemyStayRedirect.enabled = false;
             }
         }
     }
