@@ -99,8 +99,8 @@ public class HeartPoundingTransform : MonoBehaviour
         }
 
         // The curve value is the absolute uniform scale, not a multiplier of the default scale.
-        float s = Scale.Evaluate(_Timer);
-        Transform.localScale = new Vector3(s, s, s);
+        float scale = Scale.Evaluate(_Timer);
+        Transform.localScale = new Vector3(scale, scale, scale);
     }
 
     #endregion

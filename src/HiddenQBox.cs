@@ -53,16 +53,16 @@ public class HiddenQBox : QBox
     {
         if (QBoxPrefab != null)
         {
-            var dg = QBoxPrefab.GetComponent<DrawGizmo>();
-            if (dg != null)
+            var prefabGizmo = QBoxPrefab.GetComponent<DrawGizmo>();
+            if (prefabGizmo != null)
             {
-                var dg2 = gameObject.GetComponent<DrawGizmo>();
-                if (dg2 == null)
-                    dg2 = gameObject.AddComponent<DrawGizmo>();
-                dg2.Color = dg.Color;
-                dg2.DrawMode = dg.DrawMode;
-                dg2.Filename = dg.Filename;
-                dg2.Offset = dg.Offset;
+                var gizmo = gameObject.GetComponent<DrawGizmo>();
+                if (gizmo == null)
+                    gizmo = gameObject.AddComponent<DrawGizmo>();
+                gizmo.Color = prefabGizmo.Color;
+                gizmo.DrawMode = prefabGizmo.DrawMode;
+                gizmo.Filename = prefabGizmo.Filename;
+                gizmo.Offset = prefabGizmo.Offset;
             }
         }
     }

@@ -101,7 +101,7 @@ public class MagicBean : DynamicBehaviour
 	private float Grow(int index, float deltaGrow)
 	{
 		// A return of -1 means the bone is unfinished and the whole budget was used.
-		float rem = -1;
+		float remaining = -1;
 		Vector3 pos = _ChildHierarchy[index].localPosition;
 		
 		pos.x -= deltaGrow;
@@ -109,10 +109,10 @@ public class MagicBean : DynamicBehaviour
 		// is clamped to -0.512. Landing exactly on the offset returns 0, which ends the frame, and
 		// the bone is passed on next frame.
 		if (pos.x <= ChildOffset) {
-			rem = ChildOffset - pos.x;
+			remaining = ChildOffset - pos.x;
 			pos.x = ChildOffset;
 		}
 		_ChildHierarchy[index].localPosition = pos;
-		return rem;
+		return remaining;
 	}
 }

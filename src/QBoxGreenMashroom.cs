@@ -42,13 +42,13 @@ public class QBoxGreenMashroom : QBoxSpawn
 
 	public override bool Act ()
 	{
-		bool ret = base.Act ();
+		bool acted = base.Act ();
 		// The box is recorded as seen only once, and only when the hit actually counted.
-		if (ret && _GMushroom) {
+		if (acted && _GMushroom) {
 			SaveGame.SeeHidden(_Id);
 			_GMushroom = false;
 		}
-		return ret;
+		return acted;
 	}
 
 	protected override void Awake ()
