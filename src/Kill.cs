@@ -93,8 +93,8 @@ public class Kill : DynamicBehaviour
         transform.position += Offset;
         transform.eulerAngles += Rotation;
 
-        GravityMover move = GetComponent<GravityMover>();
-        move.Move();
+        GravityMover mover = GetComponent<GravityMover>();
+        mover.Move();
 
         Vector3 playerPosition = Player.Instance.transform.position;
 
@@ -102,11 +102,11 @@ public class Kill : DynamicBehaviour
         // moves left.
         if (playerPosition.x < transform.position.x)
         {
-            move.MoveDirection.x = 1;
+            mover.MoveDirection.x = 1;
         }
         else
         {
-            move.MoveDirection.x = -1;
+            mover.MoveDirection.x = -1;
         }
 
         if (_Sound)

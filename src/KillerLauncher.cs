@@ -55,13 +55,13 @@ public class KillerLauncher : DynamicBehaviour
             if (_GlobalIntervalTW.IsOver)
             {
                 _GlobalIntervalTW.Begin(Random.Range(1f, 2f));
-                float spawnPosition = transform.position.x;
+                float launcherX = transform.position.x;
                 // Assumes a player instance exists.
-                float playerPosition = Player.Instance.transform.position.x;
+                float playerX = Player.Instance.transform.position.x;
 
                 // Within 3.5 units of the player nothing fires, but both timers still restart, so
                 // the slot is used up.
-                if (Mathf.Abs(spawnPosition - playerPosition) > DisableDistance)
+                if (Mathf.Abs(launcherX - playerX) > DisableDistance)
                 {
                     Fire();
                 }
