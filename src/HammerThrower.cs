@@ -64,7 +64,7 @@ public class HammerThrower : DynamicBehaviour
                             _PatternIndex = 0;
                     }
                     if (_PatternIndex % 2 == 0)
-                        this.Throw();
+                        Throw();
                 }
             }
             else

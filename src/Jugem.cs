@@ -144,7 +144,7 @@ public class Jugem : Enemy
         _Ball.enabled = false;
         _Ball.transform.parent = Hand;
         _Ball.transform.localPosition = Vector3.zero;
-        this.IgnoreCollision(_Ball.Colliders[0]);
+        IgnoreCollision(_Ball.Colliders[0]);
     }
 
     void Throw()

@@ -212,7 +212,7 @@ public class MetShell : Enemy
             // ignored from then on, and side hits on walls reverse the shell with a bump sound.
             if (Layers.IsEnemyWall(collision.collider.gameObject.layer))
             {
-                this.IgnoreCollision(collision.collider);
+                IgnoreCollision(collision.collider);
             }
             else if (Layers.IsWall(collision.collider.gameObject.layer) && CollisionDirection.IsSide(collision.contacts[0]))
             {

@@ -35,7 +35,7 @@ public class PlayerBodyChanger : DynamicBehaviour
         _SavedTimeScale = Time.timeScale;
         Time.timeScale = 0;
 
-        this.enabled = true;
+        enabled = true;
         _SourceBody = sourceBody;
         _DestBody = destBody;
         _StepCounter = 0;
@@ -72,7 +72,7 @@ public class PlayerBodyChanger : DynamicBehaviour
             if (_StepCounter / 2 == StepCount)
             {
                 _StepTW.End();
-                this.enabled = false;
+                enabled = false;
 
                 // Restores the time scale saved in Change, not a fixed 1.
                 Time.timeScale = _SavedTimeScale;

@@ -75,9 +75,9 @@ public class PlayerCamera : DynamicBehaviour
     }
     public void GoTo(float x, float time)
     {
-        _StartX = this.CurrectPosition;
-        _PreX = this.CurrectPosition;
-        this.CurrectPosition = x;
+        _StartX = CurrectPosition;
+        _PreX = CurrectPosition;
+        CurrectPosition = x;
 
         Time.timeScale = 0;
         _GoTW.Begin(time, true);
@@ -93,7 +93,7 @@ public class PlayerCamera : DynamicBehaviour
     {
         Instance = this;
         // No right limit until something assigns MaxX.
-        this.MaxX = float.MaxValue;
+        MaxX = float.MaxValue;
         base.Awake();
         FollowPlayer = true;
     }

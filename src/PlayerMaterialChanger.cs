@@ -45,7 +45,7 @@ public class PlayerMaterialChanger : DynamicBehaviour
         if (_FreezTime)
             Time.timeScale = 0;
 
-        this.enabled = true;
+        enabled = true;
 
         _Speed = 1;
         _Speed = speed;
@@ -123,7 +123,7 @@ public class PlayerMaterialChanger : DynamicBehaviour
         if (_FreezTime)
             Time.timeScale = 1;
 
-        this.enabled = false;
+        enabled = false;
     }
     void SetLerpValue(float value)
     {

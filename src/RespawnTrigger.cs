@@ -22,7 +22,7 @@ public class RespawnTrigger : Trigger
 
         // Instance must be assigned; its starting position becomes the spawn point.
         _SpawnPosition = Instance.transform.position;
-        this.Unlimite = true;
+        Unlimite = true;
     }
     protected override bool OnEnter(Collider other)
     {

@@ -32,7 +32,7 @@ public class ShiftXPlayerTrigger : Trigger
     protected override void GetReferences()
     {
         base.GetReferences();
-        this.Unlimite = true;
+        Unlimite = true;
 
         _Backgrounds = FindObjectsOfType<Background>();
     }
