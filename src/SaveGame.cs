@@ -22,10 +22,10 @@ public class SaveGame : Skill.Framework.IO.SaveGame
     {
         get
         {
-            int w, p;
-            GetLevelInfo(MyInstance.Profile.World == WorldVersion.SuperMario1 ? MyInstance.Profile.CurrentLevel1 : MyInstance.Profile.CurrentLevel2, out w, out p);
-            if (w < 3) return 3;
-            else if (w < 6) return 2;
+            int world, part;
+            GetLevelInfo(MyInstance.Profile.World == WorldVersion.SuperMario1 ? MyInstance.Profile.CurrentLevel1 : MyInstance.Profile.CurrentLevel2, out world, out part);
+            if (world < 3) return 3;
+            else if (world < 6) return 2;
             else return 1;
         }
 
@@ -58,12 +58,12 @@ public class SaveGame : Skill.Framework.IO.SaveGame
         p.Lifes = Mathf.Clamp(p.Lifes, 0, int.MaxValue);
         if (p.PlayerSize < PlayerSize.Small || p.PlayerSize > PlayerSize.Super)
             p.PlayerSize = PlayerSize.Small;
-        int w, s;
-        if (string.IsNullOrEmpty(p.CurrentLevel1) || !GetLevelInfo(p.CurrentLevel1, out w, out s))
+        int world, part;
+        if (string.IsNullOrEmpty(p.CurrentLevel1) || !GetLevelInfo(p.CurrentLevel1, out world, out part))
         {
             p.CurrentLevel1 = GetLevelName(1, 1);
         }
-        if(string.IsNullOrEmpty(p.CurrentLevel2) || !GetLevelInfo(p.CurrentLevel2, out w, out s))
+        if(string.IsNullOrEmpty(p.CurrentLevel2) || !GetLevelInfo(p.CurrentLevel2, out world, out part))
         {
             p.CurrentLevel2 = GetLevelName(1, 1);
         }
@@ -135,21 +135,21 @@ public class SaveGame : Skill.Framework.IO.SaveGame
             return MyInstance.Profile.CompleteCount > 0;
         }
     }
-    public static void SetWorld(WorldVersion w)
+    public static void SetWorld(WorldVersion world)
     {
-        if (MyInstance.Profile.World != w)
+        if (MyInstance.Profile.World != world)
         {
-            MyInstance.Profile.World = w;
+            MyInstance.Profile.World = world;
         }
     }
     public static string ContinueLevel
     {
         get
         {
-            int w, p;
+            int world, part;
             if (MyInstance.Profile.World == WorldVersion.SuperMario1)
             {
-                if (string.IsNullOrEmpty(MyInstance.Profile.CurrentLevel1) || !GetLevelInfo(MyInstance.Profile.CurrentLevel1, out w, out p))
+                if (string.IsNullOrEmpty(MyInstance.Profile.CurrentLevel1) || !GetLevelInfo(MyInstance.Profile.CurrentLevel1, out world, out part))
                 {
                     MyInstance.Profile.CurrentLevel1 = GetLevelName(1, 1);
                 }
@@ -157,7 +157,7 @@ public class SaveGame : Skill.Framework.IO.SaveGame
             }
             else
             {
-                if (string.IsNullOrEmpty(MyInstance.Profile.CurrentLevel2) || !GetLevelInfo(MyInstance.Profile.CurrentLevel2, out w, out p))
+                if (string.IsNullOrEmpty(MyInstance.Profile.CurrentLevel2) || !GetLevelInfo(MyInstance.Profile.CurrentLevel2, out world, out part))
                 {
                     MyInstance.Profile.CurrentLevel2 = GetLevelName(1, 1);
                 }
@@ -222,18 +222,18 @@ public class SaveGame : Skill.Framework.IO.SaveGame
 
     public static string GetNextLevel(string levelName)
     {
-        int w, p;
-        if (GetLevelInfo(levelName, out w, out p))
+        int world, part;
+        if (GetLevelInfo(levelName, out world, out part))
         {
-            p = p + 1;
-            if (p > 4)
+            part = part + 1;
+            if (part > 4)
             {
-                p = 1;
-                w = w + 1;
+                part = 1;
+                world = world + 1;
             }
             int end = MyInstance.Profile.World == WorldVersion.SuperMario1 ? 8 : 12;
-            if (w > end) w = 1;
-            return GetLevelName(w, p);
+            if (world > end) world = 1;
+            return GetLevelName(world, part);
         }
         return GetLevelName(1, 1);
     }
@@ -375,8 +375,8 @@ public class SaveGame : Skill.Framework.IO.SaveGame
     }
     public static bool IsMainLevel(string levelName)
     {
-        int w, p;
-        if (GetLevelInfo(levelName, out w, out p))
+        int world, part;
+        if (GetLevelInfo(levelName, out world, out part))
         {
             return true;
         }
@@ -393,16 +393,16 @@ public class SaveGame : Skill.Framework.IO.SaveGame
     }
     public void StarFreeLife()
     {
-        int w, p;
+        int world, part;
         if (this.Profile.World == WorldVersion.SuperMario1)
         {
-            GetLevelInfo(this.Profile.CurrentLevel1, out w, out p);
+            GetLevelInfo(this.Profile.CurrentLevel1, out world, out part);
         }
         else
         {
-            GetLevelInfo(this.Profile.CurrentLevel2, out w, out p);
+            GetLevelInfo(this.Profile.CurrentLevel2, out world, out part);
         }
-        float seconds = ((w - 1) * 10 + p + 1) * 60;
+        float seconds = ((world - 1) * 10 + part + 1) * 60;
         this.Profile.NextFreeLifeTime = new Skill.Framework.IO.DateTime(System.DateTime.Now.AddSeconds(seconds), false, false);
         Assets.SimpleAndroidNotifications.NotificationManager.SendWithAppIcon(System.TimeSpan.FromSeconds(seconds), Skill.Framework.Localization.GetText("FreeLifeNoteTitle"), Skill.Framework.Localization.GetText("FreeLifeNote"), new Color(1, 1, 1), NotificationIcon.Message);
         Save();
