@@ -29,13 +29,13 @@ public class JoyStickThumb : MonoBehaviour
 
             // The start position is normalised to 0..1 of the screen so it can be used directly as
             // anchors.
-            Vector2 r = new Vector2(Stick.StartPosition.x / Screen.width, Stick.StartPosition.y / Screen.height);
+            Vector2 start = new Vector2(Stick.StartPosition.x / Screen.width, Stick.StartPosition.y / Screen.height);
 
             _Transform.pivot = new Vector2(0.5f, 0.5f);
             // The base spans Size on each side of the touch, so a touch at the centre with Size
             // 0.1 covers 0.4..0.6.
-            _Transform.anchorMin = new Vector2(r.x - Size, r.y - Size);
-            _Transform.anchorMax = new Vector2(r.x + Size, r.y + Size);
+            _Transform.anchorMin = new Vector2(start.x - Size, start.y - Size);
+            _Transform.anchorMax = new Vector2(start.x + Size, start.y + Size);
             
 
             // Full axis deflection (±1) shifts the thumb by MaxThumbOffset of the base size.
