@@ -176,25 +176,25 @@ public class Octopus : Enemy
 
         if (!IsDead)
         {
-            Vector3 vel;
+            Vector3 delta;
             // While swimming, each step moves Speed*dt up and Speed*dt sideways and the collider
             // is 90% of its height. Otherwise it sinks at Gravity units per second with the full
             // collider.
             if (_AnimatorManager.SwimGroup.IsRelevant)
             {
                 float dist = Speed * Time.deltaTime;
-                vel = new Vector3(_SwimDir * dist, dist, 0);
+                delta = new Vector3(_SwimDir * dist, dist, 0);
                 // 游泳的时候,碰撞盒变小
                 _CapsuleCollider.height = _ColliderHeight * 0.9f;
             }
             else
             {
-                vel = new Vector3(0, Gravity * Time.deltaTime, 0);
+                delta = new Vector3(0, Gravity * Time.deltaTime, 0);
                 _CapsuleCollider.height = _ColliderHeight;
             }
 
             // 设置刚体位置
-            Rigidbody.MovePosition(transform.position + vel);
+            Rigidbody.MovePosition(transform.position + delta);
 
             // 修复水平漂浮位置
             if (Player.Instance != null && Player.Instance.Swim)
