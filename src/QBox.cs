@@ -78,7 +78,7 @@ public abstract class QBox : DynamicBehaviour
 	/// </summary>
 	private void CheckAboveScore ()
 	{
-		Mashroom scoreObj = null;
+		Mashroom mashroom = null;
 		Coin coin = null;
 		BoxCollider collider = GetComponent<BoxCollider> ();
 		if (collider != null) {
@@ -90,22 +90,22 @@ public abstract class QBox : DynamicBehaviour
 			ray.origin = transform.position;
 			// Check middle
 			RaycastHit[] hits = Physics.RaycastAll (ray, currentDist, Layers.Score);
-			CheckHits(hits, ref scoreObj, ref coin);
+			CheckHits(hits, ref mashroom, ref coin);
 			// Check right
-			if (scoreObj == null) {
+			if (mashroom == null) {
 				ray.origin = transform.position + new Vector3(collider.size.x * transform.localScale.x * 0.4f,0,0);
 				hits = Physics.RaycastAll (ray, currentDist, Layers.Score);
-				CheckHits(hits, ref scoreObj, ref coin);
+				CheckHits(hits, ref mashroom, ref coin);
 			}
 			// Check left
-			if (scoreObj == null) {
+			if (mashroom == null) {
 				ray.origin = transform.position - new Vector3(collider.size.x * transform.localScale.x * 0.4f,0,0);
 				hits = Physics.RaycastAll (ray, currentDist, Layers.Score);
-				CheckHits(hits, ref scoreObj, ref coin);
+				CheckHits(hits, ref mashroom, ref coin);
 			}
 		}
-		if (scoreObj != null) {
-			scoreObj.ForceUp (transform.position);
+		if (mashroom != null) {
+			mashroom.ForceUp (transform.position);
 		}
 		if (coin != null) {
 			coin.ForceUp();
