@@ -22,7 +22,7 @@ public class RespawnTrigger : Trigger
 
         // Instance must be assigned; its starting position becomes the spawn point.
         _SpawnPosition = Instance.transform.position;
-        this.Unlimite = true;
+        Unlimite = true;
     }
     protected override bool OnEnter(Collider other)
     {
@@ -36,7 +36,7 @@ public class RespawnTrigger : Trigger
         {
             if (Instance == null || Instance.IsDestroyed)
             {
-                Instance = (Instantiate(Prefab, _SpawnPosition, Prefab.transform.rotation) as GameObject).GetComponent<Enemy>();
+                Instance = Instantiate(Prefab, _SpawnPosition, Prefab.transform.rotation).GetComponent<Enemy>();
                 Initialize(Instance);
             }
         }

@@ -22,10 +22,10 @@ public class SaveGame : Skill.Framework.IO.SaveGame
     {
         get
         {
-            int w, p;
-            GetLevelInfo(MyInstance.Profile.World == WorldVersion.SuperMario1 ? MyInstance.Profile.CurrentLevel1 : MyInstance.Profile.CurrentLevel2, out w, out p);
-            if (w < 3) return 3;
-            else if (w < 6) return 2;
+            int world, part;
+            GetLevelInfo(MyInstance.Profile.World == WorldVersion.SuperMario1 ? MyInstance.Profile.CurrentLevel1 : MyInstance.Profile.CurrentLevel2, out world, out part);
+            if (world < 3) return 3;
+            else if (world < 6) return 2;
             else return 1;
         }
 
@@ -58,12 +58,12 @@ public class SaveGame : Skill.Framework.IO.SaveGame
         p.Lifes = Mathf.Clamp(p.Lifes, 0, int.MaxValue);
         if (p.PlayerSize < PlayerSize.Small || p.PlayerSize > PlayerSize.Super)
             p.PlayerSize = PlayerSize.Small;
-        int w, s;
-        if (string.IsNullOrEmpty(p.CurrentLevel1) || !GetLevelInfo(p.CurrentLevel1, out w, out s))
+        int world, part;
+        if (string.IsNullOrEmpty(p.CurrentLevel1) || !GetLevelInfo(p.CurrentLevel1, out world, out part))
         {
             p.CurrentLevel1 = GetLevelName(1, 1);
         }
-        if(string.IsNullOrEmpty(p.CurrentLevel2) || !GetLevelInfo(p.CurrentLevel2, out w, out s))
+        if(string.IsNullOrEmpty(p.CurrentLevel2) || !GetLevelInfo(p.CurrentLevel2, out world, out part))
         {
             p.CurrentLevel2 = GetLevelName(1, 1);
         }
@@ -135,21 +135,21 @@ public class SaveGame : Skill.Framework.IO.SaveGame
             return MyInstance.Profile.CompleteCount > 0;
         }
     }
-    public static void SetWorld(WorldVersion w)
+    public static void SetWorld(WorldVersion world)
     {
-        if (MyInstance.Profile.World != w)
+        if (MyInstance.Profile.World != world)
         {
-            MyInstance.Profile.World = w;
+            MyInstance.Profile.World = world;
         }
     }
     public static string ContinueLevel
     {
         get
         {
-            int w, p;
+            int world, part;
             if (MyInstance.Profile.World == WorldVersion.SuperMario1)
             {
-                if (string.IsNullOrEmpty(MyInstance.Profile.CurrentLevel1) || !GetLevelInfo(MyInstance.Profile.CurrentLevel1, out w, out p))
+                if (string.IsNullOrEmpty(MyInstance.Profile.CurrentLevel1) || !GetLevelInfo(MyInstance.Profile.CurrentLevel1, out world, out part))
                 {
                     MyInstance.Profile.CurrentLevel1 = GetLevelName(1, 1);
                 }
@@ -157,7 +157,7 @@ public class SaveGame : Skill.Framework.IO.SaveGame
             }
             else
             {
-                if (string.IsNullOrEmpty(MyInstance.Profile.CurrentLevel2) || !GetLevelInfo(MyInstance.Profile.CurrentLevel2, out w, out p))
+                if (string.IsNullOrEmpty(MyInstance.Profile.CurrentLevel2) || !GetLevelInfo(MyInstance.Profile.CurrentLevel2, out world, out part))
                 {
                     MyInstance.Profile.CurrentLevel2 = GetLevelName(1, 1);
                 }
@@ -166,14 +166,14 @@ public class SaveGame : Skill.Framework.IO.SaveGame
         }
         set
         {
-            string lv = value.Replace('_', '-').ToLower();
+            string level = value.Replace('_', '-').ToLower();
             if (MyInstance.Profile.World == WorldVersion.SuperMario1)
             {
-                MyInstance.Profile.CurrentLevel1 = lv;
+                MyInstance.Profile.CurrentLevel1 = level;
             }
             else
             {
-                MyInstance.Profile.CurrentLevel2 = lv;
+                MyInstance.Profile.CurrentLevel2 = level;
             }
             SaveGame.Instance.Save();
         }
@@ -185,12 +185,12 @@ public class SaveGame : Skill.Framework.IO.SaveGame
         if (levelName.StartsWith("world"))
         {
             levelName = levelName.Substring(5);
-            int si = levelName.IndexOf('-');
-            if (si > 0)
+            int dashIndex = levelName.IndexOf('-');
+            if (dashIndex > 0)
             {
-                string wid = levelName.Substring(0, si);
-                string part = levelName.Substring(si + 1);
-                if (int.TryParse(wid, out worldId) && worldId >= 1 && worldId <= 12 && int.TryParse(part, out worldPartId) && worldPartId >= 1 && worldPartId <= 4)
+                string worldText = levelName.Substring(0, dashIndex);
+                string part = levelName.Substring(dashIndex + 1);
+                if (int.TryParse(worldText, out worldId) && worldId >= 1 && worldId <= 12 && int.TryParse(part, out worldPartId) && worldPartId >= 1 && worldPartId <= 4)
                 {
                     return true;
                 }
@@ -222,18 +222,18 @@ public class SaveGame : Skill.Framework.IO.SaveGame
 
     public static string GetNextLevel(string levelName)
     {
-        int w, p;
-        if (GetLevelInfo(levelName, out w, out p))
+        int world, part;
+        if (GetLevelInfo(levelName, out world, out part))
         {
-            p = p + 1;
-            if (p > 4)
+            part = part + 1;
+            if (part > 4)
             {
-                p = 1;
-                w = w + 1;
+                part = 1;
+                world = world + 1;
             }
             int end = MyInstance.Profile.World == WorldVersion.SuperMario1 ? 8 : 12;
-            if (w > end) w = 1;
-            return GetLevelName(w, p);
+            if (world > end) world = 1;
+            return GetLevelName(world, part);
         }
         return GetLevelName(1, 1);
     }
@@ -375,8 +375,8 @@ public class SaveGame : Skill.Framework.IO.SaveGame
     }
     public static bool IsMainLevel(string levelName)
     {
-        int w, p;
-        if (GetLevelInfo(levelName, out w, out p))
+        int world, part;
+        if (GetLevelInfo(levelName, out world, out part))
         {
             return true;
         }
@@ -393,18 +393,18 @@ public class SaveGame : Skill.Framework.IO.SaveGame
     }
     public void StarFreeLife()
     {
-        int w, p;
+        int world, part;
         if (this.Profile.World == WorldVersion.SuperMario1)
         {
-            GetLevelInfo(this.Profile.CurrentLevel1, out w, out p);
+            GetLevelInfo(this.Profile.CurrentLevel1, out world, out part);
         }
         else
         {
-            GetLevelInfo(this.Profile.CurrentLevel2, out w, out p);
+            GetLevelInfo(this.Profile.CurrentLevel2, out world, out part);
         }
-        float sec = ((w - 1) * 10 + p + 1) * 60;
-        this.Profile.NextFreeLifeTime = new Skill.Framework.IO.DateTime(System.DateTime.Now.AddSeconds(sec), false, false);
-        Assets.SimpleAndroidNotifications.NotificationManager.SendWithAppIcon(System.TimeSpan.FromSeconds(sec), Skill.Framework.Localization.GetText("FreeLifeNoteTitle"), Skill.Framework.Localization.GetText("FreeLifeNote"), new Color(1, 1, 1), NotificationIcon.Message);
+        float seconds = ((world - 1) * 10 + part + 1) * 60;
+        this.Profile.NextFreeLifeTime = new Skill.Framework.IO.DateTime(System.DateTime.Now.AddSeconds(seconds), false, false);
+        Assets.SimpleAndroidNotifications.NotificationManager.SendWithAppIcon(System.TimeSpan.FromSeconds(seconds), Skill.Framework.Localization.GetText("FreeLifeNoteTitle"), Skill.Framework.Localization.GetText("FreeLifeNote"), new Color(1, 1, 1), NotificationIcon.Message);
         Save();
     }
     static internal void ResetCheckPoint()
@@ -496,9 +496,9 @@ public class SaveGame : Skill.Framework.IO.SaveGame
             if (!string.IsNullOrEmpty(Profile.UserId) && _CloudSave)
             {
                 _CloudSave = false;
-                var ccontent = SaveUtil.SaveToXmlContent(this.ActiveProfile);
-                var scontent = SecurePlayerPrefs.Encrypt(ccontent, SaveSecretKey);
-                StartCoroutine(SaveCloudCoroutine(Profile.UserId, scontent));
+                var content = SaveUtil.SaveToXmlContent(this.ActiveProfile);
+                var encryptedContent = SecurePlayerPrefs.Encrypt(content, SaveSecretKey);
+                StartCoroutine(SaveCloudCoroutine(Profile.UserId, encryptedContent));
             }
             else if (_NotifyCloudSave != null) _NotifyCloudSave(false);
         }
@@ -512,8 +512,8 @@ public class SaveGame : Skill.Framework.IO.SaveGame
         WWWForm form = new WWWForm();
         form.AddField("userid", userId);
         form.AddField("content", content);
-        string str = string.Format("{0}{1}", userId, GameSettings.Instance.MD5);
-        var hash = Utility.GenerateMD5(str).ToLower();
+        string hashSource = string.Format("{0}{1}", userId, GameSettings.Instance.MD5);
+        var hash = Utility.GenerateMD5(hashSource).ToLower();
         form.AddField("hash", hash);
         using (WWW www = new WWW(GameSettings.Instance.SaveUrl, form))
         {
@@ -545,18 +545,18 @@ public class SaveGame : Skill.Framework.IO.SaveGame
     }
     public static void SeeHidden(int id)
     {
-        var hs = MyInstance.Profile.Hiddens;
-        if (!ArrayUtil.Contains(hs, id))
+        var hiddens = MyInstance.Profile.Hiddens;
+        if (!ArrayUtil.Contains(hiddens, id))
         {
-            ArrayUtil.Add(ref hs, id);
-            MyInstance.Profile.Hiddens = hs;
+            ArrayUtil.Add(ref hiddens, id);
+            MyInstance.Profile.Hiddens = hiddens;
             MyInstance.Save();
         }
     }
     public static bool IsHiddenSeen(int id)
     {
-        var hs = MyInstance.Profile.Hiddens;
-        return ArrayUtil.Contains(hs, id);
+        var hiddens = MyInstance.Profile.Hiddens;
+        return ArrayUtil.Contains(hiddens, id);
     }
     public void SaveDynamicCheckPoint()
     {
@@ -566,21 +566,21 @@ public class SaveGame : Skill.Framework.IO.SaveGame
         cp.PlayerPosition = Player.Instance.transform.position;
         cp.PlayerSize = Player.Instance.Size;
         cp.Time = GameTimer.Instance.TimeLeft / 2;
-        var objs = Activation.SaveObjects;
-        var state = new List<Profile.SaveObjectState>();
-        for (int i = 0; i < objs.Length; i++)
+        var saveObjects = Activation.SaveObjects;
+        var states = new List<Profile.SaveObjectState>();
+        for (int i = 0; i < saveObjects.Length; i++)
         {
-            if (!objs[i].IsDestroyed)
+            if (!saveObjects[i].IsDestroyed)
             {
-                Profile.SaveObjectState os = new Profile.SaveObjectState();
-                os.Id = objs[i].Id;
-                os.Active = objs[i].gameObject.activeSelf && !objs[i].IsDeactive;
-                var x = objs[i].transform.position;
-                os.Position = new Vector2(x.x, objs[i].transform.position.y);
-                state.Add(os);
+                Profile.SaveObjectState objectState = new Profile.SaveObjectState();
+                objectState.Id = saveObjects[i].Id;
+                objectState.Active = saveObjects[i].gameObject.activeSelf && !saveObjects[i].IsDeactive;
+                var position = saveObjects[i].transform.position;
+                objectState.Position = new Vector2(position.x, saveObjects[i].transform.position.y);
+                states.Add(objectState);
             }
         }
-        cp.ObjectStates = state.ToArray();
+        cp.ObjectStates = states.ToArray();
         cp.KilledEnemies = (int[])_Enemies.Clone();
         cp.LevelScore = _LevelScore;
         cp.LevelCoins = _LevelCoins;
