@@ -92,14 +92,14 @@ namespace Skill.Framework
 
 		public void Save(XmlElement e, XmlSaveStream stream)
 		{
-			XmlElement ModelStatee = stream.Create("Version", _Version);
-			e.AppendChild(ModelStatee);
+			XmlElement Versione = stream.Create("Version", _Version);
+			e.AppendChild(Versione);
 
-			XmlElement NameXmle = stream.CreateXml("Condition", _Condition);
-			e.AppendChild(NameXmle);
+			XmlElement Conditione = stream.CreateXml("Condition", _Condition);
+			e.AppendChild(Conditione);
 
-			XmlElement CurveXmle = stream.CreateXml("StackTrace", _StackTrace);
-			e.AppendChild(CurveXmle);
+			XmlElement StackTracee = stream.CreateXml("StackTrace", _StackTrace);
+			e.AppendChild(StackTracee);
 
 			// Stored as the enum's integer value, so renumbering LogType would change the meaning
 			// of saved entries.
