@@ -211,13 +211,13 @@ namespace Skill.Framework
         {
             // Runs after OnEnable. If Global settings were not ready there, this second attempt
             // can replace the saved language with the settings language.
-            LoadFromS();
+            LoadLanguageFromSettings();
         }
 
         private bool _Loaded;
         public bool LoadFromSettings = true;
 
-        private void LoadFromS()
+        private void LoadLanguageFromSettings()
         {
             // _Loaded is set only here. Once settings have supplied the language, later calls and
             // OnEnable leave it alone.
@@ -237,7 +237,7 @@ namespace Skill.Framework
 
         protected virtual void OnEnable()
         {
-            LoadFromS();
+            LoadLanguageFromSettings();
 
             if (!_Loaded && Languages != null && Languages.Length > 0)
             {
