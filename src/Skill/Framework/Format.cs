@@ -98,7 +98,7 @@ namespace Skill.Framework
         public static string ConvertPrice(int value)
         {
 
-            string beat = "##,##";
+            string format = "##,##";
             string result;
 
             // A fresh NumberFormatInfo keeps the group separator independent of the current thread
@@ -108,7 +108,7 @@ namespace Skill.Framework
 
             // Both placeholders are optional digits, so zero formats as an empty string, and
             // 1234567 gives "1,234,567".
-            result = value.ToString(beat, nfi);
+            result = value.ToString(format, nfi);
 
 
             return string.Format("{0}", result);

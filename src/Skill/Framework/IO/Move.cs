@@ -17,7 +17,7 @@ namespace Skill.Framework.IO
         public Move( String name, params int[] sequence )
         {
             Name = name;
-            this.Sequence = sequence;
+            Sequence = sequence;
         }
 
         public bool IsSubMove { get; set; }
