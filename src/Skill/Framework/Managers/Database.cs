@@ -59,11 +59,11 @@ namespace Skill.Framework.Managers
 
                 public void Save(XmlElement e, XmlSaveStream stream)
                 {
-                    XmlElement child = stream.Create("Id", Id);
-                    e.AppendChild(child);
+                    XmlElement idElement = stream.Create("Id", Id);
+                    e.AppendChild(idElement);
 
-                    XmlElement child1 = stream.Create("LvL", Level);
-                    e.AppendChild(child1);
+                    XmlElement levelElement = stream.Create("LvL", Level);
+                    e.AppendChild(levelElement);
                 }
 
                 public void Save(BinarySaveStream stream)
@@ -74,19 +74,19 @@ namespace Skill.Framework.Managers
 
                 public void Load(XmlElement e, XmlLoadStream stream)
                 {
-                    for (XmlElement k = e.FirstChild; k != null; k = e.GetNextSibling(k))
+                    for (XmlElement child = e.FirstChild; child != null; child = e.GetNextSibling(child))
                     {
-                        string k0 = k.Name;
-                        if (k0 != null)
+                        string name = child.Name;
+                        if (name != null)
                         {
-                            if (k0 == "Id")
+                            if (name == "Id")
                             {
-                                Id = stream.ReadInt(k);
+                                Id = stream.ReadInt(child);
                                 continue;
                             }
-                            else if (k0 == "LvL")
+                            else if (name == "LvL")
                             {
-                                Level = stream.ReadInt(k);
+                                Level = stream.ReadInt(child);
                                 continue;
                             }
                         }
@@ -117,11 +117,11 @@ namespace Skill.Framework.Managers
                 {
                     // Type is written as its int value, so CurrencyType numbering must stay stable
                     // across saves.
-                    XmlElement child = stream.Create("Tp", (int)Type);
-                    e.AppendChild(child);
+                    XmlElement typeElement = stream.Create("Tp", (int)Type);
+                    e.AppendChild(typeElement);
 
-                    XmlElement child1 = stream.Create("Ct", (uint)Count);
-                    e.AppendChild(child1);
+                    XmlElement countElement = stream.Create("Ct", (uint)Count);
+                    e.AppendChild(countElement);
                 }
 
                 public void Save(BinarySaveStream stream)
@@ -132,19 +132,19 @@ namespace Skill.Framework.Managers
 
                 public void Load(XmlElement e, XmlLoadStream stream)
                 {
-                    for (XmlElement k = e.FirstChild; k != null; k = e.GetNextSibling(k))
+                    for (XmlElement child = e.FirstChild; child != null; child = e.GetNextSibling(child))
                     {
-                        string k0 = k.Name;
-                        if (k0 != null)
+                        string name = child.Name;
+                        if (name != null)
                         {
-                            if (k0 == "Tp")
+                            if (name == "Tp")
                             {
-                                Type = (CurrencyType)stream.ReadInt(k);
+                                Type = (CurrencyType)stream.ReadInt(child);
                                 continue;
                             }
-                            else if (k0 == "Ct")
+                            else if (name == "Ct")
                             {
-                                Count = (SafeUInt)stream.ReadUInt(k);
+                                Count = (SafeUInt)stream.ReadUInt(child);
                                 continue;
                             }
                         }
@@ -173,11 +173,11 @@ namespace Skill.Framework.Managers
 
                 public void Save(XmlElement e, XmlSaveStream stream)
                 {
-                    XmlElement child = stream.Create("Ed", EntityId);
-                    e.AppendChild(child);
+                    XmlElement entityIdElement = stream.Create("Ed", EntityId);
+                    e.AppendChild(entityIdElement);
 
-                    XmlElement child1 = stream.Create("Co", (int)Count);
-                    e.AppendChild(child1);
+                    XmlElement countElement = stream.Create("Co", (int)Count);
+                    e.AppendChild(countElement);
                 }
 
                 public void Save(BinarySaveStream stream)
@@ -188,19 +188,19 @@ namespace Skill.Framework.Managers
 
                 public void Load(XmlElement e, XmlLoadStream stream)
                 {
-                    for (XmlElement k = e.FirstChild; k != null; k = e.GetNextSibling(k))
+                    for (XmlElement child = e.FirstChild; child != null; child = e.GetNextSibling(child))
                     {
-                        string k0 = k.Name;
-                        if (k0 != null)
+                        string name = child.Name;
+                        if (name != null)
                         {
-                            if (k0 == "Ed")
+                            if (name == "Ed")
                             {
-                                EntityId = stream.ReadInt(k);
+                                EntityId = stream.ReadInt(child);
                                 continue;
                             }
-                            else if (k0 == "Co")
+                            else if (name == "Co")
                             {
-                                Count = (SafeInt)stream.ReadInt(k);
+                                Count = (SafeInt)stream.ReadInt(child);
                                 continue;
                             }
                         }
@@ -239,41 +239,41 @@ namespace Skill.Framework.Managers
 
                 public void Save(XmlElement e, XmlSaveStream stream)
                 {
-                    XmlElement child = stream.Create("Na", Name);
-                    e.AppendChild(child);
+                    XmlElement nameElement = stream.Create("Na", Name);
+                    e.AppendChild(nameElement);
 
-                    XmlElement child1 = stream.Create("II", ItemId);
-                    e.AppendChild(child1);
+                    XmlElement itemIdElement = stream.Create("II", ItemId);
+                    e.AppendChild(itemIdElement);
 
-                    XmlElement child2 = stream.Create("ST", StartTime);
-                    e.AppendChild(child2);
+                    XmlElement startTimeElement = stream.Create("ST", StartTime);
+                    e.AppendChild(startTimeElement);
 
-                    XmlElement child3 = stream.Create("IV", Interval);
-                    e.AppendChild(child3);
+                    XmlElement intervalElement = stream.Create("IV", Interval);
+                    e.AppendChild(intervalElement);
 
-                    XmlElement child4 = stream.Create("RC", RepeatCount);
-                    e.AppendChild(child4);
+                    XmlElement repeatCountElement = stream.Create("RC", RepeatCount);
+                    e.AppendChild(repeatCountElement);
 
-                    XmlElement child5 = stream.Create("AV", ActionValue);
-                    e.AppendChild(child5);
+                    XmlElement actionValueElement = stream.Create("AV", ActionValue);
+                    e.AppendChild(actionValueElement);
 
-                    XmlElement child6 = stream.Create("AC", (int)Action);
-                    e.AppendChild(child6);
+                    XmlElement actionElement = stream.Create("AC", (int)Action);
+                    e.AppendChild(actionElement);
 
-                    XmlElement child7 = stream.Create("PM", (int)PriceMode);
-                    e.AppendChild(child7);
+                    XmlElement priceModeElement = stream.Create("PM", (int)PriceMode);
+                    e.AppendChild(priceModeElement);
 
-                    XmlElement child8 = stream.Create("Tag", Tag);
-                    e.AppendChild(child8);
+                    XmlElement tagElement = stream.Create("Tag", Tag);
+                    e.AppendChild(tagElement);
 
-                    XmlElement child9 = stream.Create("RP", RepeatPrice);
-                    e.AppendChild(child9);
+                    XmlElement repeatPriceElement = stream.Create("RP", RepeatPrice);
+                    e.AppendChild(repeatPriceElement);
 
-                    XmlElement child10 = stream.Create("RD", Reducible);
-                    e.AppendChild(child10);
+                    XmlElement reducibleElement = stream.Create("RD", Reducible);
+                    e.AppendChild(reducibleElement);
 
-                    XmlElement child11 = stream.Create("EC", ExecuteCount);
-                    e.AppendChild(child11);
+                    XmlElement executeCountElement = stream.Create("EC", ExecuteCount);
+                    e.AppendChild(executeCountElement);
                 }
 
                 /// <summary>
@@ -378,23 +378,23 @@ namespace Skill.Framework.Managers
 
             public void Save(XmlElement e, XmlSaveStream stream)
             {
-                XmlElement child = stream.Create("Bt", Bought);
-                e.AppendChild(child);
+                XmlElement boughtElement = stream.Create("Bt", Bought);
+                e.AppendChild(boughtElement);
 
-                XmlElement child1 = stream.Create("Uls", Unlocks);
-                e.AppendChild(child1);
+                XmlElement unlocksElement = stream.Create("Uls", Unlocks);
+                e.AppendChild(unlocksElement);
 
-                XmlElement child2 = stream.Create("Ups", Upgrades);
-                e.AppendChild(child2);
+                XmlElement upgradesElement = stream.Create("Ups", Upgrades);
+                e.AppendChild(upgradesElement);
 
-                XmlElement child3 = stream.Create("Cus", Currencies);
-                e.AppendChild(child3);
+                XmlElement currenciesElement = stream.Create("Cus", Currencies);
+                e.AppendChild(currenciesElement);
 
-                XmlElement child4 = stream.Create("Ens", Entities);
-                e.AppendChild(child4);
+                XmlElement entitiesElement = stream.Create("Ens", Entities);
+                e.AppendChild(entitiesElement);
 
-                XmlElement child5 = stream.Create("Ts", Tasks);
-                e.AppendChild(child5);
+                XmlElement tasksElement = stream.Create("Ts", Tasks);
+                e.AppendChild(tasksElement);
             }
 
             public void Save(BinarySaveStream stream)
@@ -529,8 +529,8 @@ namespace Skill.Framework.Managers
                 // Holds the repeats whose interval has not yet elapsed. Only these can be removed,
                 // and the number actually removed is returned. Example: RepeatCount 5 and Counter
                 // 2 allow at most 3.
-                int completedRepeatCount = Mathf.Max(0, _Data.RepeatCount - Counter);
-                count = Mathf.Min(count, completedRepeatCount);
+                int pendingRepeatCount = Mathf.Max(0, _Data.RepeatCount - Counter);
+                count = Mathf.Min(count, pendingRepeatCount);
                 _Data.RepeatCount -= count;
                 if (count > 0)
                     CalcDuration();
@@ -1310,7 +1310,7 @@ namespace Skill.Framework.Managers
                 entityData.Count = count;
             else if (count > 0)
             {
-                entityData = new SaveDatabase.EntityData() { EntityId = entityId, Count = (int)count };
+                entityData = new SaveDatabase.EntityData() { EntityId = entityId, Count = count };
                 _EntityCounts.Add(entityId, entityData);
             }
 
