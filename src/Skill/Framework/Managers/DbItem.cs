@@ -30,17 +30,17 @@ namespace Skill.Framework.Managers
         public static string GetPath(DbItem item)
         {
             var list = new List<DbItem>();
-            var i = item;
-            while(i != null)
+            var current = item;
+            while(current != null)
             {
-                list.Add(i);
-                if(i.transform.parent != null)
+                list.Add(current);
+                if(current.transform.parent != null)
                 {
-                    i = i.transform.parent.GetComponent<DbItem>();
+                    current = current.transform.parent.GetComponent<DbItem>();
                 }
                 else
                 {
-                    i = null;
+                    current = null;
                 }
             }
 

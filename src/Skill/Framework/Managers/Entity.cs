@@ -88,10 +88,10 @@ namespace Skill.Framework.Managers
         private T[] FindItems<T>() where T : DbItem
         {
             // Only direct children are scanned; deeper items are reached through their own Entity.
-            var list = new List<T>(this.transform.childCount);
-            for(int i = 0; i < this.transform.childCount; i++)
+            var list = new List<T>(transform.childCount);
+            for(int i = 0; i < transform.childCount; i++)
             {
-                var e = this.transform.GetChild(i).GetComponent<T>();
+                var e = transform.GetChild(i).GetComponent<T>();
                 if(e != null)
                 {
                     list.Add(e);

@@ -18,8 +18,7 @@ namespace Skill.Framework.Managers
 
         public static Price CreatePrice()
         {
-            var p = new Price();
-            return p;
+            return new Price();
         }
 
         /// <summary>
@@ -28,10 +27,10 @@ namespace Skill.Framework.Managers
         /// </summary>
         public void Save(XmlElement e, XmlSaveStream stream)
         {
-            var Count = stream.Create("Count", this.Count);
-            e.AppendChild(Count);
-            var Currency = stream.Create("Currency", (int)this.Currency);
-            e.AppendChild(Currency);
+            var countElement = stream.Create("Count", this.Count);
+            e.AppendChild(countElement);
+            var currencyElement = stream.Create("Currency", (int)this.Currency);
+            e.AppendChild(currencyElement);
         }
         /// <summary>
         /// The binary layout is Count then Currency, and the binary Load must read them in that
@@ -71,8 +70,8 @@ namespace Skill.Framework.Managers
         {
             if(value is Price)
             {
-                var t = (Price)value;
-                return this == t;
+                var other = (Price)value;
+                return this == other;
             }
             return false;
         }
