@@ -35,10 +35,10 @@ namespace Skill.Framework.UI
                     // Height grows with both screen sides, scaled by 0.1 and then by ScreenFactor:
                     // a 1920x1080 screen with factors 1 gives (1920 + 1080) * 0.1 = 300, then 300
                     // * 0.2 = 60.
-                    float target = (Screen.width * ScreenWidthFactor + Screen.height * ScreenHeightFactor) * 0.1f;
+                    float height = (Screen.width * ScreenWidthFactor + Screen.height * ScreenHeightFactor) * 0.1f;
                     // sizeDelta is a struct copy, so it must be written back. Width is left as is.
                     var size = Target.sizeDelta;
-                    size.y = target * ScreenFactor;
+                    size.y = height * ScreenFactor;
                     Target.sizeDelta = size;
                 }
             }

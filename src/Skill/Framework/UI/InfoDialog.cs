@@ -134,13 +134,13 @@ namespace Skill.Framework.UI
                 {
                     if (_Dialogs[i].DelayTW.IsOver)
                     {
-                        InfoDialogInfo d = _Dialogs[i];
+                        InfoDialogInfo info = _Dialogs[i];
                         // The entry is removed even if no dialog exists for its size, in which
                         // case the message is dropped.
                         _Dialogs.RemoveAt(i);
                         
                         Dialog dialog = null;
-                        switch (d.Size)
+                        switch (info.Size)
                         {
                             case DialogSize.Small:
                                 dialog = SmallDialog;
@@ -161,7 +161,7 @@ namespace Skill.Framework.UI
                         if (dialog != null && dialog.Menu != null)
                         {
                             _IsShowing = true;
-                            dialog.ShowDialog(d.Title, d.Message, d.Icon);
+                            dialog.ShowDialog(info.Title, info.Message, info.Icon);
                         }
                         break;
                     }

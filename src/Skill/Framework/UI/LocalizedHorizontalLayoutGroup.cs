@@ -57,20 +57,20 @@ namespace Skill.Framework.UI
                 if (_Language != Localization.SelectedLanguage || force)
                 {
                     _Language = Localization.SelectedLanguage;
-                    AlignmentData a = null;
+                    AlignmentData alignment = null;
                     // The first matching entry wins, and later duplicates are ignored.
                     for (int i = 0; i < Alignmens.Length; i++)
                     {
                         if (Alignmens[i].Language == _Language)
                         {
-                            a = Alignmens[i];
+                            alignment = Alignmens[i];
                             break;
                         }
                     }
 
-                    if (a != null)
+                    if (alignment != null)
                     {
-                        _HorizontalLayoutGroup.childAlignment = a.Anchor;
+                        _HorizontalLayoutGroup.childAlignment = alignment.Anchor;
                     }
                     else
                     {
@@ -85,14 +85,14 @@ namespace Skill.Framework.UI
         /// </summary>
         public static void UpdateAll()
         {
-            LocalizedHorizontalLayoutGroup[] ls = FindObjectsOfType<LocalizedHorizontalLayoutGroup>();
-            if (ls != null)
+            LocalizedHorizontalLayoutGroup[] groups = FindObjectsOfType<LocalizedHorizontalLayoutGroup>();
+            if (groups != null)
             {
-                for (int i = 0; i < ls.Length; i++)
+                for (int i = 0; i < groups.Length; i++)
                 {
-                    if (ls[i].isActiveAndEnabled)
+                    if (groups[i].isActiveAndEnabled)
                     {
-                        ls[i].UpdateAlignment();
+                        groups[i].UpdateAlignment();
                     }
                 }
             }

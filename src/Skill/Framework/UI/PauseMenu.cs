@@ -42,9 +42,9 @@ namespace Skill.Framework.UI
             base.Start();
 
             //make sure all pages are deactivated at start
-            for (int i = 0; i < this.transform.childCount; i++)
+            for (int i = 0; i < transform.childCount; i++)
             {
-                MenuPage page = this.transform.GetChild(i).GetComponent<MenuPage>();
+                MenuPage page = transform.GetChild(i).GetComponent<MenuPage>();
                 if (page != null && page.gameObject.activeSelf)
                 {
                     page.gameObject.SetActive(false);
@@ -86,7 +86,7 @@ namespace Skill.Framework.UI
             {
                 if (!_Paused)
                     PauseGame();
-                else if (this.PageStackCount > 0)
+                else if (PageStackCount > 0)
                     Back();
             }
 
