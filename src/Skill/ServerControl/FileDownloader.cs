@@ -244,19 +244,19 @@ namespace Skill.ServerControl
 
 			if (_Data != null && _Data.Files != null && _Data.Files.Length > 0)
 			{
-				List<DownloadListData.File> existFiles = new List<DownloadListData.File>();
+				List<DownloadListData.File> missingFiles = new List<DownloadListData.File>();
 
 				foreach (var it in _Data.Files)
 				{
 					if (!File.Exists(it.SavePath))
 					{
-						existFiles.Add(it);
+						missingFiles.Add(it);
 					}
 				}
 
-				if (existFiles.Count != _Data.Files.Length)
+				if (missingFiles.Count != _Data.Files.Length)
 				{
-					_Data.Files = existFiles.ToArray();
+					_Data.Files = missingFiles.ToArray();
 					SaveData();
 				}
 			}

@@ -40,13 +40,13 @@ namespace Skill.ServerControl
                 now = UniversalTime.Instance.Now;
             }
 
-            int currentYear = DateTime.MinValue.Year;
+            int minYear = DateTime.MinValue.Year;
 
             foreach (var item in _NotificationList.Notifications)
             {
                 if (item.AppId == MediaId || item.AppId == _MarketMediaId)
                 {
-                    if(item.StartDate.Year < currentYear)
+                    if(item.StartDate.Year < minYear)
                     {
                         item.StartDate = new Skill.Framework.IO.DateTime(now, false, false);
                         item.EndDate = new Skill.Framework.IO.DateTime(now.AddDays(30), false, false);
@@ -82,11 +82,11 @@ namespace Skill.ServerControl
 
             DateTime now = DateTime.Now.ToUniversalTime();
 
-            int currentYear = DateTime.MinValue.Year;
+            int minYear = DateTime.MinValue.Year;
 
             foreach (var item in list.Notifications)
             {
-                if (item.StartDate.Year < currentYear)
+                if (item.StartDate.Year < minYear)
                 {
                     item.StartDate = new Skill.Framework.IO.DateTime(now, false, false);
                     item.EndDate = new Skill.Framework.IO.DateTime(now.AddDays(30), false, false);
@@ -252,14 +252,14 @@ namespace Skill.ServerControl
                                     }
                                     else
                                     {
-                                        var tx = imageWWW.texture;
-                                        if (tx != null)
+                                        var texture = imageWWW.texture;
+                                        if (texture != null)
                                         {
-                                            if (!Utility.SaveTextureToFile(tx, Utility.GetNoteImageFile(item.ImageName)))
+                                            if (!Utility.SaveTextureToFile(texture, Utility.GetNoteImageFile(item.ImageName)))
                                             {
                                                 _IsDownloadCompleted = false;
                                             }
-                                            Destroy(tx);
+                                            Destroy(texture);
                                         }
                                         else
                                         {
@@ -321,7 +321,7 @@ namespace Skill.ServerControl
                 now = UniversalTime.Instance.Now;
             }
 
-            List<NotificationData.Notification> tmpList = new List<NotificationData.Notification>();
+            List<NotificationData.Notification> keptNotifications = new List<NotificationData.Notification>();
 
             foreach (var not in newList.Notifications)
             {
@@ -335,11 +335,11 @@ namespace Skill.ServerControl
                         {
                             not.Read = oldNot.Read;
                         }
-                        tmpList.Add(not);
+                        keptNotifications.Add(not);
                     }
                 }
             }
-            _NotificationList.Notifications = tmpList.ToArray();
+            _NotificationList.Notifications = keptNotifications.ToArray();
         }
 
         #endregion
