@@ -310,7 +310,7 @@ namespace Skill.ServerControl
 				Validate(_Data);
 			}
 
-			List<CustomInterstitialData.InterstitialVideo> myAdvList = new List<CustomInterstitialData.InterstitialVideo>();
+			List<CustomInterstitialData.InterstitialVideo> keptVideos = new List<CustomInterstitialData.InterstitialVideo>();
 
 			foreach (var it in newData.Videos)
 			{
@@ -336,11 +336,11 @@ namespace Skill.ServerControl
 							it.LastViewTime = oldData.LastViewTime;
 						}
 
-						myAdvList.Add(it);
+						keptVideos.Add(it);
 					}
 				}
 			}
-			_Data.Videos = myAdvList.ToArray();
+			_Data.Videos = keptVideos.ToArray();
 		}
 
 		/// <summary>
@@ -440,8 +440,8 @@ namespace Skill.ServerControl
 				if (video != null)
 				{
 					string path = Utility.GetRootPath(video.Directory, video.VideoFileName);
-					string path2 = Utility.GetRootPath(video.Directory, video.ImageFileName);
-					return File.Exists(path) && File.Exists(path2);
+					string imagePath = Utility.GetRootPath(video.Directory, video.ImageFileName);
+					return File.Exists(path) && File.Exists(imagePath);
 				}
 				return false;
 			}
@@ -461,10 +461,10 @@ namespace Skill.ServerControl
 					FileDownloader.AddFile(video.VideoFileName, video.VideoUrl, path);
 				}
 
-				string path2 = Utility.GetRootPath(video.Directory, video.ImageFileName);
-				if (!File.Exists(path2))
+				string imagePath = Utility.GetRootPath(video.Directory, video.ImageFileName);
+				if (!File.Exists(imagePath))
 				{
-					FileDownloader.AddFile(video.ImageFileName, video.ImageUrl, path2);
+					FileDownloader.AddFile(video.ImageFileName, video.ImageUrl, imagePath);
 				}
 
 				return true;
@@ -527,10 +527,10 @@ namespace Skill.ServerControl
 				DateTime timeBeforeVideo = DateTime.UtcNow;
 
 				Handheld.PlayFullScreenMovie(path, Color.black, FullScreenMovieControlMode.Hidden,FullScreenMovieScalingMode.AspectFit);
-				float savedTimesSale = Time.timeScale;
+				float savedTimeScale = Time.timeScale;
 				Time.timeScale = 0;
 				yield return new WaitForSecondsRealtime(0.1f);
-				Time.timeScale = savedTimesSale;
+				Time.timeScale = savedTimeScale;
 
 				DateTime timeAfterVideo = DateTime.UtcNow;
 
@@ -542,8 +542,8 @@ namespace Skill.ServerControl
 				if (!string.IsNullOrEmpty(video.Directory))
 				{
 					AndroidUtil.AddVideoToGallery(path, "video/mp4");
-					string path2 = Utility.GetRootPath(video.Directory, video.ImageFileName);
-					AndroidUtil.AddImageToGallery(path2);
+					string imagePath = Utility.GetRootPath(video.Directory, video.ImageFileName);
+					AndroidUtil.AddImageToGallery(imagePath);
 				}
 
 				if (success)
@@ -613,14 +613,14 @@ namespace Skill.ServerControl
 		{
 			_IsDownloading = true;
 
-			string md5 = string.Empty;
+			string hashText = string.Empty;
 			// Each request posts only the oldest pending id. The hash is the lowercase MD5 of the
 			// id, the market media id and Security joined together. For id 12 it hashes "12" +
 			// _MarketMediaId + Security.
-			md5 += _Data.SuccessVidoeIds[0].ToString();
-			md5 += _MarketMediaId;
-			md5 += Security;
-			string hash = Skill.Framework.Utility.GenerateMD5(md5).ToLower();
+			hashText += _Data.SuccessVidoeIds[0].ToString();
+			hashText += _MarketMediaId;
+			hashText += Security;
+			string hash = Skill.Framework.Utility.GenerateMD5(hashText).ToLower();
 
 			WWWForm form = new WWWForm();
 			form.AddField("vidid", _Data.SuccessVidoeIds[0]);
