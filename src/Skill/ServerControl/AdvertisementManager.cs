@@ -299,9 +299,9 @@ namespace Skill.ServerControl
 				try
 				{
 					string str = PlayerPrefs.GetString(ViewedAppsID);
-					ViewedApps lv = new ViewedApps();
-					SaveUtil.LoadFromXmlContent(lv, str);
-					_ViewedApps = lv;
+					ViewedApps loaded = new ViewedApps();
+					SaveUtil.LoadFromXmlContent(loaded, str);
+					_ViewedApps = loaded;
 				}
 				catch (System.Exception exp)
 				{
@@ -501,15 +501,15 @@ namespace Skill.ServerControl
 								{
 									var portraitFilePath = GetPortraitImageFile(newApp.Name, localDesc.Language);
 									var landscapeFilePath = GetLandscapeImageFile(newApp.Name, localDesc.Language);
-									var slogenFilePath = GetSmallBannerImageFile(newApp.Name, localDesc.Language);
+									var smallBannerFilePath = GetSmallBannerImageFile(newApp.Name, localDesc.Language);
 									var movieFilePath = GetMovieFile(newApp.Name, localDesc.Language);
 
 									if (System.IO.File.Exists(portraitFilePath))
 										System.IO.File.Delete(portraitFilePath);
 									if (System.IO.File.Exists(landscapeFilePath))
 										System.IO.File.Delete(landscapeFilePath);
-									if (System.IO.File.Exists(slogenFilePath))
-										System.IO.File.Delete(slogenFilePath);
+									if (System.IO.File.Exists(smallBannerFilePath))
+										System.IO.File.Delete(smallBannerFilePath);
 									if (System.IO.File.Exists(movieFilePath))
 										System.IO.File.Delete(movieFilePath);
 								}
@@ -785,15 +785,15 @@ namespace Skill.ServerControl
 
 		private bool IsAppViewed(string gameName)
 		{
-			var porviewedApp = FindViewedApp(gameName);
-			return (porviewedApp != null);
+			var viewedApp = FindViewedApp(gameName);
+			return (viewedApp != null);
 		}
 
 		private int GetAppViewCount(string gameName)
 		{
-			var porviewedApp = FindViewedApp(gameName);
-			if (porviewedApp != null)
-				return porviewedApp.Count;
+			var viewedApp = FindViewedApp(gameName);
+			if (viewedApp != null)
+				return viewedApp.Count;
 			return 0;
 		}
 
@@ -851,12 +851,12 @@ namespace Skill.ServerControl
 				var last = _ShowingApp;
 				// IndexOf returns -1 when the showing app is no longer in the list, and that is
 				// clamped to 0.
-				var sIndex = Mathf.Max(0, _LocalAdData.Apps.IndexOf(_ShowingApp));
-				var index = sIndex + 1;
+				var startIndex = Mathf.Max(0, _LocalAdData.Apps.IndexOf(_ShowingApp));
+				var index = startIndex + 1;
 				if (index >= _LocalAdData.Apps.Length)
 					index = 0;
 				
-				while (index != sIndex)
+				while (index != startIndex)
 				{
 					var app = _LocalAdData.Apps[index];
 					if (IsAppReadyToShow(app))
