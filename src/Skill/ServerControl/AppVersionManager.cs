@@ -122,16 +122,16 @@ namespace Skill.ServerControl
         {
             if (_Instance != null && AppSetting.Instance != null)
             {
-                var v = 0;
+                var serverVersion = 0;
                 AppVersionData.App app = _Instance.GetApp();
                 if (app != null)
                 {
-                    v = app.Version;
+                    serverVersion = app.Version;
                 }
 
-                // Example: AppVersion 5 and server Version 7 give true. With no matching entry, v
-                // is 0, so nothing is reported for AppVersion 0 or above.
-                return v > _Instance.AppVersion;
+                // Example: AppVersion 5 and server Version 7 give true. With no matching entry,
+                // serverVersion is 0, so nothing is reported for AppVersion 0 or above.
+                return serverVersion > _Instance.AppVersion;
             }
             return false;
         }

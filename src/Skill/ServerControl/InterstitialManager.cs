@@ -160,8 +160,8 @@ namespace Skill.ServerControl
 
                     if (sc.Services != null)
                     {
-                        foreach (var i in sc.Services)
-                            SetServicePriority(i.Name, i.Priority);
+                        foreach (var info in sc.Services)
+                            SetServicePriority(info.Name, info.Priority);
                     }
                 }
                 catch (Exception ex)
@@ -201,8 +201,8 @@ namespace Skill.ServerControl
                 var days = (DateTime.Now - LastDay).Days;
                 if (days > 0)
                 {
-                    foreach (var i in Zones)
-                        i.DailyUseCount = 0;
+                    foreach (var zone in Zones)
+                        zone.DailyUseCount = 0;
 
                     SaveZones();
                     LastDay = DateTime.Today;
@@ -506,28 +506,28 @@ namespace Skill.ServerControl
             if (nextIndex < 0)
             {
                 //ikinci yol rastgele seçim
-                List<ServiceData> pList = new List<ServiceData>();
+                List<ServiceData> candidates = new List<ServiceData>();
 
                 for (int i = 0; i < _Services.Length; i++)
                 {
                     // Anything at or below 0.01, including zero and negative priorities, is left
                     // out of the random draw.
                     if (!_Failed[i] && _Services[i].Priority > 0.01f)
-                        pList.Add(new ServiceData() { Index = i, Priority = _Services[i].Priority });
+                        candidates.Add(new ServiceData() { Index = i, Priority = _Services[i].Priority });
                 }
 
-                if (pList.Count > 0)
+                if (candidates.Count > 0)
                 {
                     float total = 0f;
-                    float[] probability = new float[pList.Count];
+                    float[] probability = new float[candidates.Count];
 
                     for (int i = 0; i < probability.Length; i++)
                     {
-                        probability[i] = pList[i].Priority;
+                        probability[i] = candidates[i].Priority;
                         total += probability[i];
                     }
 
-                    nextIndex = pList[Utility.RandomByChance(probability, total)].Index;
+                    nextIndex = candidates[Utility.RandomByChance(probability, total)].Index;
                 }
             }
 

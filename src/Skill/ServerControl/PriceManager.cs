@@ -126,13 +126,13 @@ namespace Skill.ServerControl
 				if (AppSetting.Instance.AppId == game.Name)
 				{
 					_Game = game;
-					foreach (var op in game.Offs)
+					foreach (var off in game.Offs)
 					{
-						if (now >= op.Start.ToSystem())
+						if (now >= off.Start.ToSystem())
 						{
-							if (now <= op.End.ToSystem())
+							if (now <= off.End.ToSystem())
 							{
-								_ActiveOff = op;
+								_ActiveOff = off;
 								return;
 							}
 						}
