@@ -241,7 +241,7 @@ namespace Skill.Piwik
             }
         }
 
-        void Post2(string url)
+        void AddPost(string url)
         {
             if (_Urls == null)
                 _Urls = new List<string>();
@@ -277,7 +277,7 @@ namespace Skill.Piwik
         {
             if (_Instance != null)
             {
-                _Instance.Post2(url);
+                _Instance.AddPost(url);
             }
             else
             {

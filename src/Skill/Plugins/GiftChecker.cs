@@ -56,8 +56,8 @@ namespace Skill.Plugins
             WWWForm form = new WWWForm();
             form.AddField("userid", SaveGame.Instance.ActiveProfile.UserId);
 
-            string newUserId = string.Format("{0}{1}", userId, GameSettings.Instance.MD5);
-            string hash = Utility.GenerateMD5(newUserId).ToLower();                        
+            string saltedUserId = string.Format("{0}{1}", userId, GameSettings.Instance.MD5);
+            string hash = Utility.GenerateMD5(saltedUserId).ToLower();                        
             form.AddField("hash", hash);
 
             using (WWW www = new WWW(GameSettings.Instance.GiftCheckUrl, form))
