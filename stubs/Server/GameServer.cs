@@ -393,7 +393,7 @@ namespace Server
         /// <summary> Lists: Url(Lists + "interstitial.xml") for InterstitialManager.Url, "custominterstitial.xml" for
         /// CustomInterstitialManager.GetUrl, "GameList.xml" for AdvertisementManager.Url, "NotificationList.xml" for
         /// NotificationManager.Url, "version.xml" for AppVersionManager.Url, "prices.xml" for PriceManager.Url,
-        /// "cheatapps.txt" for CheatApps.Url </summary>
+        /// "cheatapps.xml" for CheatApps.Url </summary>
         public const string Lists = "lists/";
         /// <summary>
         /// Images and videos the lists name
