@@ -786,17 +786,17 @@ namespace Skill.ServerControl
             /// </summary>
             public void Save(Skill.Framework.IO.XmlElement e, Skill.Framework.IO.XmlSaveStream stream)
             {
-                var ele1 = stream.Create("Name", Name);
-                e.AppendChild(ele1);
+                var nameElement = stream.Create("Name", Name);
+                e.AppendChild(nameElement);
 
-                var ele2 = stream.Create("IsEnable", IsEnable);
-                e.AppendChild(ele2);
+                var isEnableElement = stream.Create("IsEnable", IsEnable);
+                e.AppendChild(isEnableElement);
 
-                var ele3 = stream.Create("MaxDaily", MaxDaily);
-                e.AppendChild(ele3);
+                var maxDailyElement = stream.Create("MaxDaily", MaxDaily);
+                e.AppendChild(maxDailyElement);
 
-                var ele4 = stream.Create("DailyUseCount", DailyUseCount);
-                e.AppendChild(ele4);
+                var dailyUseCountElement = stream.Create("DailyUseCount", DailyUseCount);
+                e.AppendChild(dailyUseCountElement);
             }
 
             /// <summary>
@@ -854,8 +854,8 @@ namespace Skill.ServerControl
 
             public void Save(Skill.Framework.IO.XmlElement e, Skill.Framework.IO.XmlSaveStream stream)
             {
-                var ele1 = stream.Create<AdZone>("Zones", Zones);
-                e.AppendChild(ele1);
+                var zonesElement = stream.Create<AdZone>("Zones", Zones);
+                e.AppendChild(zonesElement);
             }
 
             public void Save(Skill.Framework.IO.BinarySaveStream stream)
@@ -951,8 +951,8 @@ namespace Skill.ServerControl
 
             public void Save(Skill.Framework.IO.XmlElement e, Skill.Framework.IO.XmlSaveStream stream)
             {
-                var ele1 = stream.Create<ServiceInfo>("Services", _Services);
-                e.AppendChild(ele1);
+                var servicesElement = stream.Create<ServiceInfo>("Services", _Services);
+                e.AppendChild(servicesElement);
             }
 
             public void Save(Skill.Framework.IO.BinarySaveStream stream)
@@ -1033,11 +1033,11 @@ namespace Skill.ServerControl
 
                 public void Save(Skill.Framework.IO.XmlElement e, Skill.Framework.IO.XmlSaveStream stream)
                 {
-                    var ele1 = stream.Create("Name", _Name);
-                    e.AppendChild(ele1);
+                    var nameElement = stream.Create("Name", _Name);
+                    e.AppendChild(nameElement);
 
-                    var ele2 = stream.Create("Priority", _Priority);
-                    e.AppendChild(ele2);
+                    var priorityElement = stream.Create("Priority", _Priority);
+                    e.AppendChild(priorityElement);
                 }
 
                 public void Save(Skill.Framework.IO.BinarySaveStream stream)
